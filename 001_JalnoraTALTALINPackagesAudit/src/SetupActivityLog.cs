@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using Jalnora.Udm.Framework;
+using Jalnora.Architecture.Common.Objects;
+using System.Runtime.CompilerServices;
+using Jalnora.Genexus.Common.Entities;
+using Jalnora.Genexus.Common;
+using K2BAudit.Entities;
+using Jalnora.K2BAudit.Entities;
+using Jalnora.Architecture.Common.Location;
+using Jalnora.Common.Location;
+using Jalnora.Genexus.Common.Objects;
+using Jalnora.Genexus.Common.Helpers;
+using LanviRa.Utils;
+using K2BAudit.Utils;
+
+namespace Jalnora.TALTALIN.Packages.Audit
+{	
+   /// <summary>
+   /// Of these methods, only AnalyzerDatabase does any work; the others always return true.
+   /// </summary>
+   public static class SetupActivityLog
+   {
+		#region Methods
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool AuditedKB(KBModel model)
+        {
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool AnalyzerKB(KBModel model)
+        {
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool AnalyzerDatabase(KBModel model, bool forceExec = false)
+        {
+            bool sectionOk = true;
+            try
+            {
+                K2BOutput.StartSection("Activity Log Database setup", "Build");
+                bool executeScript = ExecuteAuditedDbInitializationScriptProperty.Instance.GetValue(Jalnora.K2BAudit.Entities.Settings.Instance);
+
+                AuditDBMS auditDbms = Context.GetDefaultDBMS(model);
+
+                SqlScriptBuilder builder = new SqlScriptBuilder(LanviRa.Utils.Context.DefaultDataStore, System.IO.Path.Combine(BasicObjects.ScriptsFileFullDirectory, "K2BActivityLogInitializationCommands.sql"));
+                builder.OpenLogFile();
+                bool initialized = auditDbms.InitializeActivityLog(builder);
+                // The script is closed before anything uses it, so a run or a manual execution
+                // sees the complete file.
+                builder.CloseLogFile();
+
+                // When InitializeActivityLog returns false, the section ends with no message and
+                // no run, even though the script file was still opened and closed.
+                if (initialized)
+                {
+                    // The script file name is treated as a relative URI for the link in the
+                    // warning output, not as an absolute path.
+                    Uri uri = new Uri(builder.LogFileName, UriKind.Relative);
+                    Procedure procedure = LanviRa.Utils.CommonObjects.ExecuteActivityLogInitializationScript.GetExisting<Procedure>(model);
+
+                    // forceExec lets a caller run the procedure even when the setting is off. If
+                    // the procedure does not exist, nothing runs and no warning is written.
+                    if (executeScript || forceExec)
+                    {
+                        if (procedure != null)
+                        {
+                            LanviRa.Utils.Context.BuildAndRun(model, procedure.Key);
+                        }
+                    }
+                    else
+                    {
+                        K2BOutput.Warning("Activity Log Database initialization script was created but not executed.");
+                        K2BOutput.Warning("To manually execute the initialization commands:");
+                        // The procedure option is listed only if the procedure exists; the script
+                        // option is always listed.
+                        if (procedure != null)
+                        {
+                            K2BOutput.Warning(string.Format("- Run object {0} or,", LanviRa.Utils.CommonObjects.ExecuteActivityLogInitializationScript.QualifiedName), new KBObjectPosition(procedure.ProcedurePart));
+                        }
+                        K2BOutput.Warning("- Execute script " + builder.LogFileName + " at a " + auditDbms.Name + " SQL command prompt or,", new UrlPosition(uri.ToString(), uri.ToString()));
+                        K2BOutput.Warning($"You can also change the value of '{ExecuteAuditedDbInitializationScriptProperty.Instance.DisplayName}' to automatically execute it.",
+                            new KBObjectPropertyPosition(Jalnora.K2BAudit.Entities.Settings.Instance, ExecuteAuditedDbInitializationScriptProperty.Instance.Name));
+                    }
+                }
+            }
+            finally
+            {
+                K2BOutput.EndSection();
+                // The returned value comes from K2BOutput.Success, read only after EndSection, so
+                // it reflects any errors or warnings written during the section, not just whether
+                // an exception was thrown.
+                sectionOk = K2BOutput.Success;
+            }
+
+            return sectionOk;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool AuditedDatabase(KBModel model)
+        {
+            return true;
+        }
+		#endregion
+	}
+}

@@ -1,0 +1,18 @@
+using Jalnora.Common.Properties;
+using Jalnora.Genexus.Common.CustomTypes;
+using Jalnora.Genexus.Common.Properties.HTMLATT;
+
+namespace LanviRa.Utils.PropertiesDefinition
+{
+	/// <summary>
+	/// Singleton holding control values as CT_GXTXVAL_type, with its definition exposed via
+	/// PropertyDefinition.
+	/// </summary>
+	public class ControlValuesProperty : Property<CT_GXTXVAL_type>
+	{
+		public static ControlValuesProperty Instance { get; private set; } = new ControlValuesProperty();
+
+		public static PropDefinition PropertyDefinition
+			=> (PropDefinition)Instance.Definition;
+	}
+}
