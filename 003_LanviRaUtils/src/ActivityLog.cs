@@ -190,7 +190,7 @@ namespace LanviRa.Utils
 		{
 			foreach (ActivityLogDefaultItems item in Enum.GetValues(typeof(ActivityLogDefaultItems)))
 			{
-				if (item == ActivityLogDefaultItems.Parameters && owner == PropertiesOwner.Action)
+				if (item == ActivityLogDefaultItems.ObjectParameters && owner == PropertiesOwner.Action)
 					continue;
 
 				if (item == ActivityLogDefaultItems.GridSelectionKey && (owner == default(PropertiesOwner) || owner == PropertiesOwner.WebForm))
@@ -455,7 +455,7 @@ namespace LanviRa.Utils
 				sb.AppendLine(StandardVariables.AttributeValueItem_Value + " = " + missingPermission);
 				sb.AppendLine(StandardVariables.AttributeValue.Name + ".Add(" + StandardVariables.AttributeValueItem.Name + ")");
 			}
-			if (activityLogDefaultItems == ActivityLogDefaultItems.Parameters)
+			if (activityLogDefaultItems == ActivityLogDefaultItems.ObjectParameters)
 			{
 				foreach (var parm in parameters.Values)
 				{

@@ -5,7 +5,6 @@ using System.IO;
 using Jalnora.Common.Properties;
 
 using Jayrock.Json;
-using Jayrock.Json.Conversion;
 
 namespace LanviRa.Utils
 {

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using Jalnora.Architecture.Common.Objects;
-using Jalnora.Udm.Framework;
 
 namespace LanviRa.Utils
 {

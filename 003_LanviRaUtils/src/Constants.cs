@@ -1,4 +1,3 @@
-using Jalnora.Architecture.BL.Framework;
 using Jalnora.Common.Framework.Commands;
 using Jalnora.Genexus.Common;
 using Jalnora.Genexus.Common.Objects;

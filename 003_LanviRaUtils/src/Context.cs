@@ -4,24 +4,15 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using Jalnora.Core;
 using Jalnora.Architecture.Common.Events;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.Common.Packages;
-using Jalnora.Common.Events;
 using Jalnora.Common.Framework.Commands;
-using Jalnora.Common.Helpers;
-using Jalnora.Common.Helpers.Generics;
-using Jalnora.Common.Helpers.IO;
-using Jalnora.Common.Language;
 using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Commands;
 using Jalnora.Genexus.Common.Entities;
-using Jalnora.Genexus.Common.Helpers;
 using Jalnora.Genexus.Common.ModelParts;
 using Jalnora.Genexus.Common.Services;
-using Jalnora.Layers.Framework;
-using Jalnora.Udm.Framework;
+using Jalnora.Common.Helpers.IO;
 
 namespace LanviRa.Utils
 {
@@ -129,8 +120,7 @@ namespace LanviRa.Utils
                 {
                     m_ToolsCommonClass = generalAssembly.GetType(tbItem);
                     // The lookup needs an exact match: static, non-public, with a single KBModel
-                    // parameter. The declared handler takes Object, so a lookup by KBModel
-                    // signature finds no match and the handle stays null.
+                    // parameter, as CurrentModelChanged is declared.
                     if (m_ToolsCommonClass != null)
                         m_ToolsCurrentModelChanged = m_ToolsCommonClass.GetMethod("CurrentModelChanged", BindingFlags.Static | BindingFlags.NonPublic, null, new Type[] { typeof(KBModel) }, null); ;
                 }
@@ -206,7 +196,7 @@ namespace LanviRa.Utils
         /// Closed and keeps the old knowledgebase and translator, so Model still returns the old
         /// model.
         /// </summary>
-        private static void CurrentModelChanged(Object model)
+        private static void CurrentModelChanged(KBModel model)
         {
             if (Model != null)
             {

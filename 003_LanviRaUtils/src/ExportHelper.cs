@@ -5,11 +5,9 @@ using System.IO.Compression;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
-using Jalnora.Architecture.BL.Framework.Services;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.Common.Services;
 using Jalnora.Genexus.Common.Objects;
-using Jalnora.Udm.Framework;
 
 namespace LanviRa.Utils
 {
@@ -183,7 +181,7 @@ namespace LanviRa.Utils
 		{
 			string exportFile = Path.Combine(path, languageName + ".xpz");
 
-			Language lingua = Language.Get(designModel, languageName);
+			Jalnora.Genexus.Common.Objects.Language lingua = Jalnora.Genexus.Common.Objects.Language.Get(designModel, languageName);
 
 			// XML file exported "filtered"
 			ExportOptions options = new ExportOptions();

@@ -6,12 +6,9 @@ using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.Language;
 using Jalnora.Architecture.Language.Parser;
 using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Language.Parser;
 using Jalnora.Common.Location;
 using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Location;
 using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Parts.Providers;
 
 namespace LanviRa.Utils
 {

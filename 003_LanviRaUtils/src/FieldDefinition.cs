@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using Jalnora.Genexus.Common;
 using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Types;
 
 namespace LanviRa.Utils
 {
@@ -166,6 +165,27 @@ namespace LanviRa.Utils
         public FieldDefinition(String Name, DataTypes Datatype)
             : this(Name, Datatype.ToString())
         { }
+        public FieldDefinition(String Name, DataTypes Datatype, int length)
+            : this(Name, Datatype + "(" + length + ")")
+        { }
+        public FieldDefinition(String Name, DataTypes Datatype, int precision, int scale)
+            : this(Name, Datatype + "(" + precision + "." + scale + ")")
+        { }
+        public FieldDefinition(String name, BasedOnValue basedOn, String basedOnName)
+        {
+            this.SetDefaultDatatype();
+
+            this.Name = name;
+            this.Type = (basedOn == BasedOnValue.Domain ? "dom:" : "att:") + basedOnName;
+        }
+
+        /// <summary>
+        /// The default type is a plain numeric, written as "NUMERIC(4.0)".
+        /// </summary>
+        private void SetDefaultDatatype()
+        {
+            this.DbType = eDBType.NUMERIC;
+        }
         /// <summary>
         /// Constructs a field with name and attribute definition.
         /// </summary>

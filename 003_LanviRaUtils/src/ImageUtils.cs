@@ -1,14 +1,13 @@
 using Jalnora.Architecture.Common.Objects;
-using Jalnora.Folders;
 using Jalnora.Genexus.Common;
 using Jalnora.Genexus.Common.Objects;
-using Jalnora.Udm.Framework;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using Image = Jalnora.Genexus.Common.Objects.Image;
 
 namespace LanviRa.Utils
 {

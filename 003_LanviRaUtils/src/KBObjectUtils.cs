@@ -6,25 +6,16 @@ using System.Linq;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Genexus.Common.Objects;
 using Jalnora.Common.Diagnostics;
-using Jalnora.Udm.Framework;
-using Jalnora.Udm.Framework.References;
 using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.Common.Objects.Parts;
 using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Parts.SDT;
 using Jalnora.Common.Properties;
 using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects.Themes;
-using Jalnora.Genexus.Common.Parts.Themes;
 using Jalnora.Genexus.Common.CustomTypes;
+using Jalnora.Genexus.Common.Parts.SDT;
 using Jalnora.Architecture.Common.Packages;
-using Jalnora.Architecture.Common.Descriptors;
 
 using System.Runtime.CompilerServices;
 using Jalnora.Architecture.Common;
-using Jalnora.Architecture.BL.Framework.Services;
-using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.Genexus.Common.Types;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using System.IO;
@@ -33,6 +24,7 @@ using Jalnora.Genexus.Common.Entities;
 using System.Diagnostics;
 
 
+using Jalnora.Genexus.Common.Resolvers;
 
 namespace LanviRa.Utils
 {
@@ -530,7 +522,7 @@ namespace LanviRa.Utils
 		/// joined with ", ". Returns null when there are none.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string GetCurrenInVersionNames(KnowledgeBase kb, Entity obj)
+		public static string GetCurrenInVersionNames(Jalnora.Architecture.Common.Objects.KnowledgeBase kb, Entity obj)
 		{
 			List<string> lst = new List<string>();
 			IEnumerator<KBModel> modelsEnum = kb.GetModelsByEntityVersion(obj.Type, obj.Id, obj.VersionId).GetEnumerator();
@@ -631,7 +623,7 @@ namespace LanviRa.Utils
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			public static KBModel GetVersionModel(KnowledgeBase kb, string versionName)
+			public static KBModel GetVersionModel(Jalnora.Architecture.Common.Objects.KnowledgeBase kb, string versionName)
 			{
 				object version = KBVersion.Get(kb, versionName);
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Helpers;
 using Jalnora.Genexus.Common.Objects;
 
 namespace LanviRa.Utils

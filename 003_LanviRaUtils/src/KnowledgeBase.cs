@@ -1,5 +1,3 @@
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Common.Helpers;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Common.Properties;
 using Jalnora.Genexus.Common;

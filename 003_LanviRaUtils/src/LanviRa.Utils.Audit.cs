@@ -1,44 +1,29 @@
 using System;
 using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Properties;
 using Jalnora.Architecture.Common.Packages;
-using Jalnora.Common.Helpers;
 using Jalnora.Common.Framework.Commands;
-using Jalnora.Architecture.Common.Descriptors;
 using Jalnora.Common.Diagnostics;
-using Jalnora.Common.Content.Documents;
-using Jalnora.Common.Helpers.Structure;
-using Jayrock.Json;
-using Jalnora.Common.Helpers.CSV;
 using ApplicationModelUtility = Jalnora.Architecture.Common.Objects.ApplicationModelUtility;
 using System.CodeDom;
 using System.CodeDom.Compiler;
 using Jalnora.Genexus.Common.Objects;
 using Jalnora.Architecture.Language;
 using Jalnora.Architecture.Common.Events;
-using Jalnora.Common.Helpers.Zip;
-using Jalnora.Architecture.Common.UpdateModelManagers;
 using Jalnora.Genexus.Common;
 using Jalnora.Common.Location;
-using Jalnora.Common.Exceptions;
 using System.Security.Cryptography;
-using Jalnora.Architecture.Common.Layout;
-using Jalnora.Architecture.Common.Entities;
-using Jalnora.Common.Helpers.Objects;
-using Jalnora.Common.Framework.Selection;
 using System.Linq.Expressions;
 using LanviRa.Utils.PropertiesDefinition;
-using Jalnora.Architecture.Common.Diagnostics;
-using Jalnora.Architecture.Common.Diagnostics.Properties;
 using LanviRa.Utils.DesignSystemCfg;
 using System.Runtime.CompilerServices;
-using Jalnora.Genexus.Common.Parts.Layout;
-using Jalnora.UI.Framework.UO;
 
 namespace LanviRa.Utils
 {
 	public partial class OutputError : Jalnora.Common.Diagnostics.OutputError
 	{
+		internal OutputError(string code, string text, Jalnora.Common.Diagnostics.MessageLevel level, params IPosition[] position) : base(code, text, level, position)
+		{
+		}
 
 		/// <summary>
 		/// The message is split into its formatted code and its text before the base diagnostic is

@@ -1,7 +1,6 @@
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.Common.Packages;
 using Jalnora.Genexus.Common;
-using Jalnora.FrameworkDE.Packages;
 
 namespace LanviRa.Utils
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Jalnora.Architecture.Common;
 using Jalnora.Architecture.Common.Objects;
-using Jalnora.Udm.Framework;
 using System.Runtime.CompilerServices;
 
 namespace LanviRa.Utils

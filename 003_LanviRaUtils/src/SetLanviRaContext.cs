@@ -1,10 +1,7 @@
 using System;
-using Jalnora.Architecture.Common.Categories;
-using Jalnora.Architecture.Common.Descriptors;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Genexus.Common;
 using Jalnora.Genexus.Common.Objects;
-using Jalnora.Udm.Framework;
 using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
 using Jalnora.Architecture.Common.Services;
 using Jalnora.MsBuild.Common;

@@ -1,23 +1,18 @@
 using System;
 using System.Collections.Generic;
 using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Objects.Groups;
 
 using Jalnora.Common.Properties;
 
-using Jalnora.Common.Helpers;
 using Jalnora.Common.Framework.Commands;
 
 using Jalnora.Architecture.Common;
 using Jalnora.Common.Framework;
 using Jalnora.Architecture.Common.Services;
 using Jalnora.Genexus.Common;
-using Jalnora.Architecture.Common.Properties;
 using System.Linq;
-using Jalnora.Common.Language;
 
 using Jalnora.Architecture.Language.Parser;
-using Jalnora.Architecture.Language.Expressions;
 using Jalnora.MsBuild.Common;
 using Jalnora.Common.Diagnostics;
 

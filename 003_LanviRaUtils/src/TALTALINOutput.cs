@@ -9,8 +9,6 @@ using Jalnora.Architecture.Common.Services;
 using Jalnora.Architecture.Common.Objects;
 using System.Resources;
 using Jalnora.Architecture.Common.Packages;
-using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Common.Helpers;
 
 namespace LanviRa.Utils
 {

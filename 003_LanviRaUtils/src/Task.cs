@@ -1,6 +1,5 @@
 using System.IO;
 using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Packaging;
 using System.Security.Cryptography.X509Certificates;
 using Jalnora.MsBuild.Common;
 using System.Threading;

@@ -1,8 +1,6 @@
-using Jalnora.Genexus.Common.Objects.Translations;
 using Jalnora.Genexus.Common.CustomTypes;
 using Jalnora.Architecture.Common.Objects;
 using LanviRa.Utils.PropertiesDefinition;
-using Jalnora.Architecture.Common.Properties;
 using Jalnora.Common.Properties;
 
 namespace LanviRa.Utils
@@ -11,7 +9,7 @@ namespace LanviRa.Utils
 	{
 		KBModel model;
 
-		KnowledgeBase KnowledgeBase
+		Jalnora.Architecture.Common.Objects.KnowledgeBase KnowledgeBase
 		{
 			get
 			{

@@ -3,7 +3,6 @@ using Jalnora.Common.Properties;
 using Jalnora.Genexus.Common;
 using Jalnora.Genexus.Common.Objects;
 using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Parts.SDT;
 using Jalnora.Genexus.Common.Properties.ATT;
 using System;
 using System.Runtime.CompilerServices;
@@ -44,6 +43,10 @@ namespace LanviRa.Utils
         }
 
         public VariableDefinition(string Name) : base(Name)
+        {
+        }
+
+        public VariableDefinition(string Name, ITypedObject obj) : base(Name, TypeToString(obj))
         {
         }
 

@@ -5,7 +5,6 @@ using Jalnora.Genexus.Common.Parts;
 using Jalnora.Genexus.Common.Properties;
 using System.Collections.Generic;
 using System.Linq;
-using Jalnora.Genexus.Common.Types;
 using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
 
 namespace LanviRa.Utils
@@ -263,6 +262,33 @@ namespace LanviRa.Utils
                         yield return reference;
                 }
             }
+        }
+
+        /// <summary>
+        /// A variable definition as text: the variable, what it is based on, and its properties,
+        /// such as "&amp;Total:Domain=Amount;Description=".
+        /// </summary>
+        public static string BasedOnAttribute(string variableName, string attributeName, Dictionary<string, object> properties)
+        {
+            return Define(variableName, "Attribute", attributeName, properties);
+        }
+
+        public static string BasedOnDomain(string variableName, string domainName, Dictionary<string, object> properties)
+        {
+            return Define(variableName, "Domain", domainName, properties);
+        }
+
+        public static string Sdt(string variableName, string sdtName, Dictionary<string, object> properties = null)
+        {
+            return Define(variableName, "Type", sdtName, properties);
+        }
+
+        private static string Define(string variableName, string basedOn, string name, Dictionary<string, object> properties)
+        {
+            string definition = variableName + ":" + basedOn + "=" + name;
+            if (properties != null)
+                definition += string.Concat(properties.Select(p => ";" + p.Key + "=" + p.Value));
+            return definition;
         }
 
         public static Variable SetDefaultDescription(Variable var)

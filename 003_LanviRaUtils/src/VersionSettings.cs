@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml;
 using Jalnora.Common.Properties;
-using Jalnora.Udm.Framework;
 
 namespace LanviRa.Utils
 {

@@ -1,12 +1,8 @@
-using Jalnora.Architecture.BL.Framework.Helpers;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.Common.Packages;
 using Jalnora.Common.Framework;
-using Jalnora.Common.Helpers.Threading;
 using Jalnora.Common.Properties;
-using Jalnora.Common.Properties.Resolvers;
 using Jalnora.Genexus.Common.Objects;
-using Jalnora.Udm.Framework;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,7 +48,7 @@ namespace LanviRa.Utils.Language
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void DefineVersionProperties(PropertiesDefinition package)
+		public void DefineVersionProperties(Jalnora.Common.Properties.PropertiesDefinition package)
 		{
 			using (IEnumerator<string> enumerator = SupportedLanguages.Select((string s) => GetLanguagePropertyName(s)).GetEnumerator())
 			{
@@ -71,7 +67,7 @@ namespace LanviRa.Utils.Language
 		public void DefineVersionProperties(AbstractPackage package)
 		{
 			string propertiesDefinitionKey = DefinitionsHelper.GetPropertiesDefinitionKey<Jalnora.Architecture.Common.Objects.KBModel>();
-			PropertiesDefinition package2 = new PropertiesDefinition(propertiesDefinitionKey);
+			Jalnora.Common.Properties.PropertiesDefinition package2 = new Jalnora.Common.Properties.PropertiesDefinition(propertiesDefinitionKey);
 			DefineVersionProperties(package2);
 			package.AddPropertiesDefinition(propertiesDefinitionKey,package2);
 		}

@@ -1,6 +1,5 @@
 using Jalnora.Common.Properties;
 using Jalnora.Genexus.Common.CustomTypes;
-using Jalnora.Genexus.Common.Properties.HTMLATT;
 
 namespace LanviRa.Utils.PropertiesDefinition
 {

@@ -7,6 +7,8 @@ namespace LanviRa.Utils.PropertiesDefinition
 {
     public abstract partial class KBObjectReferenceProperty : Property<KBObjectReference>
     {
+        protected KBObjectReferenceProperty(string name, string displayName) : base(name, displayName) { }
+
         /// <summary>
         /// Reads a reference from XML; text that does not parse into a name key yields
         /// KBObjectReference.None, not null.

@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 
 using Jalnora.Common.Properties;
 using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Helpers;
 
 namespace LanviRa.Utils.PropertiesDefinition
 {

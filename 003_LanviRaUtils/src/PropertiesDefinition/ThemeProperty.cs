@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 
 using Jalnora.Common.Properties;
-using Jalnora.Architecture.Common.Properties;
 
 namespace LanviRa.Utils.PropertiesDefinition
 {

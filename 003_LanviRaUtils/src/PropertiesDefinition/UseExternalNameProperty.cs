@@ -1,8 +1,6 @@
 using System.Runtime.CompilerServices;
 using Jalnora.Common.Properties;
-using Jalnora.Common.Helpers;
 using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects.Properties;
 
 namespace LanviRa.Utils.PropertiesDefinition
 {

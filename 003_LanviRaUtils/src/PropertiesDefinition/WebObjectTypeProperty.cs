@@ -1,9 +1,7 @@
 using System.Runtime.CompilerServices;
 
 using Jalnora.Common.Properties;
-using Jalnora.Common.Helpers;
 using Jalnora.Genexus.Common;
-using Jalnora.Genexus.Common.Objects.Properties;
 using Jalnora.Genexus.Common.Properties;
 
 

@@ -1,0 +1,251 @@
+// Stand-in for the outside host IDE: its knowledge-base storage and export format, as one plain
+// XML file per knowledge-base folder (kb.xml) and one XML file inside each .xpz package.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Xml.Linq;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Common.Properties;
+using Jalnora.Genexus.Common;
+using Jalnora.Genexus.Common.Entities;
+using Jalnora.Genexus.Common.ModelParts;
+using Jalnora.Genexus.Common.Objects;
+using Jalnora.Genexus.Common.Parts;
+
+namespace Jalnora.Host
+{
+    /// <summary>Reads and writes knowledge bases and object lists as XML.</summary>
+    public static class KbXml
+    {
+        public const string KbFileName = "kb.xml";
+
+        private static readonly Dictionary<string, Type> ObjectTypes = typeof(KBObject).Assembly.GetTypes()
+            .Where(t => typeof(KBObject).IsAssignableFrom(t) && !t.IsAbstract)
+            .ToDictionary(t => t.Name, StringComparer.OrdinalIgnoreCase);
+
+        public static Type TypeOf(string elementName) => ObjectTypes.TryGetValue(elementName, out Type t) ? t : null;
+
+        /// <summary>Opens the knowledge base of a folder: its versions, environments and objects.</summary>
+        public static KnowledgeBase Load(string folder)
+        {
+            folder = Path.GetFullPath(folder);
+            var root = XDocument.Load(Path.Combine(folder, KbFileName)).Root;
+            var kb = new KnowledgeBase(folder, (string)root.Attribute("name") ?? Path.GetFileName(folder));
+            ReadProperties(root.Element("Properties"), kb.Properties);
+            foreach (var v in root.Elements("Version"))
+            {
+                var version = kb.AddVersion((string)v.Attribute("name") ?? kb.Name, null);
+                ReadProperties(v.Element("Properties"), version.Model);
+                foreach (var e in v.Elements("Environment"))
+                {
+                    var environment = version.AddEnvironment((string)e.Attribute("name"));
+                    ReadEnvironment(e, environment.TargetModel);
+                }
+                ReadObjects(v.Element("Objects"), version.Model, true);
+                foreach (var e in v.Elements("Environment"))
+                    ReadObjects(e.Element("Objects"), version.Environments.First(x => x.Name == (string)e.Attribute("name")).TargetModel, true);
+            }
+            kb.Open();
+            return kb;
+        }
+
+        private static void ReadEnvironment(XElement e, KBModel target)
+        {
+            ReadProperties(e.Element("Properties"), target);
+            foreach (var g in e.Elements("Generator"))
+            {
+                var generator = new GxGenerator(target, (string)g.Attribute("name"));
+                ReadProperties(g, generator.Properties);
+                target.Parts.Get<GeneratorsPart>().Generators.Add(generator);
+            }
+            foreach (var d in e.Elements("DataStore"))
+            {
+                Enum.TryParse((string)d.Attribute("dbms"), true, out DbmsType dbms);
+                var dataStore = new GxDataStore(target, (string)d.Attribute("name"), dbms);
+                ReadProperties(d, dataStore.Properties);
+                target.Parts.Get<DataStoresPart>().DataStores.Add(dataStore);
+            }
+        }
+
+        private static void ReadProperties(XElement parent, PropertiesObject bag)
+        {
+            if (parent == null) return;
+            foreach (var p in parent.Elements("Property"))
+                bag.SilentSetPropertyValue((string)p.Attribute("name"), p.Value);
+        }
+
+        private static IEnumerable<XElement> WriteProperties(PropertiesObject bag) =>
+            bag.PropertyNames.Where(n => bag.GetPropertyValue(n) != null && !(bag.GetPropertyValue(n) is KBObjectReference))
+                .Select(n => new XElement("Property", new XAttribute("name", n), PropertyValueStrings.ToText(bag.GetPropertyValue(n))));
+
+        /// <summary>Creates the objects an Objects element lists; saved ones are stored in the model.</summary>
+        public static List<KBObject> ReadObjects(XElement objects, KBModel model, bool save)
+        {
+            var result = new List<KBObject>();
+            if (objects == null) return result;
+            // Attributes and domains first, so that structures and variables can name them.
+            foreach (var o in objects.Elements().OrderBy(x => x.Name.LocalName == "Attribute" || x.Name.LocalName == "Domain" ? 0 : 1))
+            {
+                if (!ObjectTypes.TryGetValue(o.Name.LocalName, out Type type)) continue;
+                var obj = ReadObject(o, model, type);
+                if (save) obj.Save();
+                result.Add(obj);
+            }
+            return result;
+        }
+
+        private static KBObject ReadObject(XElement o, KBModel model, Type type)
+        {
+            var name = new QualifiedName(((string)o.Attribute("module") is string m && m.Length > 0 ? m + "." : "") + (string)o.Attribute("name"));
+            var obj = KBObject.Get(model, type.GUID, name) ?? (KBObject)Activator.CreateInstance(type, model);
+            return Apply(o, obj, name);
+        }
+
+        public static KBObject Apply(XElement o, KBObject obj) =>
+            Apply(o, obj, new QualifiedName(((string)o.Attribute("module") is string m && m.Length > 0 ? m + "." : "") + (string)o.Attribute("name")));
+
+        private static KBObject Apply(XElement o, KBObject obj, QualifiedName name)
+        {
+            KBModel model = obj.Model;
+            obj.Name = name.ObjectName;
+            obj.Description = (string)o.Attribute("description") ?? obj.Description;
+            if (name.ModuleName.Length > 0) obj.Module = EnsureModule(model, name.ModuleName);
+            if (obj is ITypedObject typed && o.Attribute("type") != null) ReadType(o, typed);
+            ReadProperties(o.Element("Properties"), obj);
+            if (o.Element("Source") != null) obj.Parts.Get<SourcePart>().Source = o.Element("Source").Value;
+            if (o.Element("Rules") != null) obj.Parts.Get<RulesPart>().Source = o.Element("Rules").Value;
+            foreach (var v in o.Elements("Variable"))
+            {
+                var variable = new Variable((string)v.Attribute("name"), obj.Parts.Get<VariablesPart>());
+                if (!DataType.ParseInto(model, (string)v.Attribute("type") ?? "", variable)) ReadType(v, variable);
+                obj.Parts.Get<VariablesPart>().Add(variable);
+            }
+            if (obj is Transaction trn && o.Element("Level") != null)
+                ReadLevel(o.Element("Level"), trn.Structure.Root, model);
+            return obj;
+        }
+
+        private static void ReadType(XElement e, ITypedObject typed)
+        {
+            if (Enum.TryParse((string)e.Attribute("type"), true, out eDBType t)) typed.Type = t;
+            typed.Length = (int?)e.Attribute("length") ?? 0;
+            typed.Decimals = (int?)e.Attribute("decimals") ?? 0;
+            typed.IsCollection = (bool?)e.Attribute("collection") ?? false;
+        }
+
+        private static void ReadLevel(XElement e, TransactionLevel level, KBModel model)
+        {
+            level.Name = (string)e.Attribute("name") ?? level.Name;
+            string tableName = (string)e.Attribute("table") ?? level.Name;
+            var table = KBObject.Get(model, ObjClass.Table, new QualifiedName(tableName)) as Table;
+            if (table == null)
+            {
+                table = new Table(model) { Name = tableName, Description = level.Name };
+                table.Save();
+            }
+            level.AssociatedTable = table;
+            foreach (var a in e.Elements("Attribute"))
+            {
+                var attribute = Jalnora.Genexus.Common.Objects.Attribute.Get(model, (string)a.Attribute("name"));
+                if (attribute == null) continue;
+                level.Attributes.Add(new TransactionAttribute(level, attribute)
+                {
+                    IsKey = (bool?)a.Attribute("key") ?? false,
+                    IsForeignKey = (bool?)a.Attribute("foreignKey") ?? false,
+                    IsInferred = (bool?)a.Attribute("inferred") ?? false,
+                });
+            }
+            foreach (var child in e.Elements("Level"))
+            {
+                var sub = new TransactionLevel(level.Structure, (string)child.Attribute("name"));
+                level.Levels.Add(sub);
+                ReadLevel(child, sub, model);
+            }
+        }
+
+        private static Module EnsureModule(KBModel model, string qualifiedName)
+        {
+            Module parent = Module.GetRoot(model);
+            string path = "";
+            foreach (string part in qualifiedName.Split('.'))
+            {
+                path = path.Length == 0 ? part : path + "." + part;
+                var module = Module.Get(model, new QualifiedName(path));
+                if (module == null)
+                {
+                    module = new Module(model) { Name = part, Module = parent };
+                    module.Save();
+                }
+                parent = module;
+            }
+            return parent;
+        }
+
+        /// <summary>The XML of one object, in the form ReadObjects reads.</summary>
+        public static XElement WriteObject(KBObject obj)
+        {
+            var e = new XElement(obj.GetType().Name, new XAttribute("name", obj.Name ?? ""));
+            if (obj.Module != null && !obj.Module.IsRoot) e.Add(new XAttribute("module", obj.Module.QualifiedNameString));
+            if (obj.Description != null) e.Add(new XAttribute("description", obj.Description));
+            if (obj is ITypedObject typed) e.Add(TypeAttributes(typed));
+            var props = WriteProperties(obj).ToList();
+            if (props.Count > 0) e.Add(new XElement("Properties", props));
+            foreach (var part in obj.Parts)
+            {
+                switch (part)
+                {
+                    case RulesPart rules: e.Add(new XElement("Rules", rules.Source)); break;
+                    case SourcePart source: e.Add(new XElement("Source", source.Source)); break;
+                    case VariablesPart variables:
+                        foreach (var v in variables.Variables)
+                            e.Add(new XElement("Variable", new XAttribute("name", v.Name), new XAttribute("type", new DataType(v).ToString())));
+                        break;
+                    case TransactionStructurePart structure: e.Add(WriteLevel(structure.Root)); break;
+                }
+            }
+            return e;
+        }
+
+        private static IEnumerable<XAttribute> TypeAttributes(ITypedObject typed)
+        {
+            yield return new XAttribute("type", typed.Type);
+            yield return new XAttribute("length", typed.Length);
+            yield return new XAttribute("decimals", typed.Decimals);
+            if (typed.IsCollection) yield return new XAttribute("collection", true);
+        }
+
+        private static XElement WriteLevel(TransactionLevel level) =>
+            new XElement("Level", new XAttribute("name", level.Name ?? ""), level.AssociatedTable == null ? null : new XAttribute("table", level.AssociatedTable.Name),
+                level.Attributes.Select(a => new XElement("Attribute", new XAttribute("name", a.Attribute.Name),
+                    a.IsKey ? new XAttribute("key", true) : null, a.IsForeignKey ? new XAttribute("foreignKey", true) : null, a.IsInferred ? new XAttribute("inferred", true) : null)),
+                level.Levels.Select(WriteLevel));
+
+        /// <summary>Writes the objects, with the attributes and domains they use, to an export XML file.</summary>
+        public static void WriteExport(string file, IEnumerable<KBObject> objects)
+        {
+            var list = objects.Where(o => o != null).ToList();
+            var used = list.OfType<Transaction>().SelectMany(t => t.Structure.GetLevels()).SelectMany(l => l.Attributes).Select(a => (KBObject)a.Attribute);
+            var all = used.Except(list).Distinct().Concat(list);
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));
+            new XDocument(new XElement("ExportFile", new XElement("Objects", all.Select(WriteObject)))).Save(file);
+        }
+
+        /// <summary>The export XML of an .xml file or of the one XML entry inside an .xpz.</summary>
+        public static XDocument ReadExport(string file)
+        {
+            if (!string.Equals(Path.GetExtension(file), ".xpz", StringComparison.OrdinalIgnoreCase))
+                return XDocument.Load(file);
+            using (var zip = ZipFile.OpenRead(file))
+            {
+                var entry = zip.Entries.First(x => x.FullName.EndsWith(".xml", StringComparison.OrdinalIgnoreCase));
+                using (var stream = entry.Open()) return XDocument.Load(stream);
+            }
+        }
+
+        /// <summary>A copy of the object in the same model, not saved.</summary>
+        public static KBObject Clone(KBObject obj) => Apply(WriteObject(obj), (KBObject)Activator.CreateInstance(obj.GetType(), obj.Model), obj.QualifiedName);
+    }
+}

@@ -1,0 +1,249 @@
+// Stand-in for the outside host IDE's SDK (properties): a property bag per object, with defaults
+// and resolvers taken from the registered property definitions.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Xml;
+
+namespace Jalnora.Common.Properties
+{
+    public partial interface IResolver { string[] GetDependencies(); }
+    public partial interface IDefaultResolver { bool GetDefaultValue(IPropertyBag properties, out object value); }
+    public partial interface IVisibleResolver { bool IsVisible(IPropertyBag properties); }
+    public partial interface IValidResolver { bool IsValid(IPropertyBag propertyBag, object value); }
+    public partial interface IReadOnlyResolver { bool IsReadOnly(IPropertyBag properties); }
+    public partial interface IValuesResolver { IEnumerable<ValuesItem> GetValues(IPropertyBag properties); }
+
+    /// <summary>Called by the bag after a property with this handler was set.</summary>
+    public interface IAfterSetValueHandler { void OnAfterResetValueHandler(IPropertyBag properties, PropertyValueChangedArgs e); }
+
+    public partial class ValuesItem
+    {
+        public ValuesItem(object value, string name) { Value = value; Name = name; }
+        public object Value { get; }
+        public string Name { get; }
+    }
+
+    /// <summary>One property: its name, type, default and resolvers.</summary>
+    public partial class PropDefinition
+    {
+        public PropDefinition(string name, Type type) : this(name, type, null, null, DefaultOf(type)) { }
+        public PropDefinition(string name, Type type, object defaultValue) : this(name, type, null, null, defaultValue) { }
+        public PropDefinition(string name, Type type, string category, string description, object defaultValue)
+        {
+            Name = name; Type = type; Category = category; Description = description; DefaultValue = defaultValue;
+            DisplayName = name;
+        }
+        public string Name { get; }
+        public string DisplayName { get; set; }
+        public Type Type { get; }
+        public string Category { get; set; }
+        public string Description { get; set; }
+        public object DefaultValue { get; set; }
+        public List<IResolver> Resolvers { get; } = new List<IResolver>();
+
+        public List<IAfterSetValueHandler> AfterSetValueHandlers { get; } = new List<IAfterSetValueHandler>();
+
+        public object GetDefaultValue(IPropertyBag bag)
+        {
+            foreach (var resolver in Resolvers.OfType<IDefaultResolver>())
+                if (resolver.GetDefaultValue(bag, out object value)) return value;
+            return DefaultValue;
+        }
+        public bool IsValid(IPropertyBag bag, object value) => Resolvers.OfType<IValidResolver>().All(r => r.IsValid(bag, value));
+        public bool IsVisible(IPropertyBag bag) => Resolvers.OfType<IVisibleResolver>().All(r => r.IsVisible(bag));
+        public bool IsReadOnly(IPropertyBag bag) => Resolvers.OfType<IReadOnlyResolver>().Any(r => r.IsReadOnly(bag));
+
+        internal static object DefaultOf(Type type) => type != null && type.IsValueType ? Activator.CreateInstance(type) : null;
+    }
+
+    /// <summary>The property definitions of one kind of object.</summary>
+    public partial class PropertiesDefinition
+    {
+        private readonly List<PropDefinition> items = new List<PropDefinition>();
+        public PropertiesDefinition(string key) { Key = key; }
+        public string Key { get; }
+        public void Add(PropDefinition definition)
+        {
+            items.RemoveAll(d => string.Equals(d.Name, definition.Name, StringComparison.OrdinalIgnoreCase));
+            items.Add(definition);
+        }
+        public PropDefinition GetPropDefinition(string name) => items.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase));
+        public IEnumerable<PropDefinition> Definitions => items;
+    }
+
+    /// <summary>Registered property definitions, by definition key.</summary>
+    public static class PropertiesDefinitions
+    {
+        private static readonly Dictionary<string, List<PropertiesDefinition>> registry = new Dictionary<string, List<PropertiesDefinition>>(StringComparer.OrdinalIgnoreCase);
+        public static void Register(string key, PropertiesDefinition definition)
+        {
+            if (!registry.TryGetValue(key, out var list)) registry[key] = list = new List<PropertiesDefinition>();
+            list.Add(definition);
+        }
+        public static IEnumerable<PropDefinition> All(string key) =>
+            registry.TryGetValue(key ?? "", out var list) ? list.SelectMany(d => d.Definitions).ToList() : new List<PropDefinition>();
+
+        public static PropDefinition Find(string key, string name)
+        {
+            return registry.TryGetValue(key ?? "", out var list) ? list.Select(d => d.GetPropDefinition(name)).LastOrDefault(d => d != null) : null;
+        }
+    }
+
+    public partial interface IPropertyBag
+    {
+        object GetPropertyValue(string name);
+        T GetPropertyValue<T>(string name);
+        void SetPropertyValue(string name, object value);
+        void SilentSetPropertyValue(string name, object value);
+        bool IsPropertyDefault(string name);
+        void ResetPropertyValue(string name);
+        PropDefinition GetPropertyDefinition(string name);
+    }
+
+    public partial class PropertyValueChangedArgs
+    {
+        public PropertyValueChangedArgs(string name, object value, object oldValue) { Name = name; Value = value; OldValue = oldValue; }
+        public string Name { get; }
+        public object Value { get; }
+        public object OldValue { get; }
+    }
+
+    /// <summary>A bag of property values; a value never set reads as its definition's default.</summary>
+    public partial class PropertiesObject : IPropertyBag
+    {
+        /// <summary>The model, object or knowledge base whose properties these are.</summary>
+        public object Owner { get; protected set; }
+
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, PropDefinition> local = new Dictionary<string, PropDefinition>(StringComparer.OrdinalIgnoreCase);
+
+        public PropertiesObject() { }
+        public PropertiesObject(string definitionKey) { DefinitionKey = definitionKey; }
+
+        /// <summary>Key of the registered definitions this bag reads its defaults from.</summary>
+        public string DefinitionKey { get; set; }
+        public event EventHandler<PropertyValueChangedArgs> PropertyValueChanged;
+
+        public void AddDefinition(PropDefinition definition) { local[definition.Name] = definition; }
+
+        public PropDefinition GetPropertyDefinition(string name)
+        {
+            if (local.TryGetValue(name, out var d)) return d;
+            return PropertiesDefinitions.Find(DefinitionKey, name);
+        }
+
+        public IEnumerable<string> PropertyNames => values.Keys.ToList();
+
+        public object GetPropertyValue(string name)
+        {
+            if (values.TryGetValue(name, out var v)) return v;
+            var def = GetPropertyDefinition(name);
+            return def?.GetDefaultValue(this);
+        }
+
+        public T GetPropertyValue<T>(string name) => Convert<T>(GetPropertyValue(name));
+
+        public void SetPropertyValue(string name, object value)
+        {
+            object old = GetPropertyValue(name);
+            values[name] = value;
+            var args = new PropertyValueChangedArgs(name, value, old);
+            var def = GetPropertyDefinition(name);
+            if (def != null)
+                foreach (var h in def.AfterSetValueHandlers.ToList()) h.OnAfterResetValueHandler(this, args);
+            PropertyValueChanged?.Invoke(this, args);
+        }
+
+        public void SilentSetPropertyValue(string name, object value) { values[name] = value; }
+        public bool IsPropertyDefault(string name) => !values.ContainsKey(name);
+        public void ResetPropertyValue(string name) { values.Remove(name); }
+
+        public static T Convert<T>(object value)
+        {
+            if (value == null) return default(T);
+            if (value is T t) return t;
+            Type target = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            if (target.IsEnum)
+                return (T)(value is string s ? Enum.Parse(target, s, true) : Enum.ToObject(target, value));
+            if (value is string str)
+            {
+                var ctor = target.GetConstructor(new[] { typeof(string) });
+                if (ctor != null) return (T)ctor.Invoke(new object[] { str });
+            }
+            return (T)System.Convert.ChangeType(value, target, System.Globalization.CultureInfo.InvariantCulture);
+        }
+    }
+
+    /// <summary>The property bag of a model, object or knowledge base.</summary>
+    public class PropertyManager : PropertiesObject
+    {
+        public PropertyManager() { Owner = this; }
+        public PropertyManager(object owner, string definitionKey) : base(definitionKey) { Owner = owner; }
+    }
+
+    /// <summary>
+    /// A typed property. Its name is the class name without the "Property" suffix; resolvers are the
+    /// nested classes of the concrete class that implement a resolver interface.
+    /// </summary>
+    public class Property<T>
+    {
+        protected Property() : this(null) { }
+
+        protected Property(string name, string displayName) : this(name) { Definition.DisplayName = displayName; }
+
+        protected Property(string name)
+        {
+            string className = GetType().Name;
+            if (name == null)
+                name = className.EndsWith("Property") && className.Length > "Property".Length ? className.Substring(0, className.Length - "Property".Length) : className;
+            Definition = new PropDefinition(name, typeof(T), null, null, PropDefinition.DefaultOf(typeof(T)));
+            foreach (Type nested in GetType().GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (nested.IsAbstract || nested.ContainsGenericParameters || nested.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+                    continue;
+                if (typeof(IResolver).IsAssignableFrom(nested))
+                    Definition.Resolvers.Add((IResolver)Activator.CreateInstance(nested, true));
+                if (typeof(IAfterSetValueHandler).IsAssignableFrom(nested))
+                    Definition.AfterSetValueHandlers.Add((IAfterSetValueHandler)Activator.CreateInstance(nested, true));
+            }
+        }
+
+        public PropDefinition Definition { get; }
+        public string Name => Definition.Name;
+        public string DisplayName => Definition.DisplayName;
+        public Type Type => typeof(T);
+
+        public virtual T GetValue(IPropertyBag kbobject)
+        {
+            if (kbobject.GetPropertyDefinition(Name) == null && kbobject.IsPropertyDefault(Name))
+                return PropertiesObject.Convert<T>(Definition.GetDefaultValue(kbobject));
+            return kbobject.GetPropertyValue<T>(Name);
+        }
+
+        public virtual void SetValue(IPropertyBag kbobject, T value)
+        {
+            kbobject.SetPropertyValue(Name, value);
+        }
+
+        public void SetValueSilent(IPropertyBag kbobject, T value) { kbobject.SilentSetPropertyValue(Name, value); }
+        public bool IsDefault(IPropertyBag kbobject) => kbobject.IsPropertyDefault(Name);
+        public void Reset(IPropertyBag kbobject) { kbobject.ResetPropertyValue(Name); }
+        public virtual bool IsVisible(IPropertyBag properties) => Definition.IsVisible(properties);
+
+        /// <summary>The resolver that decides whether the property shows; always visible when none is given.</summary>
+        public IVisibleResolver VisibleResolver
+        {
+            get => Definition.Resolvers.OfType<IVisibleResolver>().FirstOrDefault() ?? new AlwaysVisible();
+            set { Definition.Resolvers.RemoveAll(r => r is IVisibleResolver); if (value != null) Definition.Resolvers.Add(value); }
+        }
+
+        private class AlwaysVisible : IVisibleResolver
+        {
+            public string[] GetDependencies() => new string[0];
+            public bool IsVisible(IPropertyBag properties) => true;
+        }
+        public string GetStringValue(XmlNode node) => node?.InnerText;
+    }
+}

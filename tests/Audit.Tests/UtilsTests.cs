@@ -1,0 +1,54 @@
+using System.Linq;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Architecture.Common.Services;
+using LanviRa.Utils;
+using Xunit;
+
+namespace Audit.Tests
+{
+    /// <summary>Context tracking and output: what every job of the package rests on.</summary>
+    public class UtilsTests
+    {
+        [Fact]
+        public void ContextTracksTheOpenedModelUntilTheKnowledgeBaseCloses()
+        {
+            var kb = TestKb.Create();
+            KBModel opened = null, closed = null;
+            Context.EnvironmentChangedEvent onOpened = m => opened = m, onClosed = m => closed = m;
+            Context.Opened += onOpened;
+            Context.Closed += onClosed;
+            try
+            {
+                Context.ChangeCurrentModel(kb.DesignModel);
+                Assert.Same(kb.DesignModel, opened);
+                Assert.Same(kb.DesignModel, Context.Model);
+                Assert.True(Context.IsOpen);
+
+                Context.KBClosed();
+                Assert.Same(kb.DesignModel, closed);
+                Assert.Null(Context.Model);
+            }
+            finally
+            {
+                Context.Opened -= onOpened;
+                Context.Closed -= onClosed;
+            }
+        }
+
+        [Fact]
+        public void OutputLinesReachTheOutputServiceAndAFailedChildFailsItsParent()
+        {
+            var service = (OutputService)CommonServices.Output;
+            TALTALINOutput.StartSection("Parent");
+            TALTALINOutput.StartNestedSection("Child");
+            TALTALINOutput.Message("a message line");
+            TALTALINOutput.Error("an error line");
+            Assert.False(TALTALINOutput.EndSection());
+            Assert.False(TALTALINOutput.EndSection());
+
+            Assert.Contains("a message line", service.Lines);
+            Assert.Contains("error: an error line", service.Lines);
+            Assert.Contains("Parent ended unsuccessfully", service.Lines);
+        }
+    }
+}
