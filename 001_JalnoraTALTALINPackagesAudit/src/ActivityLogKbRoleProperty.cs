@@ -1,25 +1,23 @@
 using System;
 using System.Collections.Generic;
 
-using Jalnora.Architecture.BL.Framework.Common.Management;
-using Jalnora.Architecture.BL.Framework.Common.Management.Default;
-using Jalnora.Architecture.BL.Framework.Services;
 using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Helpers.Structure;
 using Jalnora.Common.Properties;
 using Jalnora.Genexus.Common;
 using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Objects.Properties;
-using Jalnora.TALTALIN.Packages.Audit.Threading;
 using LanviRa.Utils;
-using Jalnora.Udm.Framework;
 using Jalnora.K2BAudit.Entities;
+using Settings = Jalnora.TALTALINAudit.Entities.Settings;
 using static LanviRa.Utils.KnowledgeBase;
 
 namespace Jalnora.TALTALIN.Packages.Audit
 {
 	public class ActivityLogKbRoleProperty : AuditSettingsProperty<ActivityLogKnowledgebaseRole>
 	{
+		private ActivityLogKbRoleProperty() : base(LanviRa.Utils.Constants.PropertyNames.ActivityLogKbRole)
+		{
+		}
+
 		#region Property configuration
 		/// <summary>
 		/// Single shared instance. The static accessors all read and write the global settings
@@ -57,7 +55,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			/// Listing the audit role setting as a dependency makes the offered values and
 			/// visibility be re-evaluated when that role changes.
 			/// </summary>
-			private static object dependencies = new string[] { "K2BAuditKbRole" };
+			private static object dependencies = new string[] { "TALTALINAuditKbRole" };
 
 			public bool GetNonExclusiveValuesSupported()
 			{
@@ -116,7 +114,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			public bool IsVisible(IPropertyBag properties)
 			{
 				// Hidden when the default datastore's DBMS is not a supported platform.
-				AuditDBMS dbms = Context.GetSupportedPlatform(KBObjectUtils.GetModel(properties).GetDefaultDataStore().Dbms);
+				AuditDBMS dbms = Context.GetSupportedPlatform(LanviRa.Utils.KnowledgeBase.GetDefaultDataStore(KBObjectUtils.GetModel(properties)).Dbms);
 
 				if (dbms == null)
 					return false;
@@ -143,7 +141,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				ActivityLogKnowledgebaseRole role = (ActivityLogKnowledgebaseRole)parameters[2];
 
 				if (auditDataStoreCreated)
-					K2BOutput.Warning("'K2BAudit' datastore was created. Please edit its connection properties to assure connectivity.");
+					TALTALINOutput.Warning("'K2BAudit' datastore was created. Please edit its connection properties to assure connectivity.");
 
 				// Copied to a local so the null check and the call use the same delegate.
 				AfterKbActivityLogRoleSet afterActivityLogRoleSet = ActivityLogKbRoleProperty.Instance.AfterActivityLogRoleSet;

@@ -2,7 +2,6 @@ using LanviRa.Utils;
 using LanviRa.Utils.PropertiesDefinition;
 using Jalnora.Common.Properties;
 using Jalnora.Genexus.Common.Properties;
-using LanviRa.Utils.AddInObject;
 using Jalnora.Common.Diagnostics;
 
 namespace Jalnora.TALTALIN.Packages.Audit
@@ -18,7 +17,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			
 		private ActivityLogProperty() : base()
 		{
-			this.DefaultValue = ActivityLogValue.Defined;
+			this.DefaultValue = ActivityLogValue.Enabled;
 			this.VisibleResolver = new Resolver();
 		}
 		private class Resolver : IVisibleResolver, IResolver
@@ -49,7 +48,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			// When the role property hides this setting, the stored value is ignored and Undefined
 			// is returned.
 			if (!this.IsVisible(kbobject))
-				return ActivityLogValue.Undefined;
+				return ActivityLogValue.Disabled;
 			return base.GetValue(kbobject);
 		}
 		public bool IsVisible(IPropertyBag properties)

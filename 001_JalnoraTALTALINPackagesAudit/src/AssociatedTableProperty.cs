@@ -1,7 +1,6 @@
 using Jalnora.Architecture.Common.Objects;
 using LanviRa.Utils;
 using Jalnora.Common.Properties;
-using Jalnora.Udm.Framework.References;
 
 namespace Jalnora.TALTALIN.Packages.Audit
 {

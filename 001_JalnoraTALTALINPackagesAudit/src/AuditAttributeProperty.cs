@@ -47,7 +47,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
                     value = false;
                     return false;
                 }
-                value = K2BAuditHelpers.AuditableAttribute(trnAttribute.Attribute);
+                value = TALTALINAuditHelpers.AuditableAttribute(trnAttribute.Attribute);
                 return true;
             }
             public bool IsVisible(IPropertyBag properties)
@@ -63,7 +63,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 var trnAttribute = trnAtt(properties);
                 if (trnAttribute == null) return true; // No access to TransactionAttributeProperties -> ReadOnly
                 if (trnAttribute.Attribute.IsKey) return true; // Keys are always the same in level and subtypes; so always readonly
-                return !K2BAuditHelpers.AuditableAttribute(trnAttribute.Attribute);
+                return !TALTALINAuditHelpers.AuditableAttribute(trnAttribute.Attribute);
             }
             /// <summary>
             /// Null whenever the property bag belongs to something other than a transaction

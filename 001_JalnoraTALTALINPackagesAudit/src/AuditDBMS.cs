@@ -2,18 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.IO;
-using Jalnora.Common.Framework.Fx;
 using Jalnora.Common.Properties;
-using Jalnora.Common.Helpers.Structure;
 using Jalnora.Common.Diagnostics;
 using Jalnora.Genexus.Common;
 using Jalnora.Genexus.Common.Entities;
 using Jalnora.Genexus.Common.Objects;
 using Jalnora.Genexus.Common.Parts;
 using Jalnora.K2BAudit.Entities;
+using Settings = Jalnora.TALTALINAudit.Entities.Settings;
 
 using LanviRa.Utils;
-using K2BAuditHelpers = Jalnora.K2BAudit;
+using static Jalnora.TALTALIN.Packages.Audit.TALTALINAuditHelpers;
 using Jalnora.K2BAudit;
 using Antlr.Runtime;
 using Antlr.Runtime.Tree;
@@ -21,9 +20,8 @@ using System.Linq;
 using Attribute = Jalnora.Genexus.Common.Objects.Attribute;
 using LanviRa.Utils.PropertiesDefinition;
 using Jalnora.Architecture.Common.Objects;
+
 using Jalnora.Architecture.Common.Location;
-using Jalnora.Udm.Framework.References;
-using LanviRa.Utils.Audit;
 
 namespace Jalnora.TALTALIN.Packages.Audit
 {
@@ -69,7 +67,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 		}
 
 		/// <summary>
-		/// In the audited role, the analyzer tables live in the "K2BAudit" data store. In any other
+		/// In the audited role, the analyzer tables live in the audit data store. In any other
 		/// role they share the default data store.
 		/// </summary>
 		public static string GetAnalyzerSchema(KBModel model)
@@ -77,7 +75,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			if (KnowledgeBaseRoleProperty.GetValue() != AuditKnowledgebaseRole.Audited)
 				return DataStoreSchemaProperty.Instance.GetValue(LanviRa.Utils.KnowledgeBase.GetDefaultDataStore(model)?.Properties);
 			else
-				return DataStoreSchemaProperty.Instance.GetValue(LanviRa.Utils.KnowledgeBase.GetDataStore(model, "K2BAudit")?.Properties);
+				return DataStoreSchemaProperty.Instance.GetValue(LanviRa.Utils.KnowledgeBase.GetDataStore(model, Constants.AuditDataStoreName)?.Properties);
 		}
 
 		/// <summary>
@@ -391,8 +389,8 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			if (!scriptBuilder.AddStatement(statement))
 			{
 				// Both the statement that failed and the builder's error message are reported.
-				K2BOutput.Message("Statement:" + scriptBuilder.LastStatement);
-				K2BOutput.Error(scriptBuilder.ErrorMessage);
+				TALTALINOutput.Message("Statement:" + scriptBuilder.LastStatement);
+				TALTALINOutput.Error(scriptBuilder.ErrorMessage);
 				return false;
 			}
 			return true;
@@ -406,7 +404,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 		static Regex goRegex = new Regex(@"(.+?)\s+//\s*",
 			RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.Multiline);
 
-		public string GetConditions(Transaction trn, Constants.AUDIT_PROC_DBMS_OPERATION_VALUES mode, K2BAuditHelpers.AuditAttributeCollection auditAttributes)
+		public string GetConditions(Transaction trn, Constants.AUDIT_PROC_DBMS_OPERATION_VALUES mode, TALTALINAuditHelpers.AuditAttributeCollection auditAttributes)
 		{
 			string conditions;
 			Property<string> conditionsProperty;
@@ -435,7 +433,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 					}
 					catch (Exception)
 					{
-						K2BOutput.Error(string.Format("Condition '{0}' in transaction '{1}' not supported in {2}", commonTree, trn.Name, Description), new KBObjectPropertyPosition(trn, conditionsProperty.Name), null);
+						TALTALINOutput.Error(string.Format("Condition '{0}' in transaction '{1}' not supported in {2}", commonTree, trn.Name, Description), new KBObjectPropertyPosition(trn, conditionsProperty.Name), null);
 					}
 				}
 			}
@@ -469,7 +467,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			}
 		}
 
-		public virtual string GetConvertedCondition(ITree tree, Constants.AUDIT_PROC_DBMS_OPERATION_VALUES mode, K2BAuditHelpers.AuditAttributeCollection auditAttributes)
+		public virtual string GetConvertedCondition(ITree tree, Constants.AUDIT_PROC_DBMS_OPERATION_VALUES mode, TALTALINAuditHelpers.AuditAttributeCollection auditAttributes)
 		{
 			string text = tree.Text.ToUpper();
 			switch (text)

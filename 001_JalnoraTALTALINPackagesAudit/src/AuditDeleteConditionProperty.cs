@@ -10,6 +10,8 @@ namespace Jalnora.TALTALIN.Packages.Audit
 {
 	public partial class AuditDeleteConditionProperty : Property<string>
 	{
+		private static AuditDeleteConditionProperty m_AuditDeleteCondition;
+
 		public static AuditDeleteConditionProperty Instance
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]

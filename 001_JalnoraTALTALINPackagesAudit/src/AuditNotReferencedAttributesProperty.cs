@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
-using Jalnora.Architecture.Common.UI.Descriptors;
 using Jalnora.Common.Properties;
-using Jalnora.Core.Helpers;
 
 using LanviRa.Utils;
 
@@ -11,6 +9,14 @@ namespace Jalnora.TALTALIN.Packages.Audit
 {
 	public partial class AuditNotReferencedAttributesProperty : Property<string>
 	{
+		/// <summary>
+		/// The stored values: audit every attribute of the table, or only those the transaction references.
+		/// </summary>
+		public const string AuditAll = "AuditAll";
+		public const string AuditInTransactionOnly = "AuditInTransactionOnly";
+
+		private static AuditNotReferencedAttributesProperty m_AuditNotReferencedAttributesProperty;
+
 		public static AuditNotReferencedAttributesProperty Instance
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -42,6 +48,8 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 		private partial class PropertyResolvers : IValuesResolver
 		{
+			private static List<Jalnora.Common.Properties.ValuesItem> Values;
+
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			static PropertyResolvers()
 			{

@@ -6,6 +6,8 @@ namespace Jalnora.TALTALIN.Packages.Audit
 {
 	public partial class AuditSetAttributesDescriptionsProperty : Property<bool>
 	{
+		private static AuditSetAttributesDescriptionsProperty m_AuditSetAttributesDescriptions;
+
 		/// <summary>
 		/// Single shared instance whose Definition is what registers this flag.
 		/// </summary>

@@ -1,10 +1,33 @@
-using Jalnora.Common.Framework.Properties;
 using Jalnora.Common.Properties;
-using Jalnora.Udm.Framework.Properties;
 using LanviRa.Utils;
 
 namespace Jalnora.TALTALIN.Packages.Audit
 {
+	/// <summary>
+	/// A property of the audit settings object; GetValue() reads it from the current model's
+	/// settings.
+	/// </summary>
+	public class AuditSettingsProperty<T> : Property<T>
+	{
+		protected AuditSettingsProperty()
+		{
+		}
+
+		protected AuditSettingsProperty(string name) : base(name)
+		{
+		}
+
+		public T GetValue()
+		{
+			return GetValue(Jalnora.TALTALINAudit.Entities.Settings.Instance);
+		}
+
+		public void SetValue(T value)
+		{
+			SetValue(Jalnora.TALTALINAudit.Entities.Settings.Instance, value);
+		}
+	}
+
 	public class ExecuteImpactAnalysisOnBuild : AuditSettingsProperty<bool>
 	{
 		/// <summary>

@@ -10,6 +10,9 @@ namespace Jalnora.TALTALIN.Packages.Audit
 {
 	public partial class AuditUnchangedUpdatesProperty : Property<bool>
 	{
+		private static AuditUnchangedUpdatesProperty m_AuditUnchangedUpdates;
+		private static AuditUnchangedUpdatesProperty m_AuditUnchangedUpdatesPreference;
+
 		public static AuditUnchangedUpdatesProperty Instance
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -42,6 +45,8 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 		private partial class AuditEmptyUpdatesDefaultResolver : IVisibleResolver, IDefaultResolver
 		{
+			private static string[] dependencies;
+
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			static AuditEmptyUpdatesDefaultResolver()
 			{

@@ -1,4 +1,5 @@
 using Jalnora.K2BAudit.Entities;
+using Settings = Jalnora.TALTALINAudit.Entities.Settings;
 using LanviRa.Utils;
 using Jalnora.Common.Properties;
 using Jalnora.Genexus.Common;

@@ -103,9 +103,9 @@ namespace Jalnora.TALTALIN.Packages.Audit
             // The enum is cast only when the raw value is a defined member; otherwise the number
             // itself is printed, so the error still names the unsupported value.
             if (Enum.IsDefined(typeof(Jalnora.Genexus.Common.Entities.DbmsType), defaultDs.Dbms))
-                K2BOutput.Error(string.Format("DBMS '{0}' is not supported by {1}.", (Jalnora.Genexus.Common.Entities.DbmsType)defaultDs.Dbms, "K2B Audit"), null);
+                TALTALINOutput.Error(string.Format("DBMS '{0}' is not supported by {1}.", (Jalnora.Genexus.Common.Entities.DbmsType)defaultDs.Dbms, "K2B Audit"), null);
             else
-                K2BOutput.Error(string.Format("DBMS '{0}' is not supported by {1}.", defaultDs.Dbms, "K2B Audit"), null);
+                TALTALINOutput.Error(string.Format("DBMS '{0}' is not supported by {1}.", defaultDs.Dbms, "K2B Audit"), null);
             return false;
         }
 

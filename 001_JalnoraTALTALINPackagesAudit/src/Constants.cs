@@ -1,4 +1,3 @@
-using LanviRa.Utils.Audit;
 using System;
 using System.Reflection;
 using Jalnora.Architecture.Common.Objects;

@@ -12,6 +12,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
     using Jalnora.K2BAudit.Entities;
 
     using LanviRa.Utils;
+    using Settings = Jalnora.TALTALINAudit.Entities.Settings;
 
     using static Jalnora.TALTALIN.Packages.Audit.Constants;
 
@@ -21,7 +22,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
         /// One static definition is shared by all procedures and added to each. The 2048-character
         /// length must hold the full scripts directory path.
         /// </summary>
-        private static VariableDefinition rootDirectoryVariable = new VariableDefinition("RootDirectory", FieldDefinition.DataTypes.Char, 2048);
+        private static VariableDefinition rootDirectoryVariable = new VariableDefinition("RootDirectory", FieldDefinition.DataTypes.Character, 2048);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool ForTransaction(KBModel model, Transaction trn, AuditDBMS currentPlatform)
@@ -49,7 +50,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
             Settings settings = Settings.Instance;
             bool allAttributesAreGenerated = AuditSetAttributesDescriptionsProperty.Instance.GetValue(settings);
 
-            K2BOutput.StartNestedSection($"Enabling audit for transaction {trn.Name}");
+            TALTALINOutput.StartNestedSection($"Enabling audit for transaction {trn.Name}");
             createAllTriggersScriptFile.WriteLine(currentPlatform.Comment($"Transaction {trn.Name}"));
 
             foreach (TransactionLevel level in trn.Structure.GetLevels())
@@ -60,7 +61,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 // When targetModule is null the procedure is looked up relative to the
                 // transaction; otherwise it is placed relative to the module.
                 Procedure saveEntityProc = (Procedure)KBObjectUtils.GetProcedure(model, tableMetadataOpenProc, (KBObject)targetModule ?? trn);
-                K2BOutput.Message($"Generating {saveEntityProc.QualifiedNameString}");
+                TALTALINOutput.Message($"Generating {saveEntityProc.QualifiedNameString}");
                 // The property is written only when it differs, so an unchanged procedure is not
                 // modified just by regenerating.
                 if (AuditProcedureTypeProperty.Instance.GetValue(saveEntityProc) != AuditProcedureTypePropertyValues.Metadata)
@@ -90,7 +91,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 source.AssignVariable(rootDirectoryVariable, $"{LanviRa.Utils.CommonObjects.GetScriptsDirectory.QualifiedNameStr}()");
                 source.NewLine();
 
-                VariableDefinition variableEntityId = new VariableDefinition("EntityId", CommonObjects.EntityId.Get(model));
+                VariableDefinition variableEntityId = new VariableDefinition("EntityId", CommonObjects.EntityId.GetExisting<Domain>(model));
                 variableEntityId.AddTo(saveEntityProc);
 
                 source.Method(variableEntityId, LanviRa.Utils.CommonObjects.SaveAuditedEntityProcedure, new string[] { "!" + Tools.DelimitText(table.BestAssociatedTransaction.Name), Tools.DelimitText(table.BestAssociatedTransaction.Description) });
@@ -100,10 +101,10 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 // argument list passed to SaveAuditedTableProcedure always has the same shape.
                 foreach(AUDIT_PROC_DBMS_OPERATION_VALUES mode in typeof(AUDIT_PROC_DBMS_OPERATION_VALUES).GetEnumValues())
                 {
-                    VariableDefinition variableCreateTrigger = new VariableDefinition("Create<Operation>Trigger".Replace("<Operation>", Constants.AuditProcOperationValues(mode)), FieldDefinition.DataTypes.Char, 2048);
+                    VariableDefinition variableCreateTrigger = new VariableDefinition("Create<Operation>Trigger".Replace("<Operation>", Constants.AuditProcOperationValues(mode)), FieldDefinition.DataTypes.Character, 2048);
                     variableCreateTrigger.AddTo(saveEntityProc);
 
-                    VariableDefinition variableDropTrigger = new VariableDefinition("Drop<Operation>Trigger".Replace("<Operation>", Constants.AuditProcOperationValues(mode)), FieldDefinition.DataTypes.Char, 2048);
+                    VariableDefinition variableDropTrigger = new VariableDefinition("Drop<Operation>Trigger".Replace("<Operation>", Constants.AuditProcOperationValues(mode)), FieldDefinition.DataTypes.Character, 2048);
                     variableDropTrigger.AddTo(saveEntityProc);
 
                     // This must use the same TriggerEnabled test as the file loop below. Otherwise
@@ -128,7 +129,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
                     dropTriggerStatements.Add(variableDropTrigger.Name);
                 }
 
-                VariableDefinition variableTableId = new VariableDefinition("TableId", CommonObjects.TableId.Get(model));
+                VariableDefinition variableTableId = new VariableDefinition("TableId", CommonObjects.TableId.GetExisting<Domain>(model));
                 variableTableId.AddTo(saveEntityProc);
 
                 source.Method(variableTableId, LanviRa.Utils.CommonObjects.SaveAuditedTableProcedure, dropTriggerStatements.ToArray());
@@ -141,10 +142,10 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 // setting is on. Otherwise the procedure covers just the entity and the table.
                 if (allAttributesAreGenerated)
                 {
-                    VariableDefinition variableAttributeId = new VariableDefinition("AttributeId", CommonObjects.AttributeId.Get(model));
+                    VariableDefinition variableAttributeId = new VariableDefinition("AttributeId", CommonObjects.AttributeId.GetExisting<Domain>(model));
                     variableAttributeId.AddTo(saveEntityProc);
 
-                    foreach (TableAttribute tableAttribute in K2BAuditHelpers.GetAuditableAttributes(trn, table).GetTableAttributes())
+                    foreach (TableAttribute tableAttribute in TALTALINAuditHelpers.GetAuditableAttributes(trn, table).GetTableAttributes())
                     {
                         source.Method(variableAttributeId, LanviRa.Utils.CommonObjects.SaveAuditedAttributeProcedure, new string[] { $"Guid.FromString(!\"{tableAttribute.Attribute.Guid}\")", "!\"" + tableAttribute.Attribute.Name + "\"", Tools.DelimitText(tableAttribute.Attribute.Description) });
                         source.Call(LanviRa.Utils.CommonObjects.SaveTableAttributeRelationshipProcedure, new string[] { variableTableId.Name, variableAttributeId.Name });
@@ -180,7 +181,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
                         // combined script.
                         string dropTriggerInstructions = currentPlatform.DropTriggerStatement(triggerName, table);
 
-                        K2BOutput.Message($"Generating {dropTriggerScriptFile}");
+                        TALTALINOutput.Message($"Generating {dropTriggerScriptFile}");
                         StreamWriter dropTriggerScriptContent = new StreamWriter(dropTriggerScriptFile);
                         dropTriggerScriptContent.WriteLine(currentPlatform.Comment(currentPlatform.GeneratedForText));
                         dropTriggerScriptContent.WriteLine(dropTriggerInstructions);
@@ -195,12 +196,12 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
                         // Conditions and the trigger body are built from the same
                         // auditable-attribute collection that the procedure registers.
-                        K2BAuditHelpers.AuditAttributeCollection auditableTableAttributes = K2BAuditHelpers.GetAuditableAttributes(trn, table);
+                        TALTALINAuditHelpers.AuditAttributeCollection auditableTableAttributes = TALTALINAuditHelpers.GetAuditableAttributes(trn, table);
                         string conditions = currentPlatform.GetConditions(trn, mode, auditableTableAttributes);
                         string scriptStatement = currentPlatform.CreateTriggerStatement(triggerName, trn, table, mode, conditions, auditableTableAttributes);
 
                         StreamWriter createTriggerScriptContent = new StreamWriter(createTriggerScriptFile);
-                        K2BOutput.Message($"Generating {createTriggerScriptFile}");
+                        TALTALINOutput.Message($"Generating {createTriggerScriptFile}");
                         createTriggerScriptContent.WriteLine(currentPlatform.Comment(currentPlatform.GeneratedForText));
                         createTriggerScriptContent.Write(scriptStatement);
                         createTriggerScriptContent.Close();
@@ -220,7 +221,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
             // The non-short-circuit & makes EndSection run even when result is already false, so
             // the section opened at line 50 is always closed.
-            result = K2BOutput.EndSection() & result;
+            result = TALTALINOutput.EndSection() & result;
             return result;
         }
 

@@ -2,17 +2,22 @@ using System.Runtime.CompilerServices;
 
 using Jalnora.Architecture.Common.Descriptors;
 using Jalnora.Common.Properties;
-using Jalnora.Core.Helpers;
 using Jalnora.Genexus.Common;
 using Jalnora.Genexus.Common.Objects;
 using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.TALTALINAudit.Entities.Triggers;
 using LanviRa.Utils;
 
 namespace Jalnora.TALTALIN.Packages.Audit
 {
 	public partial class CreateTriggerProcedureNameProperty : Property<string>
 	{
+		private static CreateTriggerProcedureNameProperty m_CreateTriggerProcedureNameProperty;
+
+		/// <summary>
+		/// The naming pattern the default resolver gives.
+		/// </summary>
+		private static string Default;
+
 		public static CreateTriggerProcedureNameProperty Instance
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]

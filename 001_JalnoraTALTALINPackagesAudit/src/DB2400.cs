@@ -45,12 +45,12 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			// warning and the check goes on.
 			if (dbName == null)
 			{
-				K2BOutput.Error("The value of Default datastore property '" + DS_DB2400.DatabaseName_DisplayName + "' must be specified.");
+				TALTALINOutput.Error("The value of Default datastore property '" + DS_DB2400.DatabaseName_DisplayName + "' must be specified.");
 				return false;
 			}
 			else if (dbName.Length > 10)
 			{
-				K2BOutput.Warning("The value of Default datastore property '" + DS_DB2400.DatabaseName_DisplayName + "' exceeds 10 characteres. This may generate execution errors.");
+				TALTALINOutput.Warning("The value of Default datastore property '" + DS_DB2400.DatabaseName_DisplayName + "' exceeds 10 characteres. This may generate execution errors.");
 			}
 
 			// Library List.
@@ -65,7 +65,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			// after a single space, giving " MYLIB".
 			if (!Regex.IsMatch(libraryList, @"\b" + dbName + @"\b", RegexOptions.IgnoreCase))
 			{
-				K2BOutput.Message("'" + dbName + "' added to K2BAudit datastore property '" + DS_DB2400.DatabaseName_DisplayName + "'.");
+				TALTALINOutput.Message("'" + dbName + "' added to K2BAudit datastore property '" + DS_DB2400.DatabaseName_DisplayName + "'.");
 				libraryList = libraryList.TrimEnd(null) + " " + dbName;
 				properties.SetPropertyValue("CS_LIBL400", libraryList);
 				((Jalnora.Udm.Framework.Entity)LanviRa.Utils.Context.DefaultDataStore.Model).Save();
@@ -81,13 +81,13 @@ namespace Jalnora.TALTALIN.Packages.Audit
 					// the library list, because this check is an if/else-if.
 					if ( auditDBName.Length > 10 )
 					{
-						K2BOutput.Warning("The value of K2BAudit datastore property '" + DS_DB2400.DatabaseName_DisplayName + "' exceeds 10 characteres. This may generate execution errors.");
+						TALTALINOutput.Warning("The value of K2BAudit datastore property '" + DS_DB2400.DatabaseName_DisplayName + "' exceeds 10 characteres. This may generate execution errors.");
 					}
 					else if (
                         !Regex.IsMatch(libraryList, @"\b" + auditDBName + @"\b", RegexOptions.IgnoreCase)
                        )
 					{
-						K2BOutput.Message("'" + auditDBName + "' added to K2BAudit datastore property '" + DS_DB2400.DatabaseName_DisplayName + "'.");
+						TALTALINOutput.Message("'" + auditDBName + "' added to K2BAudit datastore property '" + DS_DB2400.DatabaseName_DisplayName + "'.");
 						// This builds on libraryList, which may already include the name appended
 						// above, so both names are kept. For example, an initial list of "A"
 						// becomes "A MYLIB AUDLIB".
@@ -175,12 +175,12 @@ namespace Jalnora.TALTALIN.Packages.Audit
 		}
 		
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private bool AnyNullableDate(K2BAuditHelpers.AuditAttributeCollection auditAttributes)
+		private bool AnyNullableDate(TALTALINAuditHelpers.AuditAttributeCollection auditAttributes)
 		{
 			// This returns true only when the datastore stores dates as nullable DATE. It must
 			// agree with the EmptyDate branch in CreateTriggerStatement, or the trigger would use
 			// an undeclared variable.
-			if (PropertiesDefinition.iSeriesDateDataTypeDefinitionProperty.Instance.GetValue(LanviRa.Utils.Context.DefaultDataStore.Properties) == DS_AS400NATIVE.DateDataTypeDefinition_Enum.Date_Null)
+			if (LanviRa.Utils.PropertiesDefinition.iSeriesDateDataTypeDefinitionProperty.Instance.GetValue(LanviRa.Utils.Context.DefaultDataStore.Properties) == DS_AS400NATIVE.DateDataTypeDefinition_Enum.Date_Null)
 			{
                 return auditAttributes.Any(x => x.IsNullable && x.Datatype == eDBType.DATE);
 			}
@@ -188,13 +188,13 @@ namespace Jalnora.TALTALIN.Packages.Audit
 		}
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private bool AnyNullableDateTime(K2BAuditHelpers.AuditAttributeCollection auditAttributes)
+		private bool AnyNullableDateTime(TALTALINAuditHelpers.AuditAttributeCollection auditAttributes)
 		{
             return auditAttributes.Any(x => x.IsNullable && x.Datatype == eDBType.DATETIME);            
 		}
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public override string CreateTriggerStatement(string triggerName, Transaction transaction, Table table, Constants.AUDIT_PROC_DBMS_OPERATION_VALUES operation, string condition, bool auditUnchangedUpdates, bool logUnchangedAttributes, K2BAuditHelpers.AuditAttributeCollection auditAttributes)
+		public override string CreateTriggerStatement(string triggerName, Transaction transaction, Table table, Constants.AUDIT_PROC_DBMS_OPERATION_VALUES operation, string condition, bool auditUnchangedUpdates, bool logUnchangedAttributes, TALTALINAuditHelpers.AuditAttributeCollection auditAttributes)
 		{
 			KBModel kbModel = (KBModel) transaction.Model;
 			SourceBase code = new SourceBase();
@@ -282,7 +282,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			code.AppendLine("SET auditValue = '<As V=\"1\">';");
 			
 			// Datos.
-			foreach(K2BAuditHelpers.AuditAttribute x in auditAttributes)
+			foreach(TALTALINAuditHelpers.AuditAttribute x in auditAttributes)
 			{
 				string sqlValue = row + "." + x.ExternalName;
 				// For updates, OldColumnName is the old-row expression. It supplies the O value
@@ -304,7 +304,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 					{
 						oldValue = "0";
 					}
-					else if ((x.Datatype == eDBType.DATE) && (PropertiesDefinition.iSeriesDateDataTypeDefinitionProperty.Instance.GetValue(LanviRa.Utils.Context.DefaultDataStore.Properties) == DS_AS400NATIVE.DateDataTypeDefinition_Enum.Date_Null))
+					else if ((x.Datatype == eDBType.DATE) && (LanviRa.Utils.PropertiesDefinition.iSeriesDateDataTypeDefinitionProperty.Instance.GetValue(LanviRa.Utils.Context.DefaultDataStore.Properties) == DS_AS400NATIVE.DateDataTypeDefinition_Enum.Date_Null))
 					{
 						oldValue = "EmptyDate";
 					}

@@ -142,7 +142,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			get { return false; }
 		}
 
-		public override string CreateTriggerStatement(string triggerName, Transaction transaction, Table table, Constants.AUDIT_PROC_DBMS_OPERATION_VALUES operation, string condition, bool auditUnchangedUpdates, bool logUnchangedAttributes, K2BAuditHelpers.AuditAttributeCollection auditAttributes)
+		public override string CreateTriggerStatement(string triggerName, Transaction transaction, Table table, Constants.AUDIT_PROC_DBMS_OPERATION_VALUES operation, string condition, bool auditUnchangedUpdates, bool logUnchangedAttributes, TALTALINAuditHelpers.AuditAttributeCollection auditAttributes)
 		{
 			// The column value goes through XMLTEXT/XMLSERIALIZE so that characters like < and &
 			// come out escaped; the REPLACE then escapes double quotes too, since each value is
@@ -230,7 +230,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 			auditSource.AppendLine("SET auditValue = '<As V=\"1\">';");
 
-			foreach (K2BAuditHelpers.AuditAttribute attribute in auditAttributes)
+			foreach (TALTALINAuditHelpers.AuditAttribute attribute in auditAttributes)
 			{
 				string newValue = rowAlias + "." + attribute.ExternalName;
 				// Only update declares OLD AS o, so the old value is used only in the UPD
@@ -412,12 +412,12 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			return auditSource.Content;
 		}
 
-		private bool AnyNullableDate(K2BAuditHelpers.AuditAttributeCollection auditAttributes)
+		private bool AnyNullableDate(TALTALINAuditHelpers.AuditAttributeCollection auditAttributes)
 		{
 			return auditAttributes.Any(x => x.IsNullable && x.Datatype == eDBType.DATE);
 		}
 
-		private bool AnyNullableDateTime(K2BAuditHelpers.AuditAttributeCollection auditAttributes)
+		private bool AnyNullableDateTime(TALTALINAuditHelpers.AuditAttributeCollection auditAttributes)
 		{
 			return auditAttributes.Any(x => x.IsNullable && x.Datatype == eDBType.DATETIME);
 		}

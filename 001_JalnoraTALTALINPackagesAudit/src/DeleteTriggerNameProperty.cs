@@ -36,7 +36,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			public bool GetDefaultValue(IPropertyBag properties, out object value)
 			{
 				Table table = (Table)ResolverHelper.GetObject(properties);
-				value = DeleteTriggerNameStructureProperty.Instance.GetValue(Jalnora.K2BAudit.Entities.Settings.Instance, table);
+				value = DeleteTriggerNameStructureProperty.Instance.GetValue(Jalnora.TALTALINAudit.Entities.Settings.Instance, table);
 
 				return true;
 			}

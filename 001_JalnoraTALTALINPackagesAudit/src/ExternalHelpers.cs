@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 
 using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Properties;
 using Jalnora.Genexus.Common;
 
 using LanviRa.Utils;

@@ -1,8 +1,6 @@
 using Jalnora.Common.Properties;
 using LanviRa.Utils;
-using Jalnora.K2BAudit.Entities._3_0;
 using Jalnora.Genexus.Common.Resolvers;
-using Jalnora.Genexus.Common.Parts.SQL;
 using Jalnora.Architecture.Common.Objects;
 
 namespace Jalnora.TALTALIN.Packages.Audit

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Jalnora.Architecture.Common.Helpers;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.Common.Services;
 using Jalnora.Genexus.Common;
@@ -24,7 +23,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
             var oldRole = (AuditKnowledgebaseRole) parameters[3];
 
             //Cleaning Output each time the installation runs
-            K2BOutput.Clear(K2BOutput.DefaultWindow);
+            TALTALINOutput.Clear(TALTALINOutput.DefaultWindow);
 
             // A threaded run is never forced, so objects that are already up to date are not
             // reimported.
@@ -34,7 +33,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
         public static bool Do(KBModel model, bool forced,bool auditDataStoreCreated,AuditKnowledgebaseRole role,
             AuditKnowledgebaseRole oldRole)
         {
-            K2BOutput.StartSection("K2B Audit installation", K2BOutput.DefaultWindow);
+            TALTALINOutput.StartSection("K2B Audit installation", TALTALINOutput.DefaultWindow);
             var result = true;
 
             try
@@ -95,14 +94,14 @@ namespace Jalnora.TALTALIN.Packages.Audit
             }
             catch (Exception e)
             {
-                K2BOutput.Error(e);
+                TALTALINOutput.Error(e);
             }
             finally
             {
                 // The non-short-circuit & makes EndSection run even when result is already false.
                 // An exception is only reported, so result keeps whatever value it had when the
                 // exception was thrown.
-                result = K2BOutput.EndSection() & result;
+                result = TALTALINOutput.EndSection() & result;
             }
 
             return result;
@@ -115,7 +114,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
             //model validation
             if (!forced && BasicObjects.CheckAnalyzerKbObjects((KBModel) model, false))
             {
-                K2BOutput.Message("K2B Audit Analyzer objects are up to date.");
+                TALTALINOutput.Message("K2B Audit Analyzer objects are up to date.");
             }
             else
             {
@@ -125,8 +124,8 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
             // Data store and schema names are generated even when the analyzer setup failed or was
             // skipped.
-            ReorganizeAudit.GenerateK2BAuditDatastoreName((KBModel) model);
-            ReorganizeAudit.GenerateK2BAuditSchemeName((KBModel) model);
+            ReorganizeAudit.GenerateTALTALINAuditDatastoreName((KBModel) model);
+            ReorganizeAudit.GenerateTALTALINAuditSchemeName((KBModel) model);
 
             return result;
         }
@@ -140,7 +139,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
             //model validation
             if (!forced && BasicObjects.CheckAnalyzedKbObjects((KBModel) model, false))
             {
-                K2BOutput.Message("K2B Audit basic objects are up to date.");
+                TALTALINOutput.Message("K2B Audit basic objects are up to date.");
                 // Returning early also skips the active language version check below.
                 return result;
             }

@@ -1,4 +1,3 @@
-using Jalnora.Architecture.Common.Entities;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.Common.Services;
 using Jalnora.Genexus.Common;
@@ -51,13 +50,13 @@ namespace Jalnora.TALTALIN.Packages.Audit
 		{
 			// Expected parameters: model, forced flag, new role, previous role.
 			KBModel model = (KBModel) parameters[0];
-			bool forced = (bool) parameters[1];
+			bool auditDataStoreCreated = (bool) parameters[1];
 			ActivityLogKnowledgebaseRole role = (ActivityLogKnowledgebaseRole)parameters[2];
 			ActivityLogKnowledgebaseRole oldRole = (ActivityLogKnowledgebaseRole)parameters[3];
 
-			K2BOutput.Clear( K2BOutput.DefaultWindow );
+			TALTALINOutput.Clear( TALTALINOutput.DefaultWindow );
 
-			return Do( model, false, forced,  role, oldRole, FeedbackDialogText );
+			return Do( model, false, auditDataStoreCreated,  role, oldRole, FeedbackDialogText );
 		}
 
 		public static bool Do( KBModel model, bool forced, bool auditDataStoreCreated, ActivityLogKnowledgebaseRole role, ActivityLogKnowledgebaseRole oldRole, string feedbackDialogText )
@@ -67,7 +66,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 			try
 			{
-				K2BOutput.StartSection(feedbackDialogText, K2BOutput.DefaultWindow);
+				TALTALINOutput.StartSection(feedbackDialogText, TALTALINOutput.DefaultWindow);
 
 				switch (role)
 				{
@@ -152,7 +151,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				// EndSection is called first so the output section is always closed, even after an
 				// exception or a failed step; the result is false if either the section or the
 				// work failed.
-				success = K2BOutput.EndSection() && success;
+				success = TALTALINOutput.EndSection() && success;
 			}
 
 			return success;
@@ -202,7 +201,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 			else
 			{
-				K2BOutput.Message( "K2B Activity Log basic objects are up to date.", null );
+				TALTALINOutput.Message( "K2B Activity Log basic objects are up to date.", null );
 			}
 
 			return success;
@@ -227,7 +226,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				}
 				else
 				{
-					K2BOutput.Message("K2B Activity Log Analyzer objects are up to date.", null);
+					TALTALINOutput.Message("K2B Activity Log Analyzer objects are up to date.", null);
 				}
 			}
 
@@ -268,9 +267,9 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 			if (success)
 			{
-				// The result also depends on K2BOutput.Success, so errors reported during the
+				// The result also depends on TALTALINOutput.Success, so errors reported during the
 				// imports make it false.
-				return K2BOutput.Success;
+				return TALTALINOutput.Success;
 			}
 
 			return false;

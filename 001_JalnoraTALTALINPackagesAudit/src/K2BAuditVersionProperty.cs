@@ -2,13 +2,9 @@ using System.Linq;
 using Jalnora.Common.Properties;
 using Jalnora.Genexus.Common.Resolvers;
 using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts.SQL;
 using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Helpers.Types;
 using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.Common.SolutionSelector;
 using LanviRa.Utils;
-using Jalnora.K2BAudit.Entities._3_0;
 using Jalnora.Architecture.Common.Packages;
 
 namespace Jalnora.TALTALIN.Packages.Audit
@@ -58,7 +54,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 		{	
 			// Reads from the shared audit settings object rather than a caller-supplied bag, so
 			// every caller sees the single configured audit version.
-			return Instance.GetValue(Jalnora.K2BAudit.Entities.Settings.Instance);
+			return Instance.GetValue(Jalnora.TALTALINAudit.Entities.Settings.Instance);
 		} 
 	} 
 } 

@@ -9,6 +9,11 @@ namespace Jalnora.TALTALIN.Packages.Audit
 	public class KnowledgeBaseRoleProperty : AuditSettingsProperty<AuditKnowledgebaseRole>
 	{
 		public AfterKbAuditRoleSet AfterRoleSet = null;
+
+		private KnowledgeBaseRoleProperty() : base(LanviRa.Utils.Constants.PropertyNames.AuditKbRole)
+		{
+		}
+
 		public class AfterSetValue : IAfterSetValueHandler
 		{
 			private static Install m_install = null;
@@ -27,18 +32,23 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 				bool auditDataStoreCreated = false;
 
-				// The completion handler is attached before the work is queued, so it is in place
-				// when that work finishes.
-				Install.WorkComplete += new LanviRa.Utils.Threading.ThreadEventHandler(Install_WorkComplete);
+				// The installer is made once; its completion handler is attached then, so it is in
+				// place when any queued work finishes.
+				if (m_install == null)
+				{
+					m_install = new Install();
+					m_install.WorkComplete += new LanviRa.Utils.Threading.ThreadEventHandler(Install_WorkComplete);
+				}
 				// A role whose underlying value is zero or less leaves the flag false, so no
-				// datastore warning is raised for it.
+				// datastore warning is raised for it. Otherwise the flag tells whether the install
+				// is about to create the audit datastore.
 				if ((int)currentRole > 0)
 				{
-					auditDataStoreCreated = Context.AuditDatastore;
+					auditDataStoreCreated = Context.AuditDatastore == null;
 				}
-				// The argument order (model, datastore flag, role) must match the indexes read
-				// back in Install_WorkComplete.
-				Install.Enqueue(kbModel, auditDataStoreCreated, currentRole);
+				// The argument order (model, datastore flag, role, old role) must match the indexes
+				// read back in Install.Task and Install_WorkComplete.
+				m_install.Enqueue(kbModel, auditDataStoreCreated, currentRole, oldRole);
 			}
 
 			internal void Install_WorkComplete(LanviRa.Utils.Threading sender, params object[] parameters)
@@ -125,7 +135,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 			public bool GetDefaultValue(IPropertyBag properties, out object value)
 			{
-				value = ActivityLogKnowledgebaseRole.None;
+				value = AuditKnowledgebaseRole.None;
 				return true;
 			}
 

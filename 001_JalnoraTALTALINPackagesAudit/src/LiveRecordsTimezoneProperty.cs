@@ -78,7 +78,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
                     return true;
                 
                 // Logs the DBMS description and this property's display name before rejecting.
-                K2BOutput.Error(string.Format(Resources.DbmsDoesNotSupportThisDatetimeStorageTimezoneValue, dbms.Description, Instance.DisplayName), null);
+                TALTALINOutput.Error(string.Format(Resources.DbmsDoesNotSupportThisDatetimeStorageTimezoneValue, dbms.Description, Instance.DisplayName), null);
                 return false;
             }
         }

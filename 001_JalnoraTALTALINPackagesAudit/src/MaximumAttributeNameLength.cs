@@ -7,6 +7,16 @@ namespace Jalnora.TALTALIN.Packages.Audit
 {
 	public partial class MaximumAttributeNameLength : Property<int>
 	{
+		private static MaximumAttributeNameLength m_UpdateTriggerName;
+
+		/// <summary>
+		/// Without a value in the model, column names are cut at 128 characters.
+		/// </summary>
+		private MaximumAttributeNameLength()
+		{
+			Definition.DefaultValue = 128;
+		}
+
 		/// <summary>
 		/// Single shared property instance; its backing field name does not match the class, so
 		/// edit it by the field name shown.

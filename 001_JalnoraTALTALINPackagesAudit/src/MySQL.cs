@@ -1,13 +1,12 @@
 using System;
 using Jalnora.Genexus.Common.Entities;
-using Jalnora.Udm.Framework;
 using Antlr.Runtime.Tree;
 using LanviRa;
 using LanviRa.Utils;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Genexus.Common.Objects;
-using K2BAuditHelpers;
-using Constants = K2BAuditHelpers.K2BAuditConstants;
+using static Jalnora.TALTALIN.Packages.Audit.TALTALINAuditHelpers;
+using Constants = Jalnora.TALTALIN.Packages.Audit.Constants;
 using Jalnora.Genexus.Common;
 
 namespace Jalnora.TALTALIN.Packages.Audit
@@ -32,7 +31,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			return "OLD." + name;
 		}
 
-        public override string GetConvertedCondition(ITree tree, Constants.AUDIT_PROC_DBMS_OPERATION_VALUES mode, K2BAuditHelpers.AuditAttributeCollection auditAttributes)
+        public override string GetConvertedCondition(ITree tree, Constants.AUDIT_PROC_DBMS_OPERATION_VALUES mode, TALTALINAuditHelpers.AuditAttributeCollection auditAttributes)
         {
 			string tipo = tree.Text.ToUpper();
 
@@ -59,7 +58,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			String condition,
 			bool auditUnchangedUpdates,
 			bool logUnchangedAttributes,
-			K2BAuditHelpers.AuditAttributeCollection auditAttributes)
+			TALTALINAuditHelpers.AuditAttributeCollection auditAttributes)
         {
             KBModel model = transaction.Model;
             SourceBase sb = new SourceBase();

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Microsoft.Practices.CompositeUI.EventBroker;
 using Jalnora.Architecture.BL.Framework.Packages;
-using Jalnora.Architecture.Common.Collections;
 using Jalnora.Architecture.Common.Events;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.Common.Packages;
@@ -265,7 +264,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
                 if (unAuthorizedMessage != null)
                 {
-                    K2BOutput.Warning(unAuthorizedMessage, null);
+                    TALTALINOutput.Warning(unAuthorizedMessage, null);
                 }
             }
             else
@@ -278,7 +277,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
                     if (transactionsToAudit > 5)
                     {
                         unAuthorizedMessage = "K2B Audit free edition license limit was exceeded. At most 5 transactions can be audited. Select Authorize K2B Audit from the K2B Audit menu.";
-                        K2BOutput.Error(unAuthorizedMessage, null);
+                        TALTALINOutput.Error(unAuthorizedMessage, null);
                     }
                     else
                     {
@@ -290,13 +289,13 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 else
                 {
                     unAuthorizedMessage = "A license is required to use K2B Audit. Select Authorize K2B Audit from the K2B Audit menu.";
-                    K2BOutput.Error(unAuthorizedMessage, null);
+                    TALTALINOutput.Error(unAuthorizedMessage, null);
                     // The returned message carries the protection error after a blank line, while
                     // the output window gets it as a separate message line.
                     unAuthorizedMessage += Environment.NewLine;
                     unAuthorizedMessage += Environment.NewLine;
                     unAuthorizedMessage += "Error returned was:" + errorDescription + ".";
-                    K2BOutput.Message("Error returned was:" + errorDescription + ".", null);
+                    TALTALINOutput.Message("Error returned was:" + errorDescription + ".", null);
                 }
             }
 
@@ -331,7 +330,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
             {
                 // A failure to register the settings type is logged instead of thrown, so the rest
                 // of Initialize still runs.
-                AddObjectType<Jalnora.K2BAudit.Entities.Settings>();
+                AddObjectType<Jalnora.TALTALINAudit.Entities.Settings>();
             }
             catch (Exception e)
             {
@@ -358,7 +357,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Environment_Opened(KBModel Model)
         {
-            Jalnora.K2BAudit.Entities.Settings settings = Jalnora.K2BAudit.Entities.Settings.Instance;
+            Jalnora.TALTALINAudit.Entities.Settings settings = Jalnora.TALTALINAudit.Entities.Settings.Instance;
             // Migration and upgrade run only under MSBuild.
             if (settings.NeedsMigration && LanviRa.Utils.Context.IsRunningMsBuild)
             {
@@ -378,9 +377,9 @@ namespace Jalnora.TALTALIN.Packages.Audit
                         if (firstLine)
                         {
                             firstLine = false;
-                            K2BOutput.Error(messageLine, null);
+                            TALTALINOutput.Error(messageLine, null);
                         }
-                        K2BOutput.Message(messageLine, null);
+                        TALTALINOutput.Message(messageLine, null);
                     }
                     // Returning here skips the upgrade when migration could not run.
                     return;

@@ -1,7 +1,7 @@
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Genexus.Common.Entities;
 using Jalnora.Genexus.Common.Objects;
-using K2BAuditHelpers;
+using static Jalnora.TALTALIN.Packages.Audit.TALTALINAuditHelpers;
 using LanviRa.Utils;
 using System;
 
@@ -231,13 +231,13 @@ namespace Jalnora.TALTALIN.Packages.Audit
             // "k2baudit.".
             if (KnowledgeBaseRoleProperty.GetValue() == AuditKnowledgebaseRole.Audited)
             {
-                prefix = PropertiesDefinition.DataStoreSchemaProperty.Instance.GetValue(Context.AuditDatastore.Properties);
+                prefix = LanviRa.Utils.PropertiesDefinition.DataStoreSchemaProperty.Instance.GetValue(Context.AuditDatastore.Properties);
                 if (string.IsNullOrEmpty(prefix))
                     prefix = this.FixedAnalyzerDatabaseSchema;
             }
             else
             {
-                prefix = PropertiesDefinition.DataStoreSchemaProperty.Instance.GetValue(LanviRa.Utils.Context.DefaultDataStore.Properties);
+                prefix = LanviRa.Utils.PropertiesDefinition.DataStoreSchemaProperty.Instance.GetValue(LanviRa.Utils.Context.DefaultDataStore.Properties);
             }
             if (string.IsNullOrEmpty(prefix))
                 prefix = string.Empty;

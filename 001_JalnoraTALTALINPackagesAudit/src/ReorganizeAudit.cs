@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Jalnora.TALTALINAudit.Entities;
-using Jalnora.Udm.Framework;
-using Jalnora.Architecture.Common.Location;
 using Jalnora.Architecture.Common.Objects;
+using Jalnora.Architecture.Common.Location;
 using Jalnora.Common.Diagnostics;
 using Jalnora.Genexus.Common.Objects;
 using Jalnora.Genexus.Common.Parts;
 using LanviRa.Utils;
+using Settings = Jalnora.TALTALINAudit.Entities.Settings;
 
 namespace Jalnora.TALTALIN.Packages.Audit {
     public class ReorganizeAudit : Threading
@@ -310,7 +310,7 @@ namespace Jalnora.TALTALIN.Packages.Audit {
             varFileContent.AddTo(proc);
 
             Rules rules = new Rules();
-            rules.Parm(new Rules.ParameterDefinition(varFileName, Rules.ParameterUsage.In), new Rules.ParameterDefinition(varFileContent, Rules.ParameterUsage.Out));
+            rules.Parm(new Rules.ParameterDefinition(varFileName, Rules.ParameterUsage.IN), new Rules.ParameterDefinition(varFileContent, Rules.ParameterUsage.OUT));
 
             Source src = new Source();
             src.Comment(Constants.GeneratedByComment);
@@ -349,7 +349,7 @@ namespace Jalnora.TALTALIN.Packages.Audit {
                 tblCollectionVariable.AddTo(proc);
 
                 Rules rules = new Rules();
-                rules.Parm(new Rules.ParameterDefinition(tblCollectionVariable, Rules.ParameterUsage.Out));
+                rules.Parm(new Rules.ParameterDefinition(tblCollectionVariable, Rules.ParameterUsage.OUT));
 
                 Source src = new Source();
                 src.Comment(Constants.GeneratedByComment);
@@ -423,7 +423,7 @@ namespace Jalnora.TALTALIN.Packages.Audit {
 
             Rules rules = new Rules();
 
-            rules.Parm(new Rules.ParameterDefinition(varDatastoreName, Rules.ParameterUsage.Out));
+            rules.Parm(new Rules.ParameterDefinition(varDatastoreName, Rules.ParameterUsage.OUT));
 
             Source src = new Source();
             src.Comment(Constants.GeneratedByComment);
@@ -463,7 +463,7 @@ namespace Jalnora.TALTALIN.Packages.Audit {
 
             Rules rules = new Rules();
 
-            rules.Parm(new Rules.ParameterDefinition(varDatastoreName, Rules.ParameterUsage.Out));
+            rules.Parm(new Rules.ParameterDefinition(varDatastoreName, Rules.ParameterUsage.OUT));
 
             Source src = new Source();
             src.Comment(Constants.GeneratedByComment);

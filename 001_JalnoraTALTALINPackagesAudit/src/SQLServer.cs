@@ -3,17 +3,15 @@ using System.Collections.Generic;
 using System.Text;
 using Jalnora.Architecture.Common.Objects;
 using LanviRa.Utils;
-using Jalnora.Architecture.Common.Proxies;
-using Jalnora.Architecture.Common.Collections;
 using CA = Jalnora.Architecture.Common;
 using uGeneXus = Jalnora.Genexus.Common;
-using Jalnora.Udm.Framework;
-using K2BAuditHelpers;
+using static Jalnora.TALTALIN.Packages.Audit.TALTALINAuditHelpers;
 using CAObjects = Jalnora.Architecture.Common.Objects;
 using Jalnora.Genexus.Common.Objects;
 using Jalnora.Genexus.Common.Entities;
 using Jalnora.Architecture.Common.Services;
 using Jalnora.K2BAudit.Entities;
+using Settings = Jalnora.TALTALINAudit.Entities.Settings;
 
 namespace Jalnora.TALTALIN.Packages.Audit
 {
@@ -80,7 +78,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				string iisUser = Tools.IISUser();
 				if (iisUser == null)
 				{
-					K2BOutput.Warning("Could not identify the IIS user account used to run the application. You should execute the authorization statements in the Initialization Script for the right user.", null);
+					TALTALINOutput.Warning("Could not identify the IIS user account used to run the application. You should execute the authorization statements in the Initialization Script for the right user.", null);
 					sqlScriptBuilder.AddLine(Comment("Replace 'userName', in the following statement, with the appropriate user identifier for your installation."));
 					sqlScriptBuilder.AddLine("USE master; GRANT VIEW SERVER STATE TO [userName]");
 					sqlScriptBuilder.AddLine(BatchDelimiter);
@@ -143,7 +141,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				switch (type)
 				{
 					case uGeneXus.eDBType.DATE:
-					case uGeneXus.eDBType.DATE_TIME:
+					case uGeneXus.eDBType.DATETIME:
 						// DATE and DATE_TIME both map to DATETIME.
 						attributeType = "DATETIME";
 						break;

@@ -29,7 +29,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			CreateInitializationScript(model, defaultDBMS);
 			bool result = true;
 			AuditKnowledgebaseRole oldRole = KnowledgeBaseRoleProperty.GetValue();
-			K2BOutput.StartNestedSection("Audited Knowledge Base initialization");
+			TALTALINOutput.StartNestedSection("Audited Knowledge Base initialization");
 
 			// Run-once block: each failed check uses break to skip the remaining steps and jump
 			// straight to closing the output section.
@@ -42,7 +42,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 					if (Context.AuditDatastore == null)
 					{
 						Context.CreateAuditDatastore();
-						K2BOutput.Error("'K2BAudit' datastore did not exist and was created.\n\nPlease edit its connection properties to assure connectivity and retry this operation.");
+						TALTALINOutput.Error("'TALTALINAudit' datastore did not exist and was created.\n\nPlease edit its connection properties to assure connectivity and retry this operation.");
 						result = false;
 						break;
 					}
@@ -78,7 +78,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 										break;
 									platform.Properties.SetPropertyValue("SCHEMA", analyzerSchema);
 									dataView.DataViewStructure.Dirty = true;
-									K2BOutput.Warning($"Schema changed to '{analyzerSchema}' in platform {platform.Description} of Data view '{dataView.QualifiedNameString}'.");
+									TALTALINOutput.Warning($"Schema changed to '{analyzerSchema}' in platform {platform.Description} of Data view '{dataView.QualifiedNameString}'.");
 									break;
 								}
 							}
@@ -91,7 +91,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				// generated procedures and script would target a different engine.
 				if ((int)defaultDBMS.DbmsType != LanviRa.Utils.Context.DefaultDataStore.Dbms)
 				{
-					K2BOutput.Error($"The DBMS '{defaultDBMS.Name}' specified in the K2BAudit datastore must equal the one in the {LanviRa.Utils.Context.DefaultDataStore.Category.Name} datastore. Please review K2BAudit datastore properties and retry.");
+					TALTALINOutput.Error($"The DBMS '{defaultDBMS.Name}' specified in the K2BAudit datastore must equal the one in the {LanviRa.Utils.Context.DefaultDataStore.Category.Name} datastore. Please review K2BAudit datastore properties and retry.");
 					result = false;
 					break;
 				}
@@ -101,7 +101,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				if (defaultDBMS.AuditAndAnalyzerMustBeInSameDatabase && oldRole == AuditKnowledgebaseRole.Audited
 					&& LanviRa.Utils.PropertiesDefinition.DatastoreDatabaseNameProperty.Instance.Value != LanviRa.Utils.PropertiesDefinition.DatastoreDatabaseNameProperty.Instance.GetValue(Context.AuditDatastore.Properties))
 				{
-					K2BOutput.Error($"'{defaultDBMS.Name}' requires that property '{LanviRa.Utils.PropertiesDefinition.DatastoreDatabaseNameProperty.Instance.DisplayName}' in datastores '{LanviRa.Utils.Context.DefaultDataStore.Category.Name}' and 'K2BAudit' have the same value. Please review both datastores' properties and retry.");
+					TALTALINOutput.Error($"'{defaultDBMS.Name}' requires that property '{LanviRa.Utils.PropertiesDefinition.DatastoreDatabaseNameProperty.Instance.DisplayName}' in datastores '{LanviRa.Utils.Context.DefaultDataStore.Category.Name}' and 'K2BAudit' have the same value. Please review both datastores' properties and retry.");
 					result = false;
 					break;
 				}
@@ -127,7 +127,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			}
 			while (false);
 
-			return result && K2BOutput.EndSection();
+			return result && TALTALINOutput.EndSection();
 		}
 
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
@@ -138,7 +138,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				// The audit datastore is saved only when the fixed schema differs from its current
 				// value.
 				if (SetDatastoreProperty(LanviRa.Utils.PropertiesDefinition.DataStoreSchemaProperty.Instance, auditDBMS.FixedAnalyzerDatabaseSchema, out string currentValue))
-					K2BOutput.Warning($"Property '{LanviRa.Utils.PropertiesDefinition.DataStoreSchemaProperty.Instance.DisplayName}' changed from '{currentValue}' to '{Context.AuditDBMS.FixedAnalyzerDatabaseSchema}' as required by K2B Audit implementation for {auditDBMS.Name}.");
+					TALTALINOutput.Warning($"Property '{LanviRa.Utils.PropertiesDefinition.DataStoreSchemaProperty.Instance.DisplayName}' changed from '{currentValue}' to '{Context.AuditDBMS.FixedAnalyzerDatabaseSchema}' as required by K2B Audit implementation for {auditDBMS.Name}.");
 			}
 		}
 
@@ -179,7 +179,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 							&& LanviRa.Utils.ImportExport.ImportXPZ("K2BAuditAnalyzerNoTools-b.xpz", "Packages\\LanviRa\\Audit", model, LanviRa.Utils.ImportExport.DoNotOverwriteObjects, "Import Audit Analyzer objects (no tools)");
 				Jalnora.TALTALIN.Packages.Audit.Language.Versioning.Instance.CheckActiveLanguagesVersions(model);
 
-				return result && K2BOutput.Success;
+				return result && TALTALINOutput.Success;
 			}
 			catch (Exception)
 			{
@@ -204,12 +204,12 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				// warning.
 				string oldName = (oldValue?.GetKBObject((KBModel)model)?.QualifiedName.ToString());
 				if (oldName == null)
-					K2BOutput.Message($"Property '{property.DisplayName}' set to '{((KBObject)kbobject).QualifiedName}'.");
+					TALTALINOutput.Message($"Property '{property.DisplayName}' set to '{((KBObject)kbobject).QualifiedName}'.");
 				else
-					K2BOutput.Warning($"Property '{property.DisplayName}' changed from '{oldName}' to '{((KBObject)kbobject).QualifiedName}'.");
+					TALTALINOutput.Warning($"Property '{property.DisplayName}' changed from '{oldName}' to '{((KBObject)kbobject).QualifiedName}'.");
 			}
 			else
-				K2BOutput.Message("Property '" + property.DisplayName + "' value is ok.");
+				TALTALINOutput.Message("Property '" + property.DisplayName + "' value is ok.");
 			return true;
 		}
 
@@ -221,7 +221,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			if (property.GetValue(((GxGenerator)defaultEnvironment).Properties) == null)
 				return;
 			property.SetValue(((GxGenerator)defaultEnvironment).Properties, null);
-			K2BOutput.Message("Property '" + property.DisplayName + "' was reset.");
+			TALTALINOutput.Message("Property '" + property.DisplayName + "' was reset.");
 		}
 
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
@@ -230,7 +230,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			bool result;
 			if (Context.IsRunningReorganizationObject(model))
 				return false;
-			K2BOutput.StartSection("Create audit script");
+			TALTALINOutput.StartSection("Create audit script");
 			SqlScriptBuilder sqlStatement;
 			try
 			{
@@ -243,30 +243,30 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				// stays false, and the log file is still closed below.
 				try
 				{
-					createScriptOk = defaultDBMS.CreateInitializationScript(sqlStatement, Jalnora.K2BAudit.Entities.Settings.Instance);
+					createScriptOk = defaultDBMS.CreateInitializationScript(sqlStatement, Jalnora.TALTALINAudit.Entities.Settings.Instance);
 				}
 				catch (Exception e)
 				{
-					K2BOutput.InternalError(e);
+					TALTALINOutput.InternalError(e);
 				}
 				sqlStatement.CloseLogFile();
 
 				if (createScriptOk)
 				{
 					Uri scriptFileName = new Uri(defaultDBMS.InitializatioScriptFileName, UriKind.Relative);
-					K2BOutput.Message(
+					TALTALINOutput.Message(
 						$"Audited database initialization commands for '{defaultDBMS.Description}' stored in script {defaultDBMS.InitializatioScriptFileName}.",
 						new UrlPosition(scriptFileName.ToString(), scriptFileName.ToString()));
-					if (Jalnora.K2BAudit.Entities.Settings.AdditionalDBMSConfigurationRequired(defaultDBMS, out string line, out string commentFile))
-						K2BOutput.Warning(line, new UrlPosition(commentFile, commentFile));
+					if (Jalnora.TALTALINAudit.Entities.Settings.AdditionalDBMSConfigurationRequired(defaultDBMS, out string line, out string commentFile))
+						TALTALINOutput.Warning(line, new UrlPosition(commentFile, commentFile));
 				}
 				else
-					K2BOutput.Message(String.Format("Please fix previous errors and set the {0} property to {1} again.", KnowledgeBaseRoleProperty.Instance.DisplayName, KnowledgeBaseRoleProperty.GetValue()));
+					TALTALINOutput.Message(String.Format("Please fix previous errors and set the {0} property to {1} again.", KnowledgeBaseRoleProperty.Instance.DisplayName, KnowledgeBaseRoleProperty.GetValue()));
 			}
 			finally
 			{
 				// The section is closed even if creating or opening the script builder throws.
-				result = K2BOutput.EndSection();
+				result = TALTALINOutput.EndSection();
 			}
 			return result;
 		}
@@ -280,23 +280,23 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			Procedure procedure = CommonObjects.ExecuteInitializationScript.GetExisting<Procedure>(model);
 			// The script is built and run automatically only when the settings property asks for
 			// it. Otherwise the user gets the ways to run it by hand.
-			if (ExecuteAuditedDbInitializationScriptProperty.Instance.GetValue(Jalnora.K2BAudit.Entities.Settings.Instance))
+			if (ExecuteAuditedDbInitializationScriptProperty.Instance.GetValue(Jalnora.TALTALINAudit.Entities.Settings.Instance))
 				result = LanviRa.Utils.Context.BuildAndRun(model, procedure.Key);
 			else
 			{
 				Uri scriptFileName = new Uri(defaultDBMS.InitializatioScriptFileName, UriKind.Relative);
-				K2BOutput.Message($"Audited database initialization commands were NOT executed as specified by '{ExecuteAuditedDbInitializationScriptProperty.Instance.DisplayName}' property.",
-									new KBObjectPropertyPosition(Jalnora.K2BAudit.Entities.Settings.Instance, ExecuteAuditedDbInitializationScriptProperty.Instance.Name));
-				K2BOutput.Warning("To manually execute the initialization commands:");
-				K2BOutput.Warning(
+				TALTALINOutput.Message($"Audited database initialization commands were NOT executed as specified by '{ExecuteAuditedDbInitializationScriptProperty.Instance.DisplayName}' property.",
+									new KBObjectPropertyPosition(Jalnora.TALTALINAudit.Entities.Settings.Instance, ExecuteAuditedDbInitializationScriptProperty.Instance.Name));
+				TALTALINOutput.Warning("To manually execute the initialization commands:");
+				TALTALINOutput.Warning(
 					$"- Run object {CommonObjects.ExecuteInitializationScript.QualifiedName} or,",
 					new KBObjectPosition(procedure.ProcedurePart));
-				K2BOutput.Warning(
+				TALTALINOutput.Warning(
 					$"- Execute script {defaultDBMS.InitializatioScriptFileName} at a {defaultDBMS.Name} SQL command prompt or,",
 					new UrlPosition(scriptFileName.ToString(), scriptFileName.ToString()));
-				K2BOutput.Warning(
+				TALTALINOutput.Warning(
 					$"You can also change the value of '{ExecuteAuditedDbInitializationScriptProperty.Instance.DisplayName}' to automatically execute it.",
-					new KBObjectPropertyPosition(Jalnora.K2BAudit.Entities.Settings.Instance, ExecuteAuditedDbInitializationScriptProperty.Instance.Name));
+					new KBObjectPropertyPosition(Jalnora.TALTALINAudit.Entities.Settings.Instance, ExecuteAuditedDbInitializationScriptProperty.Instance.Name));
 			}
 			return result;
 		}
@@ -322,7 +322,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			GxDataStore env = Context.AuditDatastore;
 			if (env == null)
 			{
-				K2BOutput.Error("Could not find 'K2BAudit' datastore");
+				TALTALINOutput.Error("Could not find 'TALTALINAudit' datastore");
 				return false;
 			}
 
@@ -371,7 +371,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			bool result = true;
 			KnowledgeBase kb = new KnowledgeBase(analyzerKb);
 
-			Jalnora.K2BAudit.Entities.Settings analyzerSettings = Jalnora.K2BAudit.Entities.Settings.Get(kb.Model);
+			Jalnora.TALTALINAudit.Entities.Settings analyzerSettings = Jalnora.TALTALINAudit.Entities.Settings.Get(kb.Model);
 			// A role is given to the analyzer only when the audited KB actually has the matching
 			// role.
 			if (auditedKbInfo.AuditRole == AuditKnowledgebaseRole.Audited)
@@ -420,7 +420,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			// is reopened before its settings are updated with the analyzer location.
 			if (!auditedKbInfo.KnowledgeBase.IsOpen)
 				auditedKbInfo.KnowledgeBase = Jalnora.Core.UI.Managers.KnowledgeBaseManager.Open(auditedKbInfo.OpenUri);
-			Jalnora.K2BAudit.Entities.Settings auditedSettings = Jalnora.K2BAudit.Entities.Settings.Get(auditedKbInfo.KnowledgeBase.DesignModel);
+			Jalnora.TALTALINAudit.Entities.Settings auditedSettings = Jalnora.TALTALINAudit.Entities.Settings.Get(auditedKbInfo.KnowledgeBase.DesignModel);
 			AuditAnalyzerKbDirectoryProperty.Instance.SetStringValue(auditedSettings, kb.Directory);
 			auditedSettings.Save();
 

@@ -1,18 +1,14 @@
 using System;
 using System.IO;
-using Jalnora.Udm.Framework;
 using Jalnora.Architecture.Common.Objects;
 using System.Runtime.CompilerServices;
 using Jalnora.Genexus.Common.Entities;
 using Jalnora.Genexus.Common;
-using K2BAudit.Entities;
 using Jalnora.K2BAudit.Entities;
-using Jalnora.Architecture.Common.Location;
 using Jalnora.Common.Location;
 using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Helpers;
+using Jalnora.Architecture.Common.Location;
 using LanviRa.Utils;
-using K2BAudit.Utils;
 
 namespace Jalnora.TALTALIN.Packages.Audit
 {	
@@ -41,8 +37,8 @@ namespace Jalnora.TALTALIN.Packages.Audit
             bool sectionOk = true;
             try
             {
-                K2BOutput.StartSection("Activity Log Database setup", "Build");
-                bool executeScript = ExecuteAuditedDbInitializationScriptProperty.Instance.GetValue(Jalnora.K2BAudit.Entities.Settings.Instance);
+                TALTALINOutput.StartSection("Activity Log Database setup", "Build");
+                bool executeScript = ExecuteAuditedDbInitializationScriptProperty.Instance.GetValue(Jalnora.TALTALINAudit.Entities.Settings.Instance);
 
                 AuditDBMS auditDbms = Context.GetDefaultDBMS(model);
 
@@ -73,27 +69,27 @@ namespace Jalnora.TALTALIN.Packages.Audit
                     }
                     else
                     {
-                        K2BOutput.Warning("Activity Log Database initialization script was created but not executed.");
-                        K2BOutput.Warning("To manually execute the initialization commands:");
+                        TALTALINOutput.Warning("Activity Log Database initialization script was created but not executed.");
+                        TALTALINOutput.Warning("To manually execute the initialization commands:");
                         // The procedure option is listed only if the procedure exists; the script
                         // option is always listed.
                         if (procedure != null)
                         {
-                            K2BOutput.Warning(string.Format("- Run object {0} or,", LanviRa.Utils.CommonObjects.ExecuteActivityLogInitializationScript.QualifiedName), new KBObjectPosition(procedure.ProcedurePart));
+                            TALTALINOutput.Warning(string.Format("- Run object {0} or,", LanviRa.Utils.CommonObjects.ExecuteActivityLogInitializationScript.QualifiedName), new KBObjectPosition(procedure.ProcedurePart));
                         }
-                        K2BOutput.Warning("- Execute script " + builder.LogFileName + " at a " + auditDbms.Name + " SQL command prompt or,", new UrlPosition(uri.ToString(), uri.ToString()));
-                        K2BOutput.Warning($"You can also change the value of '{ExecuteAuditedDbInitializationScriptProperty.Instance.DisplayName}' to automatically execute it.",
-                            new KBObjectPropertyPosition(Jalnora.K2BAudit.Entities.Settings.Instance, ExecuteAuditedDbInitializationScriptProperty.Instance.Name));
+                        TALTALINOutput.Warning("- Execute script " + builder.LogFileName + " at a " + auditDbms.Name + " SQL command prompt or,", new UrlPosition(uri.ToString(), uri.ToString()));
+                        TALTALINOutput.Warning($"You can also change the value of '{ExecuteAuditedDbInitializationScriptProperty.Instance.DisplayName}' to automatically execute it.",
+                            new KBObjectPropertyPosition(Jalnora.TALTALINAudit.Entities.Settings.Instance, ExecuteAuditedDbInitializationScriptProperty.Instance.Name));
                     }
                 }
             }
             finally
             {
-                K2BOutput.EndSection();
-                // The returned value comes from K2BOutput.Success, read only after EndSection, so
+                TALTALINOutput.EndSection();
+                // The returned value comes from TALTALINOutput.Success, read only after EndSection, so
                 // it reflects any errors or warnings written during the section, not just whether
                 // an exception was thrown.
-                sectionOk = K2BOutput.Success;
+                sectionOk = TALTALINOutput.Success;
             }
 
             return sectionOk;

@@ -18,6 +18,20 @@ namespace Jalnora.TALTALIN.Packages.Audit
         private readonly string Password;
         private StreamWriter LogFile;
 
+        /// <summary>
+        /// Statements for the data store's DBMS, with the data store's connection values filled
+        /// in, written to the given script file.
+        /// </summary>
+        public SqlScriptBuilder(Jalnora.Genexus.Common.Entities.GxDataStore dataStore, string logFileName)
+        {
+            AuditDBMS = Context.GetSupportedPlatform(dataStore.Dbms);
+            LogFileName = logFileName;
+            Server = dataStore.Properties.GetPropertyValue<string>("CS_SERVER");
+            Database = LanviRa.Utils.PropertiesDefinition.DatastoreDatabaseNameProperty.Instance.GetValue(dataStore.Properties);
+            UserName = LanviRa.Utils.PropertiesDefinition.DatastoreUserNameProperty.Instance.GetValue(dataStore.Properties);
+            Password = LanviRa.Utils.PropertiesDefinition.DatastoreUserPasswordProperty.Instance.GetValue(dataStore.Properties);
+        }
+
         public void OpenLogFile()
         {
             LogFile = new StreamWriter(LogFileName);

@@ -5,7 +5,6 @@ using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.UI.Framework.Services;
 using Jalnora.Common.Helpers;
 using Jalnora.Common.Properties;
-using Jalnora.Core.UI;
 using Jalnora.Genexus.Common.Entities;
 using LanviRa.Utils;
 

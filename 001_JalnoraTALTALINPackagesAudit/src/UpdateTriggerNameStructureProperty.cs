@@ -2,15 +2,10 @@ using System;
 using Jalnora.Common.Properties;
 using Jalnora.Genexus.Common.Resolvers;
 using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Parts.SQL;
 using Jalnora.Architecture.Common.Objects;
-using Jalnora.Common.Helpers.Types;
 using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.Common.SolutionSelector;
 using LanviRa.Utils;
-using Jalnora.K2BAudit.Entities._3_0;
 using Jalnora.Architecture.Common.Packages;
-using Jalnora.Common.Text;
 
 namespace Jalnora.TALTALIN.Packages.Audit
 {

@@ -1,9 +1,5 @@
-using Jalnora.Core.Entities;
 using Jalnora.Genexus.Common.Entities;
-using K2BAuditHelpers;
-using Jalnora.Udm.Framework;
-using Jalnora.Udm.Framework.References;
-using Jalnora.Genexus.Common.Objects.DDL;
+using static Jalnora.TALTALIN.Packages.Audit.TALTALINAuditHelpers;
 using Jalnora.Genexus.Common.Objects;
 using LanviRa.Utils;
 

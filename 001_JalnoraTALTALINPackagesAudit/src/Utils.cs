@@ -4,7 +4,7 @@ using Jalnora.Architecture.Common.Objects;
 using Jalnora.Common.Properties;
 using LanviRa.Utils;
 using Jalnora.Architecture.Common.Services;
-using K2BAuditEntities = Jalnora.K2BAudit.Entities;
+using K2BAuditEntities = Jalnora.TALTALINAudit.Entities;
 
 
 namespace Jalnora.TALTALIN.Packages.Audit

@@ -2,21 +2,17 @@ using System;
 
 using System.Text;
 
-using Jalnora.Udm.Framework;
-using Jalnora.Udm.Architecture;
 using Jalnora.Architecture.Common;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.Common.Collections.Generic;
 
 using Jalnora.Genexus.Common;
 using Jalnora.Genexus.Common.Objects;
-using Jalnora.Genexus.Common.Types;
 using Jalnora.Genexus.Common.Entities;
 
 using LanviRa.Utils;
 
-using Constants = TALTALINAuditHelpers.Constants;
+using Constants = Jalnora.TALTALIN.Packages.Audit.Constants;
 
 namespace Jalnora.TALTALIN.Packages.Audit
 {

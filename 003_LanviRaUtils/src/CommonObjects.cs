@@ -16,6 +16,10 @@ namespace LanviRa.Utils
         /// </summary>
         public static readonly ObjectDefinition TALTALINUserCodeDomain = new ObjectDefinition("TALTALINUserCode", ObjClass.Domain);
         public static readonly ObjectDefinition ContextSDT = new ObjectDefinition("TALTALINContext", ObjClass.SDT);
+        public static readonly ObjectDefinition EntityId = new ObjectDefinition("TALTALINAudit.EntityId", ObjClass.Domain);
+        public static readonly ObjectDefinition TableId = new ObjectDefinition("TALTALINAudit.TableId", ObjClass.Domain);
+        public static readonly ObjectDefinition AttributeId = new ObjectDefinition("TALTALINAudit.AttributeId", ObjClass.Domain);
+        public static readonly ObjectDefinition DbmsDomain = new ObjectDefinition("TALTALINAudit.Dbms", ObjClass.Domain);
         #endregion
 
         #region Static TALTALIN Procedures
@@ -57,6 +61,7 @@ namespace LanviRa.Utils
         /// </summary>
         public static readonly ObjectDefinition MetadataReorganizationWebPanel = new ObjectDefinition("TALTALINAudit.CreateAuditTriggersWeb", Jalnora.Genexus.Common.ObjClass.WebPanel);
         public static readonly ObjectDefinition CreateAuditTriggersMain = new ObjectDefinition("TALTALINAudit.CreateAuditTriggersMain");
+        public static readonly ObjectDefinition ExecuteInitializationScript = new ObjectDefinition("TALTALINAudit.ExecuteInitializationScript");
         /// <summary>
         /// Reorganization and metadata reorganization are two separate procedures under the same
         /// qualified prefix.

@@ -8,7 +8,7 @@ namespace LanviRa.Utils
     /// <summary>
     /// Exposes a DirectoryType property as a plain path string.
     /// </summary>
-    public class DirectoryProperty : Jalnora.Common.Properties.Property<Jalnora.Genexus.Common.CustomTypes.DirectoryType>
+    public class DirectoryProperty : Property<Jalnora.Genexus.Common.CustomTypes.DirectoryType>
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual string GetStringValue(IPropertyBag kbobject)

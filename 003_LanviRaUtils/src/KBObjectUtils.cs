@@ -598,7 +598,7 @@ namespace LanviRa.Utils
 		/// underscores. For example "9_a-b" becomes "ab", and "123" becomes an empty string.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string CleanObjectName(string name)
+		public static string CleanObjectName(this string name)
 		{
 			if (name == null) { return null; }
 

@@ -31,7 +31,7 @@ namespace LanviRa.Utils
 			Parm(parameters.ToArray());
 		}
 
-		public void Parm(ParameterDefinition[] parameters)
+		public void Parm(params ParameterDefinition[] parameters)
 		{
 			if (parameters != null)
 			{

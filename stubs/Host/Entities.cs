@@ -21,16 +21,24 @@ namespace Jalnora.Genexus.Common.Entities
     /// <summary>A data store: its name, DBMS and connection properties.</summary>
     public partial class GxDataStore
     {
-        public GxDataStore(KBModel model, string name, DbmsType dbms)
+        public GxDataStore(KBModel model, string name, int dbms)
         {
             Model = model; Name = name; Dbms = dbms;
             Properties = new PropertyManager(this, "DataStore");
         }
         public KBModel Model { get; }
         public string Name { get; set; }
-        public DbmsType Dbms { get; set; }
+        public int Dbms { get; set; }
         public PropertyManager Properties { get; }
+        public DataStoreCategory Category => new DataStoreCategory(Name);
         public override string ToString() => Name;
+    }
+
+    /// <summary>The category a data store is listed under: its name.</summary>
+    public class DataStoreCategory
+    {
+        public DataStoreCategory(string name) { Name = name; }
+        public string Name { get; }
     }
 
     /// <summary>A generator of an environment.</summary>
@@ -40,10 +48,13 @@ namespace Jalnora.Genexus.Common.Entities
         public KBModel Model { get; }
         public string Name { get; set; }
         public PropertyManager Properties { get; }
+
+        /// <summary>The generator's definition: the generator itself in this stand-in.</summary>
+        public GxGenerator Generator => this;
     }
 
     /// <summary>The DBMS kinds a data store can use.</summary>
-    public enum DbmsType { SqlServer, Oracle, MySQL, PostgreSQL, DB2UDB, DB2400, Informix, SQLite, Other }
+    public enum DbmsType { NONE, SqlServer, Oracle, MySQL, PostgreSQL, DB2UDB, _DB2_AS400_NATIVE, Informix, SQLite }
 }
 
 namespace Jalnora.Genexus.Common.ModelParts

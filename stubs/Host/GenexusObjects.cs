@@ -211,10 +211,10 @@ namespace Jalnora.Genexus.Common.Objects
 {
     /// <summary>An attribute: a named, typed column of the model.</summary>
     [Guid("adbb33c9-0906-4971-833c-998de27e0676")]
+    [Jalnora.Architecture.Common.Descriptors.KBObjectDescriptor("adbb33c9-0906-4971-833c-998de27e0676", "Attribute", "Attribute", Jalnora.Architecture.Common.ObjectTypeFlags.None)]
     public partial class Attribute : KBObject, ITypedObject
     {
         public Attribute(KBModel model) : base(model) { Type = eDBType.NUMERIC; Length = 4; }
-        public override KBObjectDescriptor TypeDescriptor => new KBObjectDescriptor(GetType(), ModuleAssociation.None);
         public eDBType Type { get; set; }
         public int Length { get; set; }
         public int Decimals { get; set; }
@@ -222,6 +222,7 @@ namespace Jalnora.Genexus.Common.Objects
         public string Title { get => GetPropertyValue<string>("Title") ?? Description; set => SetPropertyValue("Title", value); }
         public string ColumnTitle { get => GetPropertyValue<string>("ColumnTitle") ?? Title; set => SetPropertyValue("ColumnTitle", value); }
         public string ContextualTitleProperty { get => GetPropertyValue<string>("ContextualTitle") ?? Title; set => SetPropertyValue("ContextualTitle", value); }
+        public Guid Guid { get; set; } = Guid.NewGuid();
         public static Attribute Get(KBModel model, string name) => KBObject.Get(model, ObjClass.Attribute, new QualifiedName(name)) as Attribute;
     }
 
@@ -246,10 +247,10 @@ namespace Jalnora.Genexus.Common.Objects
     }
 
     [Guid("857ca50e-7905-0000-0007-c5d9ff2975ec")]
+    [Jalnora.Architecture.Common.Descriptors.KBObjectDescriptor("857ca50e-7905-0000-0007-c5d9ff2975ec", "Table", "Table", Jalnora.Architecture.Common.ObjectTypeFlags.None)]
     public partial class Table : KBObject
     {
         public Table(KBModel model) : base(model) { }
-        public override KBObjectDescriptor TypeDescriptor => new KBObjectDescriptor(GetType(), ModuleAssociation.None);
     }
 
     [Guid("84a12160-f59b-4ad7-a683-ea4481ac23e9")]
@@ -293,7 +294,6 @@ namespace Jalnora.Genexus.Common.Objects
         private static readonly Dictionary<KnowledgeBase, List<TranslationMessage>> all = new Dictionary<KnowledgeBase, List<TranslationMessage>>();
         public TranslationMessage(KnowledgeBase kb, string name) : base("TranslationMessage") { KB = kb; Name = name; }
         public KnowledgeBase KB { get; }
-        public string Name { get; }
         public void Save() { if (!all.TryGetValue(KB, out var list)) all[KB] = list = new List<TranslationMessage>(); if (!list.Contains(this)) list.Add(this); }
         public void Delete() { if (all.TryGetValue(KB, out var list)) list.Remove(this); }
         public static IEnumerable<TranslationMessage> GetAll(KnowledgeBase kb) => all.TryGetValue(kb, out var list) ? list.ToList() : new List<TranslationMessage>();

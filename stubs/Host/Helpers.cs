@@ -61,6 +61,7 @@ namespace Jalnora.Common.Helpers.IO
     {
         public static string StartupPath => AppDomain.CurrentDomain.BaseDirectory;
         public static string PackagesPath => Path.Combine(StartupPath, "Packages");
+        public static string TemplatesPath => Path.Combine(StartupPath, "Templates");
     }
 
     /// <summary>A hidden feature is on when a flag file of that name is in the host folder.</summary>
@@ -110,9 +111,10 @@ namespace Jalnora.Common.Diagnostics
     public class ValidationException : Exception
     {
         public ValidationException(string message) : base(message) { Messages = new OutputMessages(); Messages.Add(new OutputError(message)); }
+        public ValidationException(string message, OutputMessages messages) : base(message) { Messages = messages; }
         public ValidationException(OutputMessages messages) : base(string.Join(Environment.NewLine, messages.Select(m => m.Text))) { Messages = messages; }
         public OutputMessages Messages { get; }
-        public string FullMessage => string.Join(Environment.NewLine, Messages.Select(m => m.Text));
+        public string FullMessage => string.Join(Environment.NewLine, new[] { Message }.Concat(Messages.Select(m => m.Text)).Distinct());
     }
 }
 
@@ -135,6 +137,7 @@ namespace Jalnora.Genexus.Common.Resolvers
             }
         }
         public static KBObject GetObject(IPropertyBag properties) => (properties as PropertiesObject)?.Owner as KBObject;
+        public static readonly string[] NoDependencies = new string[0];
     }
 }
 
@@ -190,7 +193,7 @@ namespace Jalnora.Common.Properties
     public partial class PropertiesObject
     {
         /// <summary>The properties set on this bag.</summary>
-        public IEnumerable<PropDefinition> Properties => PropertyNames.Select(n => GetPropertyDefinition(n) ?? new PropDefinition(n, GetPropertyValue(n)?.GetType() ?? typeof(string)));
+        public IEnumerable<Property> Properties => PropertyNames.Select(n => new Property(n, GetPropertyValue(n), IsPropertyDefault(n))).ToList();
         public string GetPropertyValueString(string name) => PropertyValueStrings.ToText(GetPropertyValue(name));
     }
 }
@@ -255,11 +258,7 @@ namespace Jalnora.Architecture.Common.Packages
         public IGxPackage GetPackage(Guid id) => packages.FirstOrDefault(p => p.Id == id);
         public IEnumerable<IGxPackage> Packages => packages;
 
-        public KBObjectDescriptor GetKBObjectDescriptor(Guid type)
-        {
-            Type t = typeof(KBObject).Assembly.GetTypes().FirstOrDefault(x => typeof(KBObject).IsAssignableFrom(x) && x.GUID == type);
-            return t == null ? null : new KBObjectDescriptor(t, ModuleAssociation.Required);
-        }
+        public Jalnora.Architecture.Common.Descriptors.KBObjectDescriptor GetKBObjectDescriptor(Guid type) => Jalnora.Architecture.Common.Descriptors.KBObjectDescriptor.Get(type);
     }
 }
 
@@ -372,8 +371,10 @@ namespace Jalnora.Genexus.Common.CustomTypes
 {
     public partial class LanguageReference
     {
-        public LanguageReference(EntityKey key) { ObjKey = key; }
+        public LanguageReference(EntityKey key, string name) { ObjKey = key; ObjName = name; }
+        public LanguageReference(string name) { ObjName = name; }
         public EntityKey ObjKey { get; }
+        public string ObjName { get; }
     }
 
     public partial class EnumValue
@@ -500,6 +501,7 @@ namespace Jalnora.Genexus.Common.Objects
 
     public partial class Transaction
     {
+        public static IEnumerable<Transaction> GetAll(KBModel model) => model.Objects.OfType<Transaction>();
         public Jalnora.Genexus.Common.Parts.RulesPart Rules => Parts.Get<Jalnora.Genexus.Common.Parts.RulesPart>();
     }
 

@@ -17,7 +17,7 @@ namespace Jalnora.Genexus.Common.Properties
     {
         public enum Type_Enum { Component, WebPage, MasterPage }
     }
-    public static class MODEL
+    public static partial class MODEL
     {
         public enum WebFormDefaults_Enum { Responsive, Previous }
     }

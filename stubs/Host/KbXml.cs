@@ -64,7 +64,7 @@ namespace Jalnora.Host
             foreach (var d in e.Elements("DataStore"))
             {
                 Enum.TryParse((string)d.Attribute("dbms"), true, out DbmsType dbms);
-                var dataStore = new GxDataStore(target, (string)d.Attribute("name"), dbms);
+                var dataStore = new GxDataStore(target, (string)d.Attribute("name"), (int)dbms);
                 ReadProperties(d, dataStore.Properties);
                 target.Parts.Get<DataStoresPart>().DataStores.Add(dataStore);
             }

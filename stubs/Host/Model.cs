@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Jalnora.Common.Properties;
+using Jalnora.Architecture.Common;
+using Jalnora.Architecture.Common.Descriptors;
 using Jalnora.Genexus.Common.Entities;
 
 namespace Jalnora.Architecture.Common.Objects
@@ -49,12 +51,12 @@ namespace Jalnora.Architecture.Common.Objects
     }
 
     /// <summary>Anything the knowledge base stores: it has a key and a property bag.</summary>
-    public abstract partial class Entity : PropertyManager
+    public abstract partial class Entity : Jalnora.Udm.Framework.Entity
     {
         private static int lastId;
         private static readonly Regex NameRegEx = new Regex(@"^[A-Za-z_][A-Za-z0-9_]*$");
 
-        protected Entity(string definitionKey) : base(null, definitionKey)
+        protected Entity(string definitionKey) : base(definitionKey)
         {
             Owner = this;
             Id = System.Threading.Interlocked.Increment(ref lastId);
@@ -88,6 +90,7 @@ namespace Jalnora.Architecture.Common.Objects
         public IList<KBVersion> Versions => versions;
         public KBVersion ActiveVersion { get; set; }
         public KBModel DesignModel => ActiveVersion?.Model;
+        public KBEnvironment Environment => ActiveVersion?.Environment;
 
         public KBVersion AddVersion(string name, KBVersion parent)
         {
@@ -122,10 +125,9 @@ namespace Jalnora.Architecture.Common.Objects
     }
 
     /// <summary>Where a knowledge base is opened from.</summary>
-    public class ConnectionInfo
+    public partial class ConnectionInfo
     {
         public ConnectionInfo(string directory) { Directory = directory; }
-        public string Directory { get; }
     }
 
     /// <summary>A version of the knowledge base: a design model and its environments.</summary>
@@ -218,7 +220,7 @@ namespace Jalnora.Architecture.Common.Objects
                     yield return new EntityReference(obj, entity);
         }
 
-        public void Save() { }
+        public override void Save() { }
     }
 
     /// <summary>A reference from one entity to another.</summary>
@@ -243,18 +245,6 @@ namespace Jalnora.Architecture.Common.Objects
         }
     }
 
-    public enum ModuleAssociation { None, Optional, Required }
-
-    /// <summary>What the host knows of a kind of object.</summary>
-    public class KBObjectDescriptor
-    {
-        public KBObjectDescriptor(Type type, ModuleAssociation moduleAssociation) { Type = type; ModuleAssociation = moduleAssociation; }
-        public Type Type { get; }
-        public string Name => Type.Name;
-        public Guid Id => Type.GUID;
-        public ModuleAssociation ModuleAssociation { get; }
-    }
-
     /// <summary>An object of the knowledge base: a named entity in a module, with parts.</summary>
     public abstract partial class KBObject : Entity
     {
@@ -266,29 +256,54 @@ namespace Jalnora.Architecture.Common.Objects
         }
 
         public KBModel Model { get; internal set; }
-        public string Name { get; set; }
         public string Description { get; set; }
         public Module Module { get; set; }
         public KBObject Parent { get; set; }
         public KBObjectPartCollection Parts { get; }
         public bool IsSaved => Model.Objects.Contains(this);
-        public virtual KBObjectDescriptor TypeDescriptor => new KBObjectDescriptor(GetType(), ModuleAssociation.Required);
+        public virtual KBObjectDescriptor TypeDescriptor => KBObjectDescriptor.Get(GetType());
+        public KnowledgeBase KB => Model.KB;
         public QualifiedName QualifiedName => new QualifiedName(Module, Name);
         public string QualifiedNameString => QualifiedName.ToString();
 
         /// <summary>Stores the object in its model, after the host's save events.</summary>
-        public virtual void Save()
+        public override void Save()
         {
             if (Module == null && TypeDescriptor.ModuleAssociation == ModuleAssociation.Required && !(this is Module))
                 Module = Module.GetRoot(Model);
             KBObjectEvents.RaiseBeforeSave(this);
             Model.Store(this);
+            MarkSaved();
             KBObjectEvents.RaiseAfterSave(this);
         }
 
         public virtual void Delete() { Model.Remove(this); KBObjectEvents.RaiseAfterDelete(this); }
 
-        public IEnumerable<PropDefinition> GetPropertiesDefinition() => PropertiesDefinitions.All(DefinitionKey);
+        public IEnumerable<PropDefinition> GetPropertiesDefinition() { EnsureTypeDefinition(); return PropertiesDefinitions.All(DefinitionKey); }
+
+        private static readonly HashSet<Type> extendedTypes = new HashSet<Type>();
+
+        /// <summary>
+        /// The first time an object of a kind is asked for a property definition, the kind's
+        /// definition is built: the common properties, then what the kind adds.
+        /// </summary>
+        private void EnsureTypeDefinition()
+        {
+            lock (extendedTypes)
+            {
+                if (!extendedTypes.Add(GetType())) return;
+            }
+            var definition = new PropertiesDefinition(DefinitionKey);
+            definition.Add(new PropDefinition("Name", typeof(string)));
+            definition.Add(new PropDefinition("Description", typeof(string)));
+            definition.Add(new PropDefinition("FullyQualifiedName", typeof(string)));
+            ExtendObjectPropertyDefinition(definition);
+            PropertiesDefinitions.Register(DefinitionKey, definition);
+        }
+
+        protected virtual void ExtendObjectPropertyDefinition(PropertiesDefinition propDefinition) { }
+
+        public override PropDefinition GetPropertyDefinition(string name) { EnsureTypeDefinition(); return base.GetPropertyDefinition(name); }
         public void ResetProperty(string name) => ResetPropertyValue(name);
         public IEnumerable<EntityReference> GetReferencesTo() => Model.GetReferencesTo(this);
 

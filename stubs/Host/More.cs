@@ -47,10 +47,13 @@ namespace Jalnora.Architecture.Common.Packages
     /// <summary>A package the host loads: it registers property definitions when initialized.</summary>
     public abstract partial class AbstractPackage : IGxPackage
     {
-        public abstract Guid Id { get; }
-        public abstract string Name { get; }
+        public virtual Guid Id => GetType().GUID;
+        public virtual string Name => GetType().Name;
         public virtual void Initialize(Jalnora.Architecture.Common.Services.IGxServiceProvider services) { }
         public void AddPropertiesDefinition(string key, PropertiesDefinition definition) => PropertiesDefinitions.Register(key, definition);
+
+        /// <summary>Registers an object kind the package defines; the host then knows its descriptor.</summary>
+        public void AddObjectType<T>() where T : KBObject => Jalnora.Architecture.Common.Descriptors.KBObjectDescriptor.Get(typeof(T));
     }
 }
 

@@ -15,6 +15,7 @@ namespace Jalnora.Common.Properties
     public partial interface IReadOnlyResolver { bool IsReadOnly(IPropertyBag properties); }
     public partial interface IValuesResolver { IEnumerable<ValuesItem> GetValues(IPropertyBag properties); }
 
+
     /// <summary>Called by the bag after a property with this handler was set.</summary>
     public interface IAfterSetValueHandler { void OnAfterResetValueHandler(IPropertyBag properties, PropertyValueChangedArgs e); }
 
@@ -41,7 +42,7 @@ namespace Jalnora.Common.Properties
         public string Category { get; set; }
         public string Description { get; set; }
         public object DefaultValue { get; set; }
-        public List<IResolver> Resolvers { get; } = new List<IResolver>();
+        public List<object> Resolvers { get; } = new List<object>();
 
         public List<IAfterSetValueHandler> AfterSetValueHandlers { get; } = new List<IAfterSetValueHandler>();
 
@@ -128,7 +129,7 @@ namespace Jalnora.Common.Properties
 
         public void AddDefinition(PropDefinition definition) { local[definition.Name] = definition; }
 
-        public PropDefinition GetPropertyDefinition(string name)
+        public virtual PropDefinition GetPropertyDefinition(string name)
         {
             if (local.TryGetValue(name, out var d)) return d;
             return PropertiesDefinitions.Find(DefinitionKey, name);
@@ -145,7 +146,7 @@ namespace Jalnora.Common.Properties
 
         public T GetPropertyValue<T>(string name) => Convert<T>(GetPropertyValue(name));
 
-        public void SetPropertyValue(string name, object value)
+        public virtual void SetPropertyValue(string name, object value)
         {
             object old = GetPropertyValue(name);
             values[name] = value;
@@ -183,67 +184,4 @@ namespace Jalnora.Common.Properties
         public PropertyManager(object owner, string definitionKey) : base(definitionKey) { Owner = owner; }
     }
 
-    /// <summary>
-    /// A typed property. Its name is the class name without the "Property" suffix; resolvers are the
-    /// nested classes of the concrete class that implement a resolver interface.
-    /// </summary>
-    public class Property<T>
-    {
-        protected Property() : this(null) { }
-
-        protected Property(string name, string displayName) : this(name) { Definition.DisplayName = displayName; }
-
-        protected Property(string name)
-        {
-            string className = GetType().Name;
-            if (name == null)
-                name = className.EndsWith("Property") && className.Length > "Property".Length ? className.Substring(0, className.Length - "Property".Length) : className;
-            Definition = new PropDefinition(name, typeof(T), null, null, PropDefinition.DefaultOf(typeof(T)));
-            foreach (Type nested in GetType().GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                if (nested.IsAbstract || nested.ContainsGenericParameters || nested.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
-                    continue;
-                if (typeof(IResolver).IsAssignableFrom(nested))
-                    Definition.Resolvers.Add((IResolver)Activator.CreateInstance(nested, true));
-                if (typeof(IAfterSetValueHandler).IsAssignableFrom(nested))
-                    Definition.AfterSetValueHandlers.Add((IAfterSetValueHandler)Activator.CreateInstance(nested, true));
-            }
-        }
-
-        public PropDefinition Definition { get; }
-        public string Name => Definition.Name;
-        public string DisplayName => Definition.DisplayName;
-        public Type Type => typeof(T);
-
-        public virtual T GetValue(IPropertyBag kbobject)
-        {
-            if (kbobject.GetPropertyDefinition(Name) == null && kbobject.IsPropertyDefault(Name))
-                return PropertiesObject.Convert<T>(Definition.GetDefaultValue(kbobject));
-            return kbobject.GetPropertyValue<T>(Name);
-        }
-
-        public virtual void SetValue(IPropertyBag kbobject, T value)
-        {
-            kbobject.SetPropertyValue(Name, value);
-        }
-
-        public void SetValueSilent(IPropertyBag kbobject, T value) { kbobject.SilentSetPropertyValue(Name, value); }
-        public bool IsDefault(IPropertyBag kbobject) => kbobject.IsPropertyDefault(Name);
-        public void Reset(IPropertyBag kbobject) { kbobject.ResetPropertyValue(Name); }
-        public virtual bool IsVisible(IPropertyBag properties) => Definition.IsVisible(properties);
-
-        /// <summary>The resolver that decides whether the property shows; always visible when none is given.</summary>
-        public IVisibleResolver VisibleResolver
-        {
-            get => Definition.Resolvers.OfType<IVisibleResolver>().FirstOrDefault() ?? new AlwaysVisible();
-            set { Definition.Resolvers.RemoveAll(r => r is IVisibleResolver); if (value != null) Definition.Resolvers.Add(value); }
-        }
-
-        private class AlwaysVisible : IVisibleResolver
-        {
-            public string[] GetDependencies() => new string[0];
-            public bool IsVisible(IPropertyBag properties) => true;
-        }
-        public string GetStringValue(XmlNode node) => node?.InnerText;
-    }
 }

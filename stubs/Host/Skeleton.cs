@@ -39,7 +39,7 @@ namespace Jalnora.Common.Properties
     public partial interface IVisibleResolver : IResolver { }
     public partial interface IValidResolver : IResolver { }
     public partial interface IReadOnlyResolver : IResolver { }
-    public partial interface IValuesResolver : IResolver { }
+    public partial interface IValuesResolver { }
     public partial class ValuesItem { }
 }
 namespace Jalnora.Genexus.Common

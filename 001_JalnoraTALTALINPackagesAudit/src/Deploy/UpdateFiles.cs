@@ -1,7 +1,7 @@
 using System;
 using Jalnora.Architecture.Common.Objects;
 using System.Collections.Generic;
-using Constants;
+using static Jalnora.TALTALIN.Packages.Audit.Constants;
 using LanviRa.Utils;
 using Jalnora.Common.Properties;
 using Jalnora.Genexus.Common.Objects;
@@ -11,7 +11,7 @@ using File = System.IO.File;
 using Path = System.IO.Path;
 using Jalnora.Genexus.Common.CustomTypes;
 using System.Runtime.CompilerServices;
-using Resources = Jalnora.TALTALIN.Packages.Audit.Properties.Resources;
+using Resources = Jalnora.TALTALIN.Packages.Audit.Resources;
 
 namespace Jalnora.TALTALIN.Packages.Audit.Deploy
 {
@@ -54,7 +54,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Deploy
 				deployCategory.Name = deploymentUnitName;
 			}
 
-			string environmentName = model.KB.GetActiveEnvironment().TargetName.CleanObjectName();
+			string environmentName = LanviRa.Utils.KnowledgeBase.GetActiveEnvironment(model.KB).TargetName.CleanObjectName();
 
 			// Members are rebuilt from scratch on each call, so tables or operations that are no
 			// longer audited drop out of the unit. The main procedure goes first and is followed
@@ -106,7 +106,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Deploy
 		{
 			bool updated = true;
 			string filesFolder;
-			var activeEnvironment = model.KB.GetActiveEnvironment();
+			var activeEnvironment = LanviRa.Utils.KnowledgeBase.GetActiveEnvironment(model.KB);
 			filesFolder = activeEnvironment.TargetName.CleanObjectName();
 			GeneratedLanguage generatedLanguage = activeEnvironment.TargetModel.GetPropertyValue<GeneratedLanguage>("GeneratedLanguage");
 

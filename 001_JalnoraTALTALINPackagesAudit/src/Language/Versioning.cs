@@ -4,6 +4,8 @@ namespace Jalnora.TALTALIN.Packages.Audit.Language
 {
 	public class Versioning : LanviRa.Utils.Language.Versioning
 	{
+		public static readonly Versioning Instance;
+
 		protected override String GetLanguageExportFilename(String languageName)
 		{
 			// Without the designer add-in, "Spanish" becomes m_exportsPath\SpanishNoTools.xpz.

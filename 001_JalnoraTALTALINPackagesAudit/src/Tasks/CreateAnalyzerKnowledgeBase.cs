@@ -5,7 +5,6 @@ namespace Jalnora.TALTALIN.Packages.Audit.Tasks
 	using System.IO;
 	using Jalnora.Architecture.Common.Objects;
 	using Jalnora.Architecture.Common.Services;
-	using Jalnora.Architecture.Common.Templates.Definition;
 	using Jalnora.Architecture.UI.Framework.Services;
 	using Jalnora.Common.Helpers.Generics;
 	using Jalnora.Common.Helpers.IO;
@@ -18,7 +17,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Tasks
 
 		public override bool					Execute(KBModel designModel)
 		{
-			KnowledgeBase	kb;
+			Jalnora.Architecture.Common.Objects.KnowledgeBase	kb;
 			Setup.KbInformation	kbInfo;
 
 			TALTALINOutput.StartNestedSection("Create Analyzer Knowledge Base");
@@ -40,7 +39,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Tasks
 				// to write into.
 				FileUtils.CreateDirectory(kbInfo.CreateOptions.ConnectionInfo.Directory);
 
-				kb = KnowledgeBase.Create(kbInfo.CreateOptions.ConnectionInfo, template);
+				kb = Jalnora.Architecture.Common.Objects.KnowledgeBase.Create(kbInfo.CreateOptions.ConnectionInfo, template);
 
 				if (kb != null)
 				{

@@ -2,7 +2,6 @@ using Jalnora.Architecture.Common.Location;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Common.Diagnostics;
 using Jalnora.Genexus.Common.Objects;
-using Jalnora.Udm.Framework;
 using LanviRa.Utils;
 using System;
 using System.Collections.Generic;
@@ -133,12 +132,12 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             rebuildEnabled = (bool)parameters[6];
 
             outputWindow = "Build";
-            K2BOutput.Clear(outputWindow);
-            K2BOutput.StartCapture(outputWindow);
+            TALTALINOutput.Clear(outputWindow);
+            TALTALINOutput.StartCapture(outputWindow);
             AnalyzeChanges(designModel, prodModel, outputWindow, out changes);
             // Messages are captured during analysis so they can be shown again in the default
             // window if the reorganization is run.
-            analysisMessages = (OutputMessages)K2BOutput.EndCapture();
+            analysisMessages = (OutputMessages)TALTALINOutput.EndCapture();
 
             // Changes are only generated when the analysis found at least one. Otherwise the
             // method returns false and nothing is written or run.
@@ -148,13 +147,13 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                 changes.ReorganizationProcedure = reorganizationProc;
                 changes.ReorganizeMetadataProc = reorganizeMetadataProc;
                 changes.RebuildEnabled = rebuildEnabled;
-                doAudit = GenerateChanges(changes, designModel, prodModel, (AuditDBMS)Context.AuditDBMS, Jalnora.K2BAudit.Entities.Settings.Instance, this);
+                doAudit = GenerateChanges(changes, designModel, prodModel, (AuditDBMS)Context.AuditDBMS, Jalnora.TALTALINAudit.Entities.Settings.Instance, this);
                 if (doAudit && run)
                 {
-                    if (ExecuteCreateTriggersCodeProperty.Instance.GetValue(Jalnora.K2BAudit.Entities.Settings.Instance))
+                    if (ExecuteCreateTriggersCodeProperty.Instance.GetValue(Jalnora.TALTALINAudit.Entities.Settings.Instance))
                     {
-                        K2BOutput.Clear(K2BOutput.DefaultWindow);
-                        K2BOutput.Messages(analysisMessages, K2BOutput.DefaultWindow);
+                        TALTALINOutput.Clear(TALTALINOutput.DefaultWindow);
+                        TALTALINOutput.Messages(analysisMessages, TALTALINOutput.DefaultWindow);
                         // Renames and attribute name or type changes make this flag true. The
                         // audit reorganization is then not run, and an error is reported, because
                         // the database itself has to be reorganized first.
@@ -163,7 +162,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                             Procedure reorganization;
 
                             reorganization = KBObjectUtils.Get<Procedure>(designModel, LanviRa.Utils.CommonObjects.ReorganizationProc, null);
-                            K2BOutput.Error("K2B Audit impact analysis cannot be executed as a database reorganization is required. Execute the database reorganization and then the " + LanviRa.Utils.CommonObjects.ReorganizationProc.QualifiedNameStr + " program.", new KBObjectPosition(reorganization == null ? null : reorganization.ProcedurePart), null);
+                            TALTALINOutput.Error("K2B Audit impact analysis cannot be executed as a database reorganization is required. Execute the database reorganization and then the " + LanviRa.Utils.CommonObjects.ReorganizationProc.QualifiedNameStr + " program.", new KBObjectPosition(reorganization == null ? null : reorganization.ProcedurePart), null);
                         }
                         else
                         {
@@ -172,7 +171,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                     }
                     else
                     {
-                        K2BOutput.Warning("K2B Audit triggers impact analysis code generated. It was NOT executed as stated by the value of " + ExecuteCreateTriggersCodeProperty.Instance.DisplayName + ".", new KBObjectPropertyPosition(Jalnora.K2BAudit.Entities.Settings.Instance, ExecuteCreateTriggersCodeProperty.Instance.Name), outputWindow);
+                        TALTALINOutput.Warning("K2B Audit triggers impact analysis code generated. It was NOT executed as stated by the value of " + ExecuteCreateTriggersCodeProperty.Instance.DisplayName + ".", new KBObjectPropertyPosition(Jalnora.TALTALINAudit.Entities.Settings.Instance, ExecuteCreateTriggersCodeProperty.Instance.Name), outputWindow);
                     }
                 }
             }
@@ -211,16 +210,16 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             KBModel model;
 
             outputWindow = "Build";
-            K2BOutput.CurrentWindow = outputWindow;
+            TALTALINOutput.CurrentWindow = outputWindow;
             model = designModel;
             if (!Enabled)
             {
                 return false;
             }
 
-            if (Jalnora.K2BAudit.Entities.Settings.Instance.NeedsMigration || Jalnora.K2BAudit.Entities.Settings.Instance.NeedsUpgrade)
+            if (Jalnora.TALTALINAudit.Entities.Settings.Instance.NeedsMigration || Jalnora.TALTALINAudit.Entities.Settings.Instance.NeedsUpgrade)
             {
-                K2BOutput.Warning("K2B Audit impact analysis not executed. Version migration or upgrade is pending.", outputWindow);
+                TALTALINOutput.Warning("K2B Audit impact analysis not executed. Version migration or upgrade is pending.", outputWindow);
                 return false;
             }
 
@@ -245,15 +244,15 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
 
             // If production has no audit yet, there is nothing to compare, so the full create path
             // is used.
-            if (!Utils.IsAudited(Jalnora.K2BAudit.Entities.Settings.Get(prodModel)))
+            if (!Utils.IsAudited(Jalnora.TALTALINAudit.Entities.Settings.Get(prodModel)))
             {
                 callingEvent = CallingEvent.AfterCreate;
             }
 
-            K2BOutput.Message(
+            TALTALINOutput.Message(
                 "K2B Audit impact analysis automatically executed as stated by the value of '" +
                 ExecuteImpactAnalysisOnBuild.Instance.DisplayName + "' property",
-                new KBObjectPropertyPosition(Jalnora.K2BAudit.Entities.Settings.Instance,
+                new KBObjectPropertyPosition(Jalnora.TALTALINAudit.Entities.Settings.Instance,
                     ExecuteImpactAnalysisOnBuild.Instance.Name), outputWindow);
             // State is reset to None before generating. It stays None if nothing is generated.
             ImpactAnalysisState.Instance.Reset(designModel);
@@ -313,8 +312,8 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                     // The state is still treated as handled and true is returned.
                     if (Utils.IsAuditedOrLoggedKb && string.IsNullOrEmpty(AuditAnalyzerKbDirectoryProperty.GetStringValue()))
                     {
-                        K2BOutput.Warning(string.Format("Cannot run {0} yet. The {1} does not exist (property '{2}' is empty). Choose the {3}/Create audit triggers menu option or create it manually.",
-                            LanviRa.Utils.CommonObjects.CreateAuditTriggersMain, "Analyzer Knowledge Base", AuditAnalyzerKbDirectoryProperty.Instance.DisplayName, "K2B Audit"), K2BOutput.CurrentWindow);
+                        TALTALINOutput.Warning(string.Format("Cannot run {0} yet. The {1} does not exist (property '{2}' is empty). Choose the {3}/Create audit triggers menu option or create it manually.",
+                            LanviRa.Utils.CommonObjects.CreateAuditTriggersMain, "Analyzer Knowledge Base", AuditAnalyzerKbDirectoryProperty.Instance.DisplayName, "K2B Audit"), TALTALINOutput.CurrentWindow);
                     }
                     else
                     {
@@ -426,11 +425,11 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
         private bool Generate(KBModel designModel, KBModel prodModel, Threading thread = null)
         {
             AuditDBMS currentPlatform;
-            Jalnora.K2BAudit.Entities.Settings settings;
+            Jalnora.TALTALINAudit.Entities.Settings settings;
             Data changes;
 
             currentPlatform = (AuditDBMS)Context.AuditDBMS;
-            settings = Jalnora.K2BAudit.Entities.Settings.Instance;
+            settings = Jalnora.TALTALINAudit.Entities.Settings.Instance;
             AnalyzeChanges(designModel, prodModel, "Build", out changes);
             changes.ReorganizationProcedure = LanviRa.Utils.CommonObjects.ReorganizationProc;
             changes.ReorganizeMetadataProc = LanviRa.Utils.CommonObjects.ReorganizeMetadataProc;
@@ -445,14 +444,14 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
         /// Generates the reorganization procedures and scripts for the given changes.
         /// </summary>
         private bool GenerateChanges(Data changes, KBModel designModel, KBModel prodModel, AuditDBMS currentPlatform,
-            Jalnora.K2BAudit.Entities.Settings settings, Threading thread = null)
+            Jalnora.TALTALINAudit.Entities.Settings settings, Threading thread = null)
         {
             string designModelName, prodModelName;
             string[] comments;
             bool doAudit;
 
             GetAnalyzedModelsNames(designModel, prodModel, out designModelName, out prodModelName);
-            K2BOutput.StartSection("Generating reorganization code for changes in K2B Audit definitions from '" + prodModelName + "' to '" + designModelName + "'", "Build");
+            TALTALINOutput.StartSection("Generating reorganization code for changes in K2B Audit definitions from '" + prodModelName + "' to '" + designModelName + "'", "Build");
             comments = new string[]
             {
                 "DBMS " + currentPlatform.Description,
@@ -477,7 +476,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             // code is generated, so that code can still refer to the production table and
             // transaction.
             RemoveSourcesNoLongerNeeded(GenerateToModel, changes, currentPlatform, settings);
-            K2BOutput.EndSection();
+            TALTALINOutput.EndSection();
             return doAudit;
         }
 
@@ -541,13 +540,13 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
 
             changes = new Data();
             GetAnalyzedModelsNames(designModel, prodModel, out designModelName, out prodModelName);
-            K2BOutput.StartSection("Analyze changes in K2B Audit definitions from '" + prodModelName + "' to '" + designModelName + "'", outputWindow);
+            TALTALINOutput.StartSection("Analyze changes in K2B Audit definitions from '" + prodModelName + "' to '" + designModelName + "'", outputWindow);
             // The authorization check uses the current context model, not the two models being
             // compared. On failure, changes stays empty, so callers see that no reorganization is
             // required.
             if (!Package.CheckAuthorization(AuditGenerator.TransactionsToAudit(LanviRa.Utils.Context.Model), out authorizationMessage))
             {
-                K2BOutput.Error(authorizationMessage, outputWindow);
+                TALTALINOutput.Error(authorizationMessage, outputWindow);
                 return;
             }
 
@@ -579,11 +578,11 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                     }
                     else
                     {
-                        K2BAuditHelpers.AuditAttributeCollection prodAtts;
-                        K2BAuditHelpers.AuditAttributeCollection designAtts;
+                        TALTALINAuditHelpers.AuditAttributeCollection prodAtts;
+                        TALTALINAuditHelpers.AuditAttributeCollection designAtts;
 
-                        prodAtts = K2BAuditHelpers.GetAuditableAttributes(prodTransaction, prodTable);
-                        designAtts = K2BAuditHelpers.GetAuditableAttributes(designTransaction, designTable);
+                        prodAtts = TALTALINAuditHelpers.GetAuditableAttributes(prodTransaction, prodTable);
+                        designAtts = TALTALINAuditHelpers.GetAuditableAttributes(designTransaction, designTable);
                         // Checks are ordered from broadest to narrowest. A table gets at most one
                         // of attribute-set change, name/type change, or per-mode trigger changes.
                         // Per-mode changes are only looked at when the attributes are unchanged,
@@ -640,9 +639,9 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
 
             if (!changes.AuditReorganizationRequired)
             {
-                K2BOutput.Message("No changes in K2B Audit triggers found.");
+                TALTALINOutput.Message("No changes in K2B Audit triggers found.");
             }
-            K2BOutput.EndSection();
+            TALTALINOutput.EndSection();
         }
 
         /// <summary>
@@ -651,11 +650,11 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
         /// <param name="prodAtts">List of attributes in production</param>
         /// <param name="designAtts">List of attributes in design</param>
         /// <returns>true if names or types changed in at least one attribute</returns>
-        private static bool NamesOrTypesChanged(K2BAuditHelpers.AuditAttributeCollection prodAtts, K2BAuditHelpers.AuditAttributeCollection designAtts)
+        private static bool NamesOrTypesChanged(TALTALINAuditHelpers.AuditAttributeCollection prodAtts, TALTALINAuditHelpers.AuditAttributeCollection designAtts)
         {
             foreach (var prodAtt in prodAtts)
             {
-                K2BAuditHelpers.AuditAttribute designAtt;
+                TALTALINAuditHelpers.AuditAttribute designAtt;
 
                 // Attributes are paired by id, so a renamed attribute still pairs and is caught by
                 // the name comparison. A production attribute with no design counterpart also
@@ -705,7 +704,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
         /// <summary>
         /// Generates a script file with the trigger changes
         /// </summary>
-        private static bool UpdateReorganizationScript(KBModel model, AuditDBMS currentPlatform, Jalnora.K2BAudit.Entities.Settings settings, Data changes,
+        private static bool UpdateReorganizationScript(KBModel model, AuditDBMS currentPlatform, Jalnora.TALTALINAudit.Entities.Settings settings, Data changes,
             string[] comments)
         {
             bool doAudit = false;
@@ -717,7 +716,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                         Path.Combine(
                             BasicObjects.GetScriptsFileFullDirectory(changes.TargetModule),
                             "K2BAuditReorganization.sql");
-                    K2BOutput.Message("Generating " + reorgSct + " ...");
+                    TALTALINOutput.Message("Generating " + reorgSct + " ...");
                     // The file is overwritten on every run. If an exception happens partway
                     // through, the writer is not closed, the error is logged, and false is
                     // returned.
@@ -800,7 +799,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                 }
                 catch (Exception ex)
                 {
-                    K2BOutput.Error(ex);
+                    TALTALINOutput.Error(ex);
                 }
             }
 
@@ -810,7 +809,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
         /// <summary>
         /// Updates the audit reorganization procedure
         /// </summary>
-        private bool UpdateReorganizationProcedure(AuditDBMS currentPlatform, Jalnora.K2BAudit.Entities.Settings settings, 
+        private bool UpdateReorganizationProcedure(AuditDBMS currentPlatform, Jalnora.TALTALINAudit.Entities.Settings settings, 
             Data changes, string[] comments)
         {
             bool doAudit;
@@ -822,11 +821,11 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             // The procedure is always made a main program with internal call protocol, even when
             // there are no changes and it is not saved here.
             LanviRa.Utils.PropertiesDefinition.MainObjectProperty.Instance.SetValue(reorgProc, true);
-            LanviRa.Utils.PropertiesDefinition.CallProtocolProperty.Instance.SetValue(reorgProc, Jalnora.Genexus.Common.Properties.PRC.CallProtocol_Enum.Internal);
+            LanviRa.Utils.PropertiesDefinition.CallProtocolProperty.Instance.SetValue(reorgProc, Jalnora.Genexus.Common.Properties.PRC.CallProtocol_Enum.INTERNAL);
             doAudit = false;
             if (changes.Count > 0)
             {
-                K2BOutput.Message("Generating " + changes.ReorganizationProcedure.QualifiedNameStr + " ...");
+                TALTALINOutput.Message("Generating " + changes.ReorganizationProcedure.QualifiedNameStr + " ...");
                 try
                 {
                     Source reorgSource;
@@ -845,7 +844,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
 
                     // DatastoreDbms is assigned first, because every generated ExecuteSQL call
                     // passes it.
-                    reorgSource.AssignVariable(DatastoreDbmsVar, string.Format("{0}({1}())", DatastoreDbmsProc.QualifiedName, LanviRa.Utils.CommonObjects.K2BAuditDatastoreNameProcedure.QualifiedName));
+                    reorgSource.AssignVariable(DatastoreDbmsVar, string.Format("{0}({1}())", DatastoreDbmsProc.QualifiedName, LanviRa.Utils.CommonObjects.TALTALINAuditDatastoreNameProcedure.QualifiedName));
 
                     // The changes are split in subroutines to avoid one big block of code
                     count = 0;
@@ -975,7 +974,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                 }
                 catch (Exception ex)
                 {
-                    K2BOutput.Error(ex);
+                    TALTALINOutput.Error(ex);
                 }
             }
 
@@ -985,18 +984,18 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
         /// <summary>
         /// Updates the metadata reorganization procedure, calling the table metadata procedures of the affected tables.
         /// </summary>
-        private static bool UpdateReorganizeMetadataProcedure(KBModel model, Jalnora.K2BAudit.Entities.Settings settings, Data changes, string[] comments)
+        private static bool UpdateReorganizeMetadataProcedure(KBModel model, Jalnora.TALTALINAudit.Entities.Settings settings, Data changes, string[] comments)
         {
             bool doAudit;
             Procedure proc;
 
             proc = KBObjectUtils.Get<Procedure>(model, changes.ReorganizeMetadataProc, null);
             LanviRa.Utils.PropertiesDefinition.MainObjectProperty.Instance.SetValue(proc, true);
-            LanviRa.Utils.PropertiesDefinition.CallProtocolProperty.Instance.SetValue(proc, Jalnora.Genexus.Common.Properties.PRC.CallProtocol_Enum.Internal);
+            LanviRa.Utils.PropertiesDefinition.CallProtocolProperty.Instance.SetValue(proc, Jalnora.Genexus.Common.Properties.PRC.CallProtocol_Enum.INTERNAL);
             doAudit = false;
             if (changes.Count > 0)
             {
-                K2BOutput.Message("Generating " + proc.QualifiedNameString + " ...");
+                TALTALINOutput.Message("Generating " + proc.QualifiedNameString + " ...");
                 try
                 {
                     Source metadataSource;
@@ -1057,7 +1056,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                 }
                 catch (Exception ex)
                 {
-                    K2BOutput.Error(ex);
+                    TALTALINOutput.Error(ex);
                 }
             }
 
@@ -1072,7 +1071,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
         /// <param name="currentPlatform">DBMS from audit point of view</param>
         /// <param name="settings">audit settings</param>
         private static void RemoveSourcesNoLongerNeeded(KBModel model, Data changes, AuditDBMS currentPlatform,
-            Jalnora.K2BAudit.Entities.Settings settings)
+            Jalnora.TALTALINAudit.Entities.Settings settings)
         {
             foreach (var change in changes.Items)
             {
@@ -1081,12 +1080,12 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                     
                 if ((tableDeletedFromAudited = change as TableNoLongerAudited) != null)
                 {
-                    K2BOutput.Message(string.Format("Removing triggers sources for table {0}.", tableDeletedFromAudited.Table.QualifiedName));
+                    TALTALINOutput.Message(string.Format("Removing triggers sources for table {0}.", tableDeletedFromAudited.Table.QualifiedName));
                     ReorganizeAudit.RemoveTableTriggersSources(model, tableDeletedFromAudited.Table, tableDeletedFromAudited.Transaction, changes.TargetModule, currentPlatform, settings);
                 }
                 else if ((renamedTable = change as TableRenamed) != null)
                 {
-                    K2BOutput.Message(string.Format("Removing triggers sources for table {0}.", renamedTable.ProdTable.QualifiedName));
+                    TALTALINOutput.Message(string.Format("Removing triggers sources for table {0}.", renamedTable.ProdTable.QualifiedName));
                     ReorganizeAudit.RemoveTableTriggersSources(model, renamedTable.ProdTable, renamedTable.ProdTransaction, changes.TargetModule, currentPlatform, settings);
                 }
             }
@@ -1115,11 +1114,11 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             Constants.AUDIT_PROC_DBMS_OPERATION_VALUES mode)
         {
             string qualifiedName;
-            K2BAuditHelpers.AuditAttributeCollection auditableAttributes;
+            TALTALINAuditHelpers.AuditAttributeCollection auditableAttributes;
             string createTrigger;
             
             qualifiedName = currentPlatform.TriggerQualifiedName(table, mode);
-            auditableAttributes = K2BAuditHelpers.GetAuditableAttributes(trn, table);
+            auditableAttributes = TALTALINAuditHelpers.GetAuditableAttributes(trn, table);
             createTrigger = currentPlatform.CreateTriggerStatement(qualifiedName, trn, table, mode, currentPlatform.GetConditions(trn, mode, auditableAttributes), auditableAttributes);
             reorgFile.WriteLine(createTrigger);
             // Each statement is followed by the platform batch delimiter, so the script can run as
@@ -1145,7 +1144,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
         /// Adds the call to the table metadata procedure and the code for all the triggers of a table
         /// </summary>
         private void AddTriggers(KBModel model, Source reorgSource, Transaction trn, Table table, Module module, 
-            Jalnora.K2BAudit.Entities.Settings settings, AuditDBMS currentPlatform)
+            Jalnora.TALTALINAudit.Entities.Settings settings, AuditDBMS currentPlatform)
         {
             KBObject parent;
 
@@ -1171,11 +1170,11 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             Constants.AUDIT_PROC_DBMS_OPERATION_VALUES mode)
         {
             String qualifiedName;
-            K2BAuditHelpers.AuditAttributeCollection auditableAttributes;
+            TALTALINAuditHelpers.AuditAttributeCollection auditableAttributes;
             String createTrigger;
 
             qualifiedName = currentPlatform.TriggerQualifiedName(table, mode);
-            auditableAttributes = K2BAuditHelpers.GetAuditableAttributes(trn, table);
+            auditableAttributes = TALTALINAuditHelpers.GetAuditableAttributes(trn, table);
             createTrigger = currentPlatform.CreateTriggerStatement(qualifiedName, trn, table, mode, currentPlatform.GetConditions(trn, mode, auditableAttributes), auditableAttributes);
             reorgSource.AssignStringWithNewlinesToVariable(SqlCmdVar, createTrigger);
             reorgSource.Call(LanviRa.Utils.CommonObjects.ExecuteSQL, new string[] { DatastoreDbmsVar.Name, SqlCmdVar.Name });
@@ -1299,12 +1298,24 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
         {
             public readonly Transaction Transaction;
             public readonly Table Table;
+
+            public TableNoLongerAudited(Transaction transaction, Table table)
+            {
+                Transaction = transaction;
+                Table = table;
+            }
         }
 
         public partial class TableStartedToBeAudited : Change
         {
             public readonly Transaction Transaction;
             public readonly Table Table;
+
+            public TableStartedToBeAudited(Transaction transaction, Table table)
+            {
+                Transaction = transaction;
+                Table = table;
+            }
         }
 
         public partial class AuditModeEnabled : Change
@@ -1312,6 +1323,13 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             public readonly Transaction Transaction;
             public readonly Table Table;
             public readonly Constants.AUDIT_PROC_DBMS_OPERATION_VALUES Mode;
+
+            public AuditModeEnabled(Transaction transaction, Table table, Constants.AUDIT_PROC_DBMS_OPERATION_VALUES mode)
+            {
+                Transaction = transaction;
+                Table = table;
+                Mode = mode;
+            }
 
             /// <summary>
             /// Only the trigger for one mode changes, so the rebuild objects stay valid.
@@ -1331,6 +1349,13 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             public readonly Table Table;
             public readonly Constants.AUDIT_PROC_DBMS_OPERATION_VALUES Mode;
 
+            public AuditModeDisabled(Transaction transaction, Table table, Constants.AUDIT_PROC_DBMS_OPERATION_VALUES mode)
+            {
+                Transaction = transaction;
+                Table = table;
+                Mode = mode;
+            }
+
             public override bool RebuildRequired
             {
                 get
@@ -1345,6 +1370,13 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             public readonly Transaction Transaction;
             public readonly Table Table;
             public readonly Constants.AUDIT_PROC_DBMS_OPERATION_VALUES Mode;
+
+            public AuditConditionChanged(Transaction transaction, Table table, Constants.AUDIT_PROC_DBMS_OPERATION_VALUES mode)
+            {
+                Transaction = transaction;
+                Table = table;
+                Mode = mode;
+            }
 
             public override bool RebuildRequired
             {
@@ -1363,6 +1395,18 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             public readonly Table DesignTable;
 
             /// <summary>
+            /// Sets the compared transactions and tables without a message; the public
+            /// constructors of this class and of AttributeNameOrDatatypeChanged report the change.
+            /// </summary>
+            protected AttributesAddedOrRemovedFromAudit(int silent, Transaction prodTransaction, Table prodTable, Transaction designTransaction, Table designTable)
+            {
+                ProdTransaction = prodTransaction;
+                ProdTable = prodTable;
+                DesignTransaction = designTransaction;
+                DesignTable = designTable;
+            }
+
+            /// <summary>
             /// Triggers are recreated from the design definition. The rebuild objects are not
             /// regenerated.
             /// </summary>
@@ -1377,7 +1421,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             public AttributesAddedOrRemovedFromAudit(Transaction prodTransaction, Table prodTable, Transaction designTransaction, Table designTable)
                 : this(0, prodTransaction, prodTable, designTransaction, designTable)
             {
-                K2BOutput.Message("Attributes added or removed from audit in transaction " + DesignTransaction.QualifiedNameString + " table " + designTable.Name + ".");
+                TALTALINOutput.Message("Attributes added or removed from audit in transaction " + DesignTransaction.QualifiedNameString + " table " + designTable.Name + ".");
             }
         }
 
@@ -1398,7 +1442,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             public AttributeNameOrDatatypeChanged(Transaction prodTransaction, Table prodTable, Transaction designTransaction, Table designTable)
                 : base(0, prodTransaction, prodTable, designTransaction, designTable)
             {
-                K2BOutput.Message("At least one attribute was renamed or its data type changed in transaction " + DesignTransaction.QualifiedNameString + " table " + designTable.Name + ".");
+                TALTALINOutput.Message("At least one attribute was renamed or its data type changed in transaction " + DesignTransaction.QualifiedNameString + " table " + designTable.Name + ".");
             }
         }
 
@@ -1408,6 +1452,14 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             public readonly Table ProdTable;
             public readonly Transaction DesignTransaction;
             public readonly Table DesignTable;
+
+            public TableRenamed(Transaction prodTransaction, Table prodTable, Transaction designTransaction, Table designTable)
+            {
+                ProdTransaction = prodTransaction;
+                ProdTable = prodTable;
+                DesignTransaction = designTransaction;
+                DesignTable = designTable;
+            }
 
             public override bool RebuildRequired
             {

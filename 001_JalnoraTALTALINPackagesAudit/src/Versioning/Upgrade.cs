@@ -7,16 +7,12 @@ using System.IO;
 using LanviRa.Utils;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.K2BAudit.Entities;
+using Settings = Jalnora.TALTALINAudit.Entities.Settings;
 using System.Security.Policy;
 using Jalnora.Architecture.UI.Framework.Services;
-using Jalnora.Core.UI;
 using Jalnora.Architecture.BL.Framework;
-using Jalnora.Udm.Framework;
-using Jalnora.Udm.Framework.External;
 using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.UI.Framework.Exceptions;
 using Jalnora.Architecture.UI.Framework;
-using Jalnora.Architecture.UI.Framework.Selection;
 
 namespace Jalnora.TALTALIN.Packages.Audit.Versioning
 {
@@ -52,7 +48,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
 				// Uses Settings.Instance instead of the settings of the model passed in.
 				return SetVersionToCurrent();
 			}
-			K2BOutput.Clear(K2BOutput.DefaultWindow);
+			TALTALINOutput.Clear(TALTALINOutput.DefaultWindow);
 			bool ret = false;
 			// Each refresh is placed to the left of "|| ret" so it always runs even when ret is
 			// already true; swapping the two operands would let short-circuiting skip it.

@@ -35,6 +35,18 @@ namespace LanviRa.Utils.Language
 			m_propertyNameTemplate = propertyNameTemplate;
 		}
 
+		/// <summary>
+		/// The versioning of the tool whose assembly defines this type: its language packages are
+		/// in the installation's Packages\LanviRa\Languages folder.
+		/// </summary>
+		public Versioning()
+		{
+			m_type = GetType();
+			m_toolName = m_type.Assembly.GetName().Name;
+			m_exportsPath = Path.Combine(Context.InstallDirectory, "Packages", "LanviRa", "Languages");
+			m_propertyNameTemplate = m_toolName + ".{0}LanguageVersion";
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string GetLanguagePropertyName(string languageName)
 		{

@@ -1,4 +1,5 @@
 using Jalnora.Common.Properties;
+using Settings = Jalnora.TALTALINAudit.Entities.Settings;
 
 namespace Jalnora.K2BAudit.Entities
 {

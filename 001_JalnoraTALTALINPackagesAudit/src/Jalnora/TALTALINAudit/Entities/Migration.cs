@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LanviRa.Utils;
+using Context = Jalnora.TALTALIN.Packages.Audit.Context;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.TALTALIN.Packages.Audit;
 using Jalnora.Genexus.Common.Parts;
 using Jalnora.Genexus.Common.Objects;
-using Jalnora.Udm.Framework;
 
 namespace Jalnora.TALTALINAudit.Entities
 {

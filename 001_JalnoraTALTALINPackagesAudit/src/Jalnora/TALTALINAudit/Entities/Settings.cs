@@ -5,45 +5,43 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
 using Jalnora.Architecture.Common.Objects;
-using Jalnora.Architecture.Common.Diagnostics;
 using Jalnora.Core;
 using Jalnora.TALTALIN.Packages.Audit;
 using Jalnora.Architecture.UI.Framework.Services;
 using Jalnora.Architecture.Common;
 using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.Common.Collections;
-using Jalnora.Architecture.Language.Dependencies;
 using Jalnora.Architecture.Language.Parser;
-using Jalnora.Architecture.Language.Properties;
-using Jalnora.Architecture.Language.Document;
-using Jalnora.Architecture.Language.Services;
 using Jalnora.Genexus.Common.Objects;
 using Jalnora.Genexus.Common;
 using LanviRa.Utils;
+using Constants = LanviRa.Utils.Constants;
 using Jalnora.Architecture.Common.Descriptors;
-using Jalnora.Udm.Framework;
-using Jalnora.TALTALIN.Packages.Audit.Entities;
-using Jalnora.Udm.Framework.Expressions;
-using Jalnora.Architecture.UI.Framework.Helpers;
-using Genexus.Common;
-using Genexus.Common.Dependencies;
-using Genexus.Common.Expressions;
-using Jalnora.Genexus.Common.Expressions;
-using Jalnora.Genexus.Common.Objects.Properties;
 using Jalnora.Common.Properties;
-using Jalnora.Architecture.Language.Properties.Resolvers;
 using Jalnora.Genexus.Common.Parts;
-using Jalnora.Genexus.Common.Helpers;
 using Jalnora.Genexus.Common.Services;
 using Jalnora.Genexus.Common.Entities;
-using Jalnora.Genexus.Common.Helpers.Semaphores;
 
 namespace Jalnora.TALTALINAudit.Entities
 {
-	[KBObjectDescriptor(LanviRa.Utils.Constants.AuditSettingsGUID, "K2Baudit", "Settings", (ObjectTypeFlags)15)]
+	[KBObjectDescriptor(LanviRa.Utils.Constants.AuditSettingsGuidString, "K2Baudit", "Settings", (ObjectTypeFlags)15)]
 	[System.Runtime.InteropServices.Guid("75a2b955-749a-3f29-99e0-aec666f802a0")]
 	public partial class Settings : KBObject
 	{
+		private static thisSettings m_thisSettings;
+
+		/// <summary>
+		/// Set when the model still holds a settings object of the layout before 6.0;
+		/// MigrateFromEntity is that object.
+		/// </summary>
+		public bool NeedsMigration;
+		public Entity MigrateFromEntity;
+
+		public Settings(KBModel model) : base(model)
+		{
+			Name = LanviRa.Utils.Constants.AuditSettingsObjectName;
+			Description = LanviRa.Utils.Constants.AuditSettingsObjectDescription;
+		}
+
 		static Settings()
 		{
 			KBObjectDescriptor descriptor;
@@ -78,7 +76,7 @@ namespace Jalnora.TALTALINAudit.Entities
 		{
 			// Ordinal-style string comparison: "7.5" is below "8.0", but a two-digit major such as
 			// "10.0" also sorts below "8.0".
-			get { return Utils.IsAuditActive && TALTALINAuditVersionProperty.Instance.GetValue(Instance).CompareTo("8.0") < 0; }
+			get { return Utils.IsAuditActive && K2BAuditVersionProperty.Instance.GetValue(Instance).CompareTo("8.0") < 0; }
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -156,7 +154,7 @@ namespace Jalnora.TALTALINAudit.Entities
 			// A save whose only change is the version property always goes through, so the upgrade
 			// step can record the new version even while NeedsUpgrade is still true.
 			if (base.DirtyProperties.Count == 1 
-			&& base.DirtyProperties[0].Name == TALTALINAuditVersionProperty.Instance.Name)
+			&& base.DirtyProperties[0].Name == K2BAuditVersionProperty.Instance.Name)
 				ForcedSave();
 			else
 				if (NeedsMigration || NeedsUpgrade)
@@ -166,7 +164,7 @@ namespace Jalnora.TALTALINAudit.Entities
 					// Stamping "8.0" on a real change keeps NeedsUpgrade false for later reads,
 					// since "8.0".CompareTo("8.0") is 0.
 					if (Dirty)
-						TALTALINAuditVersionProperty.Instance.SetValue(Instance, "8.0");
+						K2BAuditVersionProperty.Instance.SetValue(Instance, "8.0");
 					ForcedSave();
 				}
 		}
@@ -248,7 +246,7 @@ namespace Jalnora.TALTALINAudit.Entities
 
 			propDefinition.Add(ActivityLogProperty.PropertyDefinition);
 
-			propDefinition.Add(TALTALINAuditVersionProperty.PropertyDefinition);
+			propDefinition.Add(K2BAuditVersionProperty.PropertyDefinition);
 
 			propDefinition.Add(SQLServeVersionProperty.Instance.Definition);
 		}

@@ -1,6 +1,6 @@
 using Jalnora.Common.Properties;
 
-namespace LanviRa.Utils.PropertiesDefinition
+namespace LanviRa.Utils
 {
     /// <summary>
     /// A property of a data store; Value reads it from the current model's default data store.
