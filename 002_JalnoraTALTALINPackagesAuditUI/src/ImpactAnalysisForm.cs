@@ -6,6 +6,19 @@ namespace Jalnora.TALTALIN.Packages.Audit.UI
 {
     public partial class ImpactAnalysisForm : TALTALINForm
     {
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary>What is analyzed, shown above the module name.</summary>
+        public string Description { get; set; }
+
+        /// <summary>The module the reorganization code goes to; set when the user confirms a valid name.</summary>
+        public string ModuleName { get; set; }
+
+        public ImpactAnalysisForm()
+        {
+            InitializeComponent();
+        }
+
         protected override void OnLoad(EventArgs e)
         {
             // Description and ModuleName are pushed into the controls before the base load runs.

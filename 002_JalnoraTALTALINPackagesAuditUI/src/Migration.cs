@@ -1,14 +1,11 @@
 using System;
 using System.Windows.Forms;
-using Jalnora.Common.Helpers.Structures;
-using Jalnora.Core.UI.Wizard;
 using Jalnora.Genexus.Common.Entities;
 using Jalnora.Genexus.Common.Objects;
 using Jalnora.K2BAudit.Entities;
+using Settings = Jalnora.TALTALINAudit.Entities.Settings;
 using Jalnora.Udm.Framework;
-using LanviRa.Utils.Audit;
-using LanviRa.Utils.Audit.UI;
-using LanviRa.Utils.Context;
+using K2BPackage = LanviRa.Utils.Context;
 
 namespace Jalnora.TALTALIN.Packages.Audit.UI
 {

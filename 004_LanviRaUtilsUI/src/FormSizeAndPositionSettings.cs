@@ -6,6 +6,13 @@ namespace LanviRa.Utils.UI
 {
     public class FormSizeAndPositionSettings : UserSettings
     {
+        /// <summary>
+        /// The settings of one form, kept as a FormSettings element with the form's name.
+        /// </summary>
+        public FormSizeAndPositionSettings(string formName) : base("FormSettings", formName)
+        {
+        }
+
         public void Restore(Form form)
         {
             try

@@ -65,8 +65,12 @@ namespace Jalnora.Udm.Framework
     /// <summary>An entity that can be saved.</summary>
     public abstract class Entity : PropertyManager
     {
+        private static readonly System.Text.RegularExpressions.Regex NameRegEx = new System.Text.RegularExpressions.Regex(@"^[A-Za-z_][A-Za-z0-9_]*$");
         protected Entity(string definitionKey) : base(null, definitionKey) { }
         public virtual void Save() { }
+
+        /// <summary>Whether a text can be the name of an object or module: a letter or _ then letters, digits or _.</summary>
+        public static bool MatchesNameRegEx(string name) => name != null && NameRegEx.IsMatch(name);
     }
 }
 

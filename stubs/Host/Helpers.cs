@@ -11,6 +11,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Jalnora.Architecture.Common.Objects;
+using Jalnora.Common.Framework.Commands;
 using Jalnora.Common.Properties;
 using Jalnora.Genexus.Common;
 using Jalnora.Genexus.Common.Objects;
@@ -340,16 +341,61 @@ namespace Jalnora.Genexus.Common.Services
 
 namespace Jalnora.Architecture.UI.Framework.Services
 {
-    /// <summary>The host's UI environment: feedback dialogs are written to the output.</summary>
+    /// <summary>The host's UI environment: feedback dialogs and opened folders are written to the output.</summary>
     public class UIEnvironment
     {
         public Guid StartFeedbackDialog(string text) { Console.WriteLine(text); return Guid.NewGuid(); }
         public void EndFeedbackDialog(Guid key) { }
+
+        /// <summary>Shows a folder in the system's file browser (here: says which folder).</summary>
+        public void OpenFolder(string path) { Console.WriteLine("open folder: " + path); }
+    }
+
+    /// <summary>The commands packages register; executing one runs its handler when it is enabled.</summary>
+    public class CommandDispatcher
+    {
+        private readonly Dictionary<CommandKey, (Func<bool> Execute, Func<bool> IsEnabled)> commands = new Dictionary<CommandKey, (Func<bool>, Func<bool>)>();
+
+        public void Register(CommandKey key, Func<bool> execute, Func<bool> isEnabled)
+        {
+            commands[key] = (execute, isEnabled ?? (() => true));
+        }
+
+        public IEnumerable<CommandKey> Commands => commands.Keys;
+        public CommandKey Find(string name) => commands.Keys.FirstOrDefault(k => string.Equals(k.Name, name, StringComparison.OrdinalIgnoreCase));
+        public bool IsEnabled(CommandKey key) => commands.TryGetValue(key, out var c) && c.IsEnabled();
+
+        /// <summary>Runs the command; false when it is unknown, disabled or fails.</summary>
+        public bool Dispatch(CommandKey key)
+        {
+            if (!commands.TryGetValue(key, out var c)) { Console.WriteLine("unknown command: " + key); return false; }
+            if (!c.IsEnabled()) { Console.WriteLine("command disabled: " + key); return false; }
+            return c.Execute();
+        }
+    }
+
+    /// <summary>The nodes packages add to the model explorer.</summary>
+    public class ModelExplorer
+    {
+        public List<Jalnora.Architecture.UI.Framework.ModelExplorer.Nodes.VirtualNode> Nodes { get; } = new List<Jalnora.Architecture.UI.Framework.ModelExplorer.Nodes.VirtualNode>();
+        public void AddNode(Jalnora.Architecture.UI.Framework.ModelExplorer.Nodes.VirtualNode node) { Nodes.Add(node); }
     }
 
     public static class UIServices
     {
         public static UIEnvironment Environment { get; } = new UIEnvironment();
+        public static CommandDispatcher CommandDispatcher { get; } = new CommandDispatcher();
+        public static ModelExplorer ModelExplorer { get; } = new ModelExplorer();
+    }
+}
+
+namespace Jalnora.Architecture.UI.Framework.ModelExplorer.Nodes
+{
+    /// <summary>A node of the model explorer that a package provides: it shows its Data in the property grid.</summary>
+    public abstract class VirtualNode
+    {
+        public abstract object Data { get; }
+        public abstract bool GetContextMenu(out Guid package, out string key);
     }
 }
 

@@ -54,7 +54,6 @@ namespace Jalnora.Architecture.Common.Objects
     public abstract partial class Entity : Jalnora.Udm.Framework.Entity
     {
         private static int lastId;
-        private static readonly Regex NameRegEx = new Regex(@"^[A-Za-z_][A-Za-z0-9_]*$");
 
         protected Entity(string definitionKey) : base(definitionKey)
         {
@@ -66,7 +65,6 @@ namespace Jalnora.Architecture.Common.Objects
         public int Id { get; internal set; }
         public int VersionId { get; internal set; } = 1;
         public EntityKey Key => new EntityKey(Type, Id);
-        public static bool MatchesNameRegEx(string name) => name != null && NameRegEx.IsMatch(name);
     }
 
     /// <summary>A folder with one plain XML file; it holds versions, each with its models.</summary>

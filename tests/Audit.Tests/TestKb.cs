@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using Jalnora.Architecture.Common.Objects;
+using Jalnora.Genexus.Common.Entities;
+using Jalnora.Genexus.Common.ModelParts;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -15,7 +17,8 @@ namespace Audit.Tests
             string folder = Path.Combine(Path.GetTempPath(), "audit-tests", name + "-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             var kb = new KnowledgeBase(folder, name);
-            kb.AddVersion(name, null).AddEnvironment("NETSQLServer");
+            var target = kb.AddVersion(name, null).AddEnvironment("NETSQLServer").TargetModel;
+            target.Parts.Get<DataStoresPart>().DataStores.Add(new GxDataStore(target, "Default", (int)DbmsType.SqlServer));
             kb.Open();
             return kb;
         }
