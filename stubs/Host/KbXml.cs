@@ -22,11 +22,16 @@ namespace Jalnora.Host
     {
         public const string KbFileName = "kb.xml";
 
-        private static readonly Dictionary<string, Type> ObjectTypes = typeof(KBObject).Assembly.GetTypes()
-            .Where(t => typeof(KBObject).IsAssignableFrom(t) && !t.IsAbstract)
-            .ToDictionary(t => t.Name, StringComparer.OrdinalIgnoreCase);
+        /// <summary>The object kind an element names: a KBObject class of the host or of a loaded package.</summary>
+        public static Type TypeOf(string elementName) =>
+            AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes)
+                .FirstOrDefault(t => typeof(KBObject).IsAssignableFrom(t) && !t.IsAbstract && string.Equals(t.Name, elementName, StringComparison.OrdinalIgnoreCase));
 
-        public static Type TypeOf(string elementName) => ObjectTypes.TryGetValue(elementName, out Type t) ? t : null;
+        private static IEnumerable<Type> SafeTypes(System.Reflection.Assembly assembly)
+        {
+            try { return assembly.GetTypes(); }
+            catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
+        }
 
         /// <summary>Opens the knowledge base of a folder: its versions, environments and objects.</summary>
         public static KnowledgeBase Load(string folder)
@@ -44,9 +49,9 @@ namespace Jalnora.Host
                     var environment = version.AddEnvironment((string)e.Attribute("name"));
                     ReadEnvironment(e, environment.TargetModel);
                 }
-                ReadObjects(v.Element("Objects"), version.Model, true);
+                StoreObjects(v.Element("Objects"), version.Model);
                 foreach (var e in v.Elements("Environment"))
-                    ReadObjects(e.Element("Objects"), version.Environments.First(x => x.Name == (string)e.Attribute("name")).TargetModel, true);
+                    StoreObjects(e.Element("Objects"), version.Environments.First(x => x.Name == (string)e.Attribute("name")).TargetModel);
             }
             kb.Open();
             return kb;
@@ -81,17 +86,23 @@ namespace Jalnora.Host
             bag.PropertyNames.Where(n => bag.GetPropertyValue(n) != null && !(bag.GetPropertyValue(n) is KBObjectReference))
                 .Select(n => new XElement("Property", new XAttribute("name", n), PropertyValueStrings.ToText(bag.GetPropertyValue(n))));
 
-        /// <summary>Creates the objects an Objects element lists; saved ones are stored in the model.</summary>
-        public static List<KBObject> ReadObjects(XElement objects, KBModel model, bool save)
+        /// <summary>Creates the objects an Objects element lists; saved ones go through the host's save.</summary>
+        public static List<KBObject> ReadObjects(XElement objects, KBModel model, bool save) => ReadObjects(objects, model, save ? (Action<KBObject>)(o => o.Save()) : o => { });
+
+        /// <summary>Puts the objects of a knowledge base file in the model, as stored ones (no save events).</summary>
+        private static void StoreObjects(XElement objects, KBModel model) => ReadObjects(objects, model, o => { o.MarkSaved(); model.Store(o); });
+
+        private static List<KBObject> ReadObjects(XElement objects, KBModel model, Action<KBObject> keep)
         {
             var result = new List<KBObject>();
             if (objects == null) return result;
             // Attributes and domains first, so that structures and variables can name them.
             foreach (var o in objects.Elements().OrderBy(x => x.Name.LocalName == "Attribute" || x.Name.LocalName == "Domain" ? 0 : 1))
             {
-                if (!ObjectTypes.TryGetValue(o.Name.LocalName, out Type type)) continue;
+                Type type = TypeOf(o.Name.LocalName);
+                if (type == null) continue;
                 var obj = ReadObject(o, model, type);
-                if (save) obj.Save();
+                keep(obj);
                 result.Add(obj);
             }
             return result;
@@ -156,6 +167,7 @@ namespace Jalnora.Host
                     IsKey = (bool?)a.Attribute("key") ?? false,
                     IsForeignKey = (bool?)a.Attribute("foreignKey") ?? false,
                     IsInferred = (bool?)a.Attribute("inferred") ?? false,
+                    IsNullable = (bool?)a.Attribute("nullable") ?? false,
                 });
             }
             foreach (var child in e.Elements("Level"))
@@ -220,7 +232,7 @@ namespace Jalnora.Host
         private static XElement WriteLevel(TransactionLevel level) =>
             new XElement("Level", new XAttribute("name", level.Name ?? ""), level.AssociatedTable == null ? null : new XAttribute("table", level.AssociatedTable.Name),
                 level.Attributes.Select(a => new XElement("Attribute", new XAttribute("name", a.Attribute.Name),
-                    a.IsKey ? new XAttribute("key", true) : null, a.IsForeignKey ? new XAttribute("foreignKey", true) : null, a.IsInferred ? new XAttribute("inferred", true) : null)),
+                    a.IsKey ? new XAttribute("key", true) : null, a.IsForeignKey ? new XAttribute("foreignKey", true) : null, a.IsInferred ? new XAttribute("inferred", true) : null, a.IsNullable ? new XAttribute("nullable", true) : null)),
                 level.Levels.Select(WriteLevel));
 
         /// <summary>Writes the objects, with the attributes and domains they use, to an export XML file.</summary>
@@ -243,6 +255,34 @@ namespace Jalnora.Host
                 var entry = zip.Entries.First(x => x.FullName.EndsWith(".xml", StringComparison.OrdinalIgnoreCase));
                 using (var stream = entry.Open()) return XDocument.Load(stream);
             }
+        }
+
+        /// <summary>
+        /// Copies the design model into a target model: the target's objects are replaced by
+        /// copies of the design model's, as the host does after a database reorganization.
+        /// </summary>
+        public static void CopyModel(KBModel from, KBModel to)
+        {
+            foreach (var obj in to.Objects.ToList()) to.Remove(obj);
+            foreach (var source in from.Objects.Where(o => !(o is Module)).OrderBy(o => o is Jalnora.Genexus.Common.Objects.Attribute || o is Domain ? 0 : 1).ToList())
+            {
+                var copy = ReadObject(WriteObject(source), to, source.GetType());
+                copy.MarkSaved();
+                to.Store(copy);
+            }
+        }
+
+        /// <summary>
+        /// The tables whose definition differs between two models: present in one only, or with
+        /// other attributes, keys or types.
+        /// </summary>
+        public static IEnumerable<string> ChangedTables(KBModel design, KBModel target)
+        {
+            string Describe(KBModel model, string table) => string.Join(";", model.Objects.OfType<Transaction>()
+                .SelectMany(t => t.Structure.GetLevels()).Where(l => l.AssociatedTable?.Name == table).SelectMany(l => l.Attributes)
+                .Select(a => a.Attribute.Name + ":" + new DataType(a.Attribute) + (a.IsKey ? ":key" : "")).Distinct().OrderBy(x => x));
+            var names = design.Objects.OfType<Table>().Select(t => t.Name).Union(target.Objects.OfType<Table>().Select(t => t.Name), StringComparer.OrdinalIgnoreCase);
+            return names.Where(n => Describe(design, n) != Describe(target, n)).ToList();
         }
 
         /// <summary>A copy of the object in the same model, not saved.</summary>

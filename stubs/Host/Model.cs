@@ -316,15 +316,15 @@ namespace Jalnora.Architecture.Common.Objects
         public override string ToString() => QualifiedNameString;
     }
 
-    /// <summary>The host's object save and delete events, raised by the stand-in.</summary>
+    /// <summary>The host's object events, fired through the event broker.</summary>
     public static class KBObjectEvents
     {
-        public static event Action<KBObject> BeforeSave;
-        public static event Action<KBObject> AfterSave;
-        public static event Action<KBObject> AfterDelete;
-        internal static void RaiseBeforeSave(KBObject obj) => BeforeSave?.Invoke(obj);
-        internal static void RaiseAfterSave(KBObject obj) => AfterSave?.Invoke(obj);
-        internal static void RaiseAfterDelete(KBObject obj) => AfterDelete?.Invoke(obj);
+        internal static void RaiseBeforeSave(KBObject obj) =>
+            Microsoft.Practices.CompositeUI.EventBroker.EventBroker.Instance.Fire("event://KnowledgeBase/BeforeSaveKBObject", obj.Model, new Jalnora.Architecture.Common.Events.KBObjectEventArgs(obj));
+        internal static void RaiseAfterSave(KBObject obj) =>
+            Microsoft.Practices.CompositeUI.EventBroker.EventBroker.Instance.Fire("event://KnowledgeBase/AfterSaveKBObject", obj.Model, new Jalnora.Architecture.Common.Events.KBObjectEventArgs(obj));
+        internal static void RaiseAfterDelete(KBObject obj) =>
+            Microsoft.Practices.CompositeUI.EventBroker.EventBroker.Instance.Fire("event://KnowledgeBase/AfterDeleteKBObject", obj.Model, new Jalnora.Architecture.Common.Events.KBObjectEventArgs(obj));
     }
 
     /// <summary>A part of an object (source, rules, variables, structure...).</summary>

@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Jalnora.Architecture.Common.Events;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Architecture.Common.Packages;
+using Jalnora.Architecture.UI.Framework.Services;
+using Jalnora.Common.Diagnostics;
+using Jalnora.Common.Properties;
+using Jalnora.Host;
+using Microsoft.Practices.CompositeUI.EventBroker;
+
+namespace RunHost
+{
+    /// <summary>
+    /// Does the host's part: opens a knowledge base, loads the audit packages, and performs
+    /// actions on them (tasks, commands, saves, property changes, host events).
+    /// </summary>
+    public class Host
+    {
+        public KnowledgeBase KB { get; private set; }
+
+        /// <summary>Loads the packages as the host does, then opens the knowledge base folder.</summary>
+        public void Start(string kbFolder)
+        {
+            foreach (IGxPackage package in new IGxPackage[] { new Jalnora.TALTALIN.Packages.Audit.Package(), new Jalnora.TALTALIN.Packages.Audit.UI.Package() })
+            {
+                PackageManager.Manager.Register(package);
+                package.Initialize(null);
+                EventBroker.Instance.Register(package);
+            }
+            KB = KbXml.Load(kbFolder);
+            LanviRa.Utils.Context.ChangeCurrentModel(KB.DesignModel);
+        }
+
+        public void Perform(string action, IList<string> arguments)
+        {
+            int colon = action.IndexOf(':');
+            string verb = colon < 0 ? action : action.Substring(0, colon);
+            string rest = colon < 0 ? null : action.Substring(colon + 1);
+            KBModel design = KB.DesignModel, target = KB.Environment.TargetModel;
+            switch (verb)
+            {
+                case "task": RunTask(rest, arguments); break;
+                case "command": Console.WriteLine("command " + rest + ": " + UIServices.CommandDispatcher.Dispatch(UIServices.CommandDispatcher.Find(rest) ?? new Jalnora.Common.Framework.Commands.CommandKey(Guid.Empty, rest))); break;
+                case "save": Save(rest); break;
+                case "set": Set(rest); break;
+                case "build":
+                    Fire("event://Genexus/BeforeBuild", new BuildEventArgs(design, target, null));
+                    Fire("event://Genexus/AfterBuild", new BuildResultEventArgs(design, rest != "fail"));
+                    break;
+                case "impact":
+                    Fire("event://Genexus/BeforeImpactAnalysis", new KBModelCancelEventArgs(target));
+                    Fire("event://Genexus/AfterImpactAnalysis", ImpactResult());
+                    break;
+                case "createdb": Fire("event://Genexus/AfterCreateDatabase", ImpactResult()); break;
+                case "copymodel":
+                    KbXml.CopyModel(design, target);
+                    Fire("event://KnowledgeBase/AfterCopyModel", new CopyModelEventArgs(KB, design, target));
+                    break;
+                case "setversion": Fire("event://KnowledgeBase/AfterSetActiveVersion", new KBEventArgs(KB)); break;
+                case "close":
+                    Fire("event://KnowledgeBase/BeforeCloseKB", EventArgs.Empty);
+                    KB.Close();
+                    break;
+                default: Console.WriteLine("unknown action: " + action); break;
+            }
+        }
+
+        /// <summary>Waits for the queued background jobs to end.</summary>
+        public void WaitForJobs()
+        {
+            while (LanviRa.Utils.Threading.IsWorking)
+                System.Threading.Thread.Sleep(100);
+        }
+
+        private void Fire(string topic, EventArgs args) => EventBroker.Instance.Fire(topic, this, args);
+
+        /// <summary>What the host's impact analysis reports: the tables that differ between the models.</summary>
+        private ImpactAnalysisEventArgs ImpactResult()
+        {
+            var tables = KbXml.ChangedTables(KB.DesignModel, KB.Environment.TargetModel).ToList();
+            return new ImpactAnalysisEventArgs(KB, tables.Count == 0 ? AnalysisResult.ObjectsAreEqual : AnalysisResult.ObjectsDifferWithoutRedundancy,
+                tables.Select(t => new ImpactAnalysisResult(t, false)));
+        }
+
+        /// <summary>Runs an MSBuild task of the audit package as MSBuild does: properties by name, then Execute.</summary>
+        private void RunTask(string name, IList<string> arguments)
+        {
+            Type type = typeof(Jalnora.TALTALIN.Packages.Audit.Package).Assembly.GetType("Jalnora.TALTALIN.Packages.Audit.Tasks." + name, true, true);
+            var task = (Microsoft.Build.Framework.ITask)Activator.CreateInstance(type);
+            foreach (string argument in arguments)
+            {
+                int eq = argument.IndexOf('=');
+                PropertyInfo property = type.GetProperty(argument.Substring(0, eq), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                property.SetValue(task, Convert.ChangeType(argument.Substring(eq + 1), property.PropertyType));
+            }
+            Console.WriteLine("task " + type.Name + ": " + task.Execute());
+        }
+
+        private KBObject Find(string name)
+        {
+            if (string.Equals(name, "Settings", StringComparison.OrdinalIgnoreCase))
+                return Jalnora.TALTALINAudit.Entities.Settings.Get(KB.DesignModel);
+            return KB.DesignModel.Objects.FirstOrDefault(o => string.Equals(o.QualifiedNameString, name, StringComparison.OrdinalIgnoreCase))
+                ?? throw new ArgumentException("No object named " + name);
+        }
+
+        /// <summary>Saves an object; the host's save events fire, and a refused save prints its messages.</summary>
+        private void Save(string name)
+        {
+            KBObject obj = Find(name);
+            try
+            {
+                obj.Save();
+                Console.WriteLine("saved " + obj.QualifiedNameString);
+            }
+            catch (ValidationException e)
+            {
+                Console.WriteLine("save refused: " + e.Message);
+                foreach (BaseMessage message in e.Messages)
+                    Console.WriteLine("  " + message.Text);
+            }
+        }
+
+        /// <summary>Sets a property as the property grid does, so the property's after-set handler runs.</summary>
+        private void Set(string assignment)
+        {
+            int eq = assignment.IndexOf('='), dot = assignment.LastIndexOf('.', eq);
+            KBObject obj = Find(assignment.Substring(0, dot));
+            string property = assignment.Substring(dot + 1, eq - dot - 1);
+            obj.SetPropertyValue(property, obj.GetPropertyValueFromString(property, assignment.Substring(eq + 1)));
+            Console.WriteLine("set " + obj.QualifiedNameString + "." + property + " = " + obj.GetPropertyValueString(property));
+        }
+    }
+}

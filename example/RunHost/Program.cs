@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace RunHost
+{
+    /// <summary>
+    /// RunHost kb-folder action...: opens the folder's knowledge base with the audit packages
+    /// loaded, performs each action in order and waits for background jobs. An action is
+    /// task:Class (followed by its Name=Value arguments), command:Key, save:Object,
+    /// set:Object.Property=Value, build, build:fail, impact, createdb, copymodel, setversion or close.
+    /// </summary>
+    public static class Program
+    {
+        [STAThread]
+        public static int Main(string[] args)
+        {
+            if (args.Length < 1)
+            {
+                Console.Error.WriteLine("usage: RunHost <kb-folder> <action>...");
+                return 2;
+            }
+            var host = new Host();
+            host.Start(args[0]);
+            for (int i = 1; i < args.Length; i++)
+            {
+                var arguments = new List<string>();
+                while (i + 1 < args.Length && !IsAction(args[i + 1]))
+                    arguments.Add(args[++i]);
+                host.Perform(args[i - arguments.Count], arguments);
+                host.WaitForJobs();
+            }
+            return 0;
+        }
+
+        private static bool IsAction(string arg) =>
+            arg.Contains(":") || new[] { "build", "impact", "createdb", "copymodel", "setversion", "close" }.Contains(arg);
+    }
+}
