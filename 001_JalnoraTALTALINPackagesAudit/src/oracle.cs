@@ -267,7 +267,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
             // keep the same length.
             string utlIdColumn = auditLUW ? ", ALUtlId" : "";
             string transactionIdValue = auditLUW ? ", dbms_transaction.LOCAL_TRANSACTION_ID" : "";
-            proc.AppendLine(string.Format("INSERT INTO {0}.aload(ALDATETIME, ALTenant, ALAPPLICATIONUSER, ALOPERATION, ALTABLE, ALENTITY, ALVALUE, ALOSUSER, ALDBMSUSER, ALCAPPWS, ALCDBMSWS{1}) VALUES({2}, audk2b.tenant, audk2b.usuario, '{3}', '{4}', '{5}', auditValue, AudTaltalin.vsess.OSUSER, AudTaltalin.vsess.USERNAME, audk2b.workstation, AudTaltalin.vsess.MACHINE{6});", "<AnalyzerDB>", utlIdColumn, GetServerDate(model), operation, table.Name, transaction.Name, transactionIdValue));
+            proc.AppendLine(string.Format("INSERT INTO {0}.aload(ALDATETIME, ALTenant, ALAPPLICATIONUSER, ALOPERATION, ALTABLE, ALENTITY, ALVALUE, ALOSUSER, ALDBMSUSER, ALCAPPWS, ALCDBMSWS{1}) VALUES({2}, audk2b.tenant, audk2b.usuario, '{3}', '{4}', '{5}', auditValue, audk2b.vsess.OSUSER, audk2b.vsess.USERNAME, audk2b.workstation, audk2b.vsess.MACHINE{6});", "<AnalyzerDB>", utlIdColumn, GetServerDate(model), operation, table.Name, transaction.Name, transactionIdValue));
             if (operation == Constants.AUDIT_PROC_DBMS_OPERATION_VALUES.UPD && !auditUnchangedUpdates)
             {
                 proc.AppendLine("END IF;");

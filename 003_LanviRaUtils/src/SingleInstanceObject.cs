@@ -14,6 +14,14 @@ namespace LanviRa.Utils
 	{	
 		private TData m_instance;
 		private readonly string m_name;
+
+		protected SingleInstanceObject()
+		{
+			Context.Opened += Context_Opened;
+			Context.Closed += Context_Closed;
+			Context.OnAfterSaveKBObject += OnKBObjectSaved;
+		}
+
 		public abstract TData Get(KBModel model);
 		public TData Instance
 		{

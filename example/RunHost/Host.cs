@@ -103,7 +103,8 @@ namespace RunHost
         {
             if (string.Equals(name, "Settings", StringComparison.OrdinalIgnoreCase))
                 return Jalnora.TALTALINAudit.Entities.Settings.Get(KB.DesignModel);
-            return KB.DesignModel.Objects.FirstOrDefault(o => string.Equals(o.QualifiedNameString, name, StringComparison.OrdinalIgnoreCase))
+            // A transaction and its table share a name: the transaction is meant.
+            return KB.DesignModel.Objects.OrderBy(o => o is Jalnora.Genexus.Common.Objects.Table).FirstOrDefault(o => string.Equals(o.QualifiedNameString, name, StringComparison.OrdinalIgnoreCase))
                 ?? throw new ArgumentException("No object named " + name);
         }
 

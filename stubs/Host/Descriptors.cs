@@ -39,6 +39,8 @@ namespace Jalnora.Architecture.Common.Descriptors
         public string Description { get; set; }
         public ModuleAssociation ModuleAssociation { get; set; }
 
+        private static readonly string[] ModuleKinds = { "Procedure", "WebPanel", "Transaction", "SDT", "Domain", "DataView" };
+
         /// <summary>The descriptor of a kind of object: declared by its attribute, else a plain one.</summary>
         public static KBObjectDescriptor Get(Type type)
         {
@@ -49,7 +51,8 @@ namespace Jalnora.Architecture.Common.Descriptors
                     descriptor = type.GetCustomAttributes(typeof(KBObjectDescriptor), false).OfType<KBObjectDescriptor>().FirstOrDefault()
                         ?? new KBObjectDescriptor(type.GUID.ToString(), type.Name, type.Name, ObjectTypeFlags.None);
                     descriptor.Id = type.GUID;
-                    if (descriptor.Flags == ObjectTypeFlags.None && descriptor.Category == descriptor.Name)
+                    // Objects of the kinds that modules hold get one; the others (attributes, tables...) none.
+                    if (descriptor.Flags == ObjectTypeFlags.None && descriptor.Category == descriptor.Name && !ModuleKinds.Contains(type.Name))
                         descriptor.ModuleAssociation = ModuleAssociation.None;
                     registry[type.GUID] = descriptor;
                 }

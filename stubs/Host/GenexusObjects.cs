@@ -48,11 +48,15 @@ namespace Jalnora.Genexus.Common
         private static readonly Regex Pattern = new Regex(@"^\s*([A-Za-z0-9_]+)\s*(?:\(\s*(\d+)\s*(?:[.,]\s*(\d+)\s*)?\))?\s*$");
         private readonly ITypedObject typed;
         public DataType(ITypedObject typed) { this.typed = typed; }
+        // The host's built-in object types (file, messages, XML reader...), kept by name.
+        private static readonly string[] BuiltIn = { "File", "Messages", "XMLReader", "XMLWriter", "WebSession", "HttpResponse", "ExcelDocument", "Window" };
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ITypedObject, string> builtInOf = new System.Runtime.CompilerServices.ConditionalWeakTable<ITypedObject, string>();
 
         public override string ToString()
         {
             if (typed is IDomainTypedObject d && d.DomainBasedOn != null) return d.DomainBasedOn.Name;
             if (typed is IAttributeTypedObject a && a.AttributeBasedOn != null) return a.AttributeBasedOn.Name;
+            if (builtInOf.TryGetValue(typed, out string builtIn)) return builtIn;
             string text = typed.Type.ToString();
             if (typed.Length != 0)
                 text += "(" + typed.Length + (typed.Decimals != 0 || typed.Type == eDBType.NUMERIC ? "." + typed.Decimals : "") + ")";
@@ -66,6 +70,13 @@ namespace Jalnora.Genexus.Common
         public static bool ParseInto(KBModel model, string text, ITypedObject typed)
         {
             if (string.IsNullOrWhiteSpace(text)) return false;
+            string known = BuiltIn.FirstOrDefault(b => b.Equals(text.Trim(), StringComparison.OrdinalIgnoreCase));
+            if (known != null)
+            {
+                builtInOf.Remove(typed);
+                builtInOf.Add(typed, known);
+                return true;
+            }
             var m = Pattern.Match(text);
             if (m.Success && Enum.TryParse(m.Groups[1].Value, true, out eDBType type) && !int.TryParse(m.Groups[1].Value, out _))
             {

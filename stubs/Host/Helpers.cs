@@ -547,7 +547,7 @@ namespace Jalnora.Genexus.Common.Objects
 
     public partial class Transaction
     {
-        public static IEnumerable<Transaction> GetAll(KBModel model) => model.Objects.OfType<Transaction>();
+        public static IEnumerable<Transaction> GetAll(KBModel model) => model.Objects.OfType<Transaction>().ToList();
         public Jalnora.Genexus.Common.Parts.RulesPart Rules => Parts.Get<Jalnora.Genexus.Common.Parts.RulesPart>();
     }
 

@@ -162,13 +162,15 @@ namespace Jalnora.Host
             {
                 var attribute = Jalnora.Genexus.Common.Objects.Attribute.Get(model, (string)a.Attribute("name"));
                 if (attribute == null) continue;
-                level.Attributes.Add(new TransactionAttribute(level, attribute)
+                var transactionAttribute = new TransactionAttribute(level, attribute)
                 {
                     IsKey = (bool?)a.Attribute("key") ?? false,
                     IsForeignKey = (bool?)a.Attribute("foreignKey") ?? false,
                     IsInferred = (bool?)a.Attribute("inferred") ?? false,
                     IsNullable = (bool?)a.Attribute("nullable") ?? false,
-                });
+                };
+                ReadProperties(a.Element("Properties"), transactionAttribute.Properties);
+                level.Attributes.Add(transactionAttribute);
             }
             foreach (var child in e.Elements("Level"))
             {
@@ -232,7 +234,8 @@ namespace Jalnora.Host
         private static XElement WriteLevel(TransactionLevel level) =>
             new XElement("Level", new XAttribute("name", level.Name ?? ""), level.AssociatedTable == null ? null : new XAttribute("table", level.AssociatedTable.Name),
                 level.Attributes.Select(a => new XElement("Attribute", new XAttribute("name", a.Attribute.Name),
-                    a.IsKey ? new XAttribute("key", true) : null, a.IsForeignKey ? new XAttribute("foreignKey", true) : null, a.IsInferred ? new XAttribute("inferred", true) : null, a.IsNullable ? new XAttribute("nullable", true) : null)),
+                    a.IsKey ? new XAttribute("key", true) : null, a.IsForeignKey ? new XAttribute("foreignKey", true) : null, a.IsInferred ? new XAttribute("inferred", true) : null, a.IsNullable ? new XAttribute("nullable", true) : null,
+                    a.Properties.PropertyNames.Any() ? new XElement("Properties", WriteProperties(a.Properties)) : null)),
                 level.Levels.Select(WriteLevel));
 
         /// <summary>Writes the objects, with the attributes and domains they use, to an export XML file.</summary>

@@ -394,6 +394,11 @@ namespace Jalnora.Architecture.Common.Objects
         public KBObject GetObject(KBModel model) => NameKey == null ? null : KBObject.Get(model, NameKey.Type, NameKey.Name);
         public static bool IsNone(KBObjectReference reference) => reference == null || reference.NameKey == null;
         public override string ToString() => NameKey?.Name.ToString() ?? "(none)";
+        // Two references are equal when they name the same object (or both name none).
+        public override bool Equals(object obj) => obj is KBObjectReference other && Type == other.Type && string.Equals(ToString(), other.ToString(), StringComparison.OrdinalIgnoreCase);
+        public override int GetHashCode() => StringComparer.OrdinalIgnoreCase.GetHashCode(ToString());
+        public static bool operator ==(KBObjectReference a, KBObjectReference b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(KBObjectReference a, KBObjectReference b) => !(a == b);
     }
 
     /// <summary>An object's type and qualified name in a model.</summary>

@@ -1,0 +1,1 @@
+-- Audit initialization for a user-defined DBMS: the package writes no trigger text for it, so there is nothing to create.
