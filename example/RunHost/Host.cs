@@ -43,7 +43,12 @@ namespace RunHost
             switch (verb)
             {
                 case "task": RunTask(rest, arguments); break;
-                case "command": Console.WriteLine("command " + rest + ": " + UIServices.CommandDispatcher.Dispatch(UIServices.CommandDispatcher.Find(rest) ?? new Jalnora.Common.Framework.Commands.CommandKey(Guid.Empty, rest))); break;
+                case "command":
+                    EventHandler answer = (sender, e) => AnswerDialog(arguments);
+                    System.Windows.Forms.Application.Idle += answer;
+                    Console.WriteLine("command " + rest + ": " + UIServices.CommandDispatcher.Dispatch(UIServices.CommandDispatcher.Find(rest) ?? new Jalnora.Common.Framework.Commands.CommandKey(Guid.Empty, rest)));
+                    System.Windows.Forms.Application.Idle -= answer;
+                    break;
                 case "save": Save(rest); break;
                 case "set": Set(rest); break;
                 case "build":
@@ -73,6 +78,21 @@ namespace RunHost
         {
             while (LanviRa.Utils.Threading.IsWorking)
                 System.Threading.Thread.Sleep(100);
+        }
+
+        /// <summary>
+        /// Answers a dialog the command opens as a user would: types each Control=Text argument
+        /// into the control of that name, then presses the dialog's accept button.
+        /// </summary>
+        private static void AnswerDialog(IList<string> arguments)
+        {
+            foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Modal && f.AcceptButton != null).ToList())
+            {
+                foreach (string argument in arguments)
+                    foreach (var control in form.Controls.Find(argument.Substring(0, argument.IndexOf('=')), true))
+                        control.Text = argument.Substring(argument.IndexOf('=') + 1);
+                form.AcceptButton.PerformClick();
+            }
         }
 
         private void Fire(string topic, EventArgs args) => EventBroker.Instance.Fire(topic, this, args);

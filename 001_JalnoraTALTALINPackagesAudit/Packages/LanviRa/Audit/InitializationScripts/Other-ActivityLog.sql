@@ -1,0 +1,1 @@
+-- Activity log initialization for a user-defined DBMS: the package knows no SQL dialect for it, so there is nothing to create.
