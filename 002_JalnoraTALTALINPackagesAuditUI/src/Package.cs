@@ -37,7 +37,8 @@ namespace Jalnora.TALTALIN.Packages.Audit.UI
 			AddCommand(CommandKeys.CreateAuditTriggers, CreateAuditTriggers, IsOpen);
 			AddCommand(CommandKeys.OBDAVEL_ImpactAnalysis, ImpactAnalysisToModule, IsOpen);
 			AddCommand(CommandKeys.ImpactAuditTriggers, ImpactAuditTriggers, IsOpen);
-			AddCommand(CommandKeys.InitializeActivityLogDB, InitializeActivityLogDB, IsOpen);
+			// Offered where the activity log is: a DBMS without it hides the activity-log role too.
+			AddCommand(CommandKeys.InitializeActivityLogDB, InitializeActivityLogDB, () => IsOpen() && Context.GetDefaultDBMS(LanviRa.Utils.Context.Model)?.SupportsActivityLog == true);
 			AddCommand(CommandKeys.UpgradeTALTALINAudit, UpgradeAudit, () => IsOpen() && Settings.Instance.NeedsUpgrade);
 			AddCommand(CommandKeys.AuditAnalyzerKB, CreateAnalyzerKB, IsOpen);
 			AddCommand(CommandKeys.ExploreScriptDirectory, ExploreScriptDirectory, IsOpen);

@@ -18,7 +18,7 @@ namespace Audit.Tests
         /// Runs the actions on a copy of the sample knowledge base whose data stores use the given
         /// DBMS and database; returns the host, whose scripts folder holds what was written.
         /// </summary>
-        static RunHost.Host Run(string dbms, string database, params string[] actions)
+        internal static RunHost.Host Run(string dbms, string database, params string[] actions)
         {
             string folder = RunHostTests.SampleKb(), kb = Path.Combine(folder, "kb.xml");
             string text = File.ReadAllText(kb).Replace("dbms=\"PostgreSQL\"", "dbms=\"" + dbms + "\"").Replace(">sampledb<", ">" + database + "<");
@@ -38,7 +38,7 @@ namespace Audit.Tests
             return host;
         }
 
-        static string Script(string name) => File.ReadAllText(Path.Combine(BasicObjects.ScriptsFileFullDirectory, name));
+        internal static string Script(string name) => File.ReadAllText(Path.Combine(BasicObjects.ScriptsFileFullDirectory, name));
 
         [Theory]
         [InlineData("task:CreateAuditTriggers")]
@@ -101,7 +101,7 @@ namespace Audit.Tests
         }
 
         /// <summary>Runs a client with the text on its standard input; returns what it printed, failing on an error.</summary>
-        static string Client(string program, string arguments, string input)
+        internal static string Client(string program, string arguments, string input)
         {
             var info = new ProcessStartInfo(program, arguments) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
             using (var process = Process.Start(info))
