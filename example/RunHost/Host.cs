@@ -39,7 +39,7 @@ namespace RunHost
             int colon = action.IndexOf(':');
             string verb = colon < 0 ? action : action.Substring(0, colon);
             string rest = colon < 0 ? null : action.Substring(colon + 1);
-            KBModel design = KB.DesignModel, target = KB.Environment.TargetModel;
+            KBModel design = KB.DesignModel, target = KB.Environment?.TargetModel;
             switch (verb)
             {
                 case "task": RunTask(rest, arguments); break;
@@ -114,7 +114,16 @@ namespace RunHost
             {
                 int eq = argument.IndexOf('=');
                 PropertyInfo property = type.GetProperty(argument.Substring(0, eq), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-                property.SetValue(task, Convert.ChangeType(argument.Substring(eq + 1), property.PropertyType));
+                try
+                {
+                    property.SetValue(task, Convert.ChangeType(argument.Substring(eq + 1), property.PropertyType));
+                }
+                catch (TargetInvocationException e)
+                {
+                    // As MSBuild does, a parameter the task refuses fails the task before it runs.
+                    Console.WriteLine("task " + type.Name + ": the \"" + property.Name + "\" parameter was refused: " + e.InnerException.Message);
+                    return;
+                }
             }
             Console.WriteLine("task " + type.Name + ": " + task.Execute());
         }

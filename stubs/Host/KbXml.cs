@@ -53,6 +53,10 @@ namespace Jalnora.Host
                 foreach (var e in v.Elements("Environment"))
                     StoreObjects(e.Element("Objects"), version.Environments.First(x => x.Name == (string)e.Attribute("name")).TargetModel);
             }
+            // The language the knowledge base translates to is its own: the language object of that name, if any.
+            if (kb.Properties.GetPropertyValue("KBLanguage") is string language && kb.Properties.GetPropertyValue("TranslateToLanguageId") == null)
+                kb.Properties.SilentSetPropertyValue("TranslateToLanguageId", new Jalnora.Genexus.Common.CustomTypes.LanguageReference(
+                    kb.DesignModel.Objects.OfType<Language>().FirstOrDefault(l => l.Name == language)?.Key ?? new EntityKey(typeof(Language).GUID, 0), language));
             kb.Open();
             return kb;
         }
@@ -251,8 +255,10 @@ namespace Jalnora.Host
         /// <summary>The export XML of an .xml file or of the one XML entry inside an .xpz.</summary>
         public static XDocument ReadExport(string file)
         {
-            if (!string.Equals(Path.GetExtension(file), ".xpz", StringComparison.OrdinalIgnoreCase))
-                return XDocument.Load(file);
+            // An export file is its XML, zipped or (as the package's own exports ship) plain.
+            using (var head = File.OpenRead(file))
+                if (head.ReadByte() != 'P' || head.ReadByte() != 'K')
+                    return XDocument.Load(file);
             using (var zip = ZipFile.OpenRead(file))
             {
                 var entry = zip.Entries.First(x => x.FullName.EndsWith(".xml", StringComparison.OrdinalIgnoreCase));

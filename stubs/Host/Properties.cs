@@ -139,8 +139,11 @@ namespace Jalnora.Common.Properties
 
         public object GetPropertyValue(string name)
         {
-            if (values.TryGetValue(name, out var v)) return v;
             var def = GetPropertyDefinition(name);
+            // A value read as text from the knowledge-base file is handed out in its definition's type.
+            if (values.TryGetValue(name, out var v))
+                return v is string text && def != null && def.Type != typeof(string) && def.Type != typeof(object)
+                    ? typeof(PropertiesObject).GetMethod(nameof(Convert)).MakeGenericMethod(def.Type).Invoke(null, new object[] { text }) : v;
             return def?.GetDefaultValue(this);
         }
 
