@@ -31,7 +31,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 		/// Lazy iterator: the existence checks run only as the caller enumerates, so results
 		/// reflect the model at that moment. Yields up to two archive paths, entity-tab first.
 		/// </summary>
-		public static IEnumerable<string> K2BAuditEntityTabExports()
+		public static IEnumerable<string> TALTALINAuditEntityTabExports()
 		{
 			string xpzName;
 			// One missing object in the list is enough to list the whole archive; All stops at the

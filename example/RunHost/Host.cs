@@ -64,6 +64,11 @@ namespace RunHost
                     KbXml.CopyModel(design, target);
                     Fire("event://KnowledgeBase/AfterCopyModel", new CopyModelEventArgs(KB, design, target));
                     break;
+                case "exports":
+                    // What another package asks the library: the audit's entity-tab exports still to import.
+                    foreach (string export in LanviRa.Utils.Context.TALTALINAuditEntityTabExports())
+                        Console.WriteLine("export: " + export);
+                    break;
                 case "setversion": Fire("event://KnowledgeBase/AfterSetActiveVersion", new KBEventArgs(KB)); break;
                 case "close":
                     Fire("event://KnowledgeBase/BeforeCloseKB", EventArgs.Empty);
