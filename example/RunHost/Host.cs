@@ -51,6 +51,7 @@ namespace RunHost
                     break;
                 case "save": Save(rest); break;
                 case "set": Set(rest); break;
+                case "props": Props(rest); break;
                 case "build":
                     Fire("event://Genexus/BeforeBuild", new BuildEventArgs(design, target, null));
                     Fire("event://Genexus/AfterBuild", new BuildResultEventArgs(design, rest != "fail"));
@@ -133,14 +134,29 @@ namespace RunHost
             Console.WriteLine("task " + type.Name + ": " + task.Execute());
         }
 
-        private KBObject Find(string name)
+        private KBObject Find(string name, string property = null)
         {
             if (string.Equals(name, "Settings", StringComparison.OrdinalIgnoreCase))
                 return Jalnora.TALTALINAudit.Entities.Settings.Get(KB.DesignModel);
-            // A transaction and its table share a name: the transaction is meant.
-            return KB.DesignModel.Objects.OrderBy(o => o is Jalnora.Genexus.Common.Objects.Table).FirstOrDefault(o => string.Equals(o.QualifiedNameString, name, StringComparison.OrdinalIgnoreCase))
+            // A transaction and its table share a name: the one that has the property, else the transaction, is meant.
+            return KB.DesignModel.Objects.OrderBy(o => property != null && o.GetPropertyDefinition(property) == null).ThenBy(o => o is Jalnora.Genexus.Common.Objects.Table)
+                .FirstOrDefault(o => string.Equals(o.QualifiedNameString, name, StringComparison.OrdinalIgnoreCase))
                 ?? throw new ArgumentException("No object named " + name);
         }
+
+        /// <summary>Shows an object's properties as the property grid does: value, whether it is the default, and hidden ones marked.</summary>
+        private void Props(string name)
+        {
+            KBObject obj = Find(name);
+            foreach (PropDefinition definition in obj.Definitions.Where(d => d.Category == null || !d.Category.StartsWith("Version")))
+                Console.WriteLine(obj.QualifiedNameString + "." + definition.Name + " = " + obj.GetPropertyValueString(definition.Name)
+                    + (obj.IsPropertyDefault(definition.Name) ? " (default)" : "") + (definition.IsVisible(obj) ? "" : " [hidden]")
+                    + (Values(obj, definition).Count > 0 ? " {" + string.Join("|", Values(obj, definition)) + "}" : ""));
+        }
+
+        /// <summary>The values the property grid offers for a property, by name; none for a free value.</summary>
+        private static List<string> Values(KBObject obj, PropDefinition definition) =>
+            definition == null ? new List<string>() : definition.Resolvers.OfType<IValuesResolver>().SelectMany(r => r.GetValues(obj)).Select(v => v.Name).ToList();
 
         /// <summary>Saves an object; the host's save events fire, and a refused save prints its messages.</summary>
         private void Save(string name)
@@ -163,9 +179,18 @@ namespace RunHost
         private void Set(string assignment)
         {
             int eq = assignment.IndexOf('='), dot = assignment.LastIndexOf('.', eq);
-            KBObject obj = Find(assignment.Substring(0, dot));
             string property = assignment.Substring(dot + 1, eq - dot - 1);
-            obj.SetPropertyValue(property, obj.GetPropertyValueFromString(property, assignment.Substring(eq + 1)));
+            KBObject obj = Find(assignment.Substring(0, dot), property);
+            // As the property grid does, a value not among those offered, or that the definition's resolvers refuse, is not set.
+            var offered = Values(obj, obj.GetPropertyDefinition(property));
+            object value = offered.Count == 0 || offered.Contains(assignment.Substring(eq + 1), StringComparer.OrdinalIgnoreCase)
+                ? obj.GetPropertyValueFromString(property, assignment.Substring(eq + 1)) : null;
+            if ((offered.Count > 0 && value == null) || obj.GetPropertyDefinition(property)?.IsValid(obj, value) == false)
+            {
+                Console.WriteLine("set " + obj.QualifiedNameString + "." + property + ": the value '" + assignment.Substring(eq + 1) + "' is not valid");
+                return;
+            }
+            obj.SetPropertyValue(property, value);
             Console.WriteLine("set " + obj.QualifiedNameString + "." + property + " = " + obj.GetPropertyValueString(property));
         }
     }

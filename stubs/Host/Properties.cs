@@ -137,6 +137,10 @@ namespace Jalnora.Common.Properties
 
         public IEnumerable<string> PropertyNames => values.Keys.ToList();
 
+        /// <summary>The definitions of the properties this bag shows: its own, then the registered ones.</summary>
+        public IEnumerable<PropDefinition> Definitions =>
+            local.Values.Concat(PropertiesDefinitions.All(DefinitionKey)).GroupBy(d => d.Name, StringComparer.OrdinalIgnoreCase).Select(g => g.Last()).ToList();
+
         public object GetPropertyValue(string name)
         {
             var def = GetPropertyDefinition(name);

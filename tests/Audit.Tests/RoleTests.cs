@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Architecture.Common.Services;
+using Jalnora.Genexus.Common;
+using Jalnora.TALTALIN.Packages.Audit;
+using Xunit;
+using Settings = Jalnora.TALTALINAudit.Entities.Settings;
+
+namespace Audit.Tests
+{
+    /// <summary>The knowledge-base roles and the installs that setting them queues.</summary>
+    public class RoleTests
+    {
+        static OutputService Output => (OutputService)CommonServices.Output;
+
+        [Fact]
+        public void SettingTheAuditRoleCreatesTheAuditDataStoreAndImportsTheObjects()
+        {
+            string folder = RunHostTests.SampleKb(), kb = Path.Combine(folder, "kb.xml");
+            string text = Regex.Replace(File.ReadAllText(kb), "<DataStore name=\"TALTALINAudit\".*?</DataStore>", "", RegexOptions.Singleline);
+            File.WriteAllText(kb, text.Replace("<Property name=\"TALTALINAuditKbRole\">Audited</Property>", ""));
+            Output.Lines.Clear();
+            var host = new RunHost.Host();
+            host.Start(folder);
+
+            host.Perform("task:SetAuditKnowledgeBaseRole", new[] { "Role=Audited" });
+            host.WaitForJobs();
+
+            Assert.Equal(AuditKnowledgebaseRole.Audited, KnowledgeBaseRoleProperty.Instance.GetValue(Settings.Get(host.KB.DesignModel)));
+            Assert.NotNull(Context.AuditDatastore);
+            Assert.Contains("warning: 'TALTALINAudit' datastore was created. Please edit its connection properties to assure connectivity.", Output.Lines);
+            Assert.NotNull(LanviRa.Utils.CommonObjects.CreateAllTriggersMainProcedure.Get(host.KB.DesignModel));
+            Assert.NotNull(KBObject.Get(host.KB.DesignModel, ObjClass.DataView, new QualifiedName("AuditTableDataView")));
+        }
+
+        [Fact]
+        public void AValueThatIsNoRoleIsRefusedByTheTaskAndByThePropertyGrid()
+        {
+            var console = new StringWriter();
+            TextWriter previous = Console.Out;
+            Console.SetOut(console);
+            try { TriggerTests.Run("PostgreSQL", "sampledb", "task:SetAuditKnowledgeBaseRole Role=Nobody", "set:Settings.TALTALINAuditKbRole=Nobody"); }
+            finally { Console.SetOut(previous); }
+
+            Assert.Contains("task SetAuditKnowledgeBaseRole: the \"Role\" parameter was refused: Requested value 'Nobody' was not found.", console.ToString());
+            Assert.Contains("set Settings.TALTALINAuditKbRole: the value 'Nobody' is not valid", console.ToString());
+            Assert.Equal(AuditKnowledgebaseRole.Audited, KnowledgeBaseRoleProperty.GetValue());
+        }
+
+        [Fact]
+        public void SettingTheActivityLogRoleImportsItsObjectsInTwoSteps()
+        {
+            var host = TriggerTests.Run("PostgreSQL", "sampledb", "task:SetActivityLogKnowledgeBaseRole Role=Logged");
+
+            Assert.Contains("Import K2B Activity Log basic objects (A) ended successfully", Output.Lines);
+            Assert.Contains("Import K2B Activity Log basic objects (B) ended successfully", Output.Lines);
+            Assert.True(InstallActivityLog.ActivityLogKeyObjects.All(o => o.Get(host.KB.DesignModel) != null));
+            Assert.Equal(ActivityLogKnowledgebaseRole.Logged, ActivityLogKbRoleProperty.GetValue());
+        }
+    }
+}
