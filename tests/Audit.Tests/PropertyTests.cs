@@ -1,0 +1,78 @@
+using System.Linq;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Common.Properties;
+using Jalnora.Genexus.Common;
+using Jalnora.Genexus.Common.Objects;
+using Jalnora.TALTALIN.Packages.Audit;
+using Xunit;
+using Settings = Jalnora.TALTALINAudit.Entities.Settings;
+
+namespace Audit.Tests
+{
+    /// <summary>The audit properties as the host's property grid asks for them: defaults, visibility, validity, values.</summary>
+    public class PropertyTests
+    {
+        static Transaction Customer(out RunHost.Host host)
+        {
+            host = TriggerTests.Run("PostgreSQL", "sampledb");
+            return (Transaction)KBObject.Get(host.KB.DesignModel, ObjClass.Transaction, new QualifiedName("Customer"));
+        }
+
+        [Fact]
+        public void TheTransactionAndSettingsPropertiesHaveTheirDefaults()
+        {
+            Transaction customer = Customer(out var host);
+            Settings settings = Settings.Get(host.KB.DesignModel);
+
+            Assert.True(AuditInsertProperty.Instance.GetValue(customer) && AuditUpdateProperty.Instance.GetValue(customer) && AuditDeleteProperty.Instance.GetValue(customer));
+            Assert.False(AuditUnchangedUpdatesProperty.Instance.GetValue(customer));
+            Assert.Equal("CustomerInsertTrigger", InsertTriggerNameProperty.Instance.GetValue(customer.Structure.Root.AssociatedTable));
+            Assert.Equal("<Table>InsertTrigger", settings.GetPropertyValue<string>("InsertTriggerNameStructure"));
+            Assert.Equal(LiveRecordsTimeZones.Server, LiveRecordsTimezoneProperty.Instance.GetValue(settings));
+            Assert.False(ExecuteCreateTriggersCodeProperty.Instance.GetValue(settings));
+        }
+
+        [Fact]
+        public void AConditionIsHiddenWhileItsOperationIsOff()
+        {
+            Transaction customer = Customer(out _);
+            PropDefinition condition = customer.GetPropertyDefinition(AuditDeleteConditionProperty.Instance.Name);
+            Assert.True(condition.IsVisible(customer));
+
+            AuditDeleteProperty.Instance.SetValue(customer, false);
+
+            Assert.False(condition.IsVisible(customer));
+        }
+
+        [Fact]
+        public void AnEmptyTriggerNameStructureIsNotValid()
+        {
+            Customer(out var host);
+            Settings settings = Settings.Get(host.KB.DesignModel);
+            PropDefinition structure = settings.GetPropertyDefinition("InsertTriggerNameStructure");
+
+            Assert.False(structure.IsValid(settings, ""));
+            Assert.True(structure.IsValid(settings, "<Table>Ins"));
+        }
+
+        [Fact]
+        public void TheAuditRolesOfferedFollowTheActivityLogRole()
+        {
+            Customer(out var host);
+            Settings settings = Settings.Get(host.KB.DesignModel);
+            var values = settings.GetPropertyDefinition(KnowledgeBaseRoleProperty.Instance.Name).Resolvers.OfType<IValuesResolver>().Single();
+
+            ActivityLogKbRoleProperty.SetValueSilent(ActivityLogKnowledgebaseRole.Logged);
+
+            Assert.Equal(new[] { "None", "Audited" }, values.GetValues(settings).Select(v => v.Name));
+        }
+
+        [Fact]
+        public void TheModelExplorerNodeShowsTheCurrentModelsSettings()
+        {
+            Customer(out var host);
+
+            Assert.Same(Settings.Get(host.KB.DesignModel), new Jalnora.TALTALIN.Packages.Audit.UI.LanviRaAuditNode().Data);
+        }
+    }
+}
