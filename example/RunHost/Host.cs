@@ -21,9 +21,15 @@ namespace RunHost
     {
         public KnowledgeBase KB { get; private set; }
 
-        /// <summary>Loads the packages as the host does, then opens the knowledge base folder.</summary>
-        public void Start(string kbFolder)
+        /// <summary>
+        /// Loads the packages as the host does, then opens the knowledge base folder; under MSBuild
+        /// the model is left for the first task to open.
+        /// </summary>
+        public void Start(string kbFolder, bool msBuild = false)
         {
+            if (!answering)
+                System.Windows.Forms.Application.Idle += AnswerDialogs;
+            answering = true;
             foreach (IGxPackage package in new IGxPackage[] { new Jalnora.TALTALIN.Packages.Audit.Package(), new Jalnora.TALTALIN.Packages.Audit.UI.Package() })
             {
                 PackageManager.Manager.Register(package);
@@ -31,7 +37,8 @@ namespace RunHost
                 EventBroker.Instance.Register(package);
             }
             KB = KbXml.Load(kbFolder);
-            LanviRa.Utils.Context.ChangeCurrentModel(KB.DesignModel);
+            if (!msBuild)
+                LanviRa.Utils.Context.ChangeCurrentModel(KB.DesignModel);
         }
 
         public void Perform(string action, IList<string> arguments)
@@ -44,10 +51,9 @@ namespace RunHost
             {
                 case "task": RunTask(rest, arguments); break;
                 case "command":
-                    EventHandler answer = (sender, e) => AnswerDialog(arguments);
-                    System.Windows.Forms.Application.Idle += answer;
+                    dialogAnswers = arguments;
                     Console.WriteLine("command " + rest + ": " + UIServices.CommandDispatcher.Dispatch(UIServices.CommandDispatcher.Find(rest) ?? new Jalnora.Common.Framework.Commands.CommandKey(Guid.Empty, rest)));
-                    System.Windows.Forms.Application.Idle -= answer;
+                    dialogAnswers = new string[0];
                     break;
                 case "save": Save(rest); break;
                 case "set": Set(rest); break;
@@ -79,22 +85,37 @@ namespace RunHost
             }
         }
 
-        /// <summary>Waits for the queued background jobs to end.</summary>
+        /// <summary>
+        /// Waits for the queued background jobs to end, handling the UI thread's messages meanwhile
+        /// as the host does (a job's completion may be posted to this thread).
+        /// </summary>
         public void WaitForJobs()
         {
             while (LanviRa.Utils.Threading.IsWorking)
+            {
+                System.Windows.Forms.Application.DoEvents();
                 System.Threading.Thread.Sleep(100);
+            }
         }
 
+        private static IList<string> dialogAnswers = new string[0];
+        [ThreadStatic] private static bool answering;
+
         /// <summary>
-        /// Answers a dialog the command opens as a user would: types each Control=Text argument
-        /// into the control of that name, then presses the dialog's accept button.
+        /// Answers a dialog as a user would: a form is filled in from the command's Control=Text
+        /// arguments and accepted; a message box is shown (printed) and cancelled.
         /// </summary>
-        private static void AnswerDialog(IList<string> arguments)
+        private static void AnswerDialogs(object sender, EventArgs e)
         {
-            foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Modal && f.AcceptButton != null).ToList())
+            foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Modal).ToList())
             {
-                foreach (string argument in arguments)
+                if (form.AcceptButton == null || form.GetType().Name.Contains("MessageBox"))
+                {
+                    Console.WriteLine("dialog: " + form.Text + " (cancelled)");
+                    form.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+                    continue;
+                }
+                foreach (string argument in dialogAnswers)
                     foreach (var control in form.Controls.Find(argument.Substring(0, argument.IndexOf('=')), true))
                         control.Text = argument.Substring(argument.IndexOf('=') + 1);
                 form.AcceptButton.PerformClick();

@@ -8,7 +8,8 @@ namespace RunHost
     /// RunHost kb-folder action...: opens the folder's knowledge base with the audit packages
     /// loaded, performs each action in order and waits for background jobs. An action is
     /// task:Class (followed by its Name=Value arguments), command:Key, save:Object,
-    /// set:Object.Property=Value, build, build:fail, impact, createdb, copymodel, setversion or close.
+    /// set:Object.Property=Value, props:Object, build, build:fail, impact, createdb, copymodel, exports,
+    /// setversion or close.
     /// </summary>
     public static class Program
     {
@@ -21,7 +22,8 @@ namespace RunHost
                 return 2;
             }
             var host = new Host();
-            host.Start(args[0]);
+            // Run as MSBuild runs the package's tasks: the first task opens the knowledge base.
+            host.Start(args[0], args.Length > 1 && args[1].StartsWith("task:"));
             for (int i = 1; i < args.Length; i++)
             {
                 var arguments = new List<string>();
@@ -34,6 +36,6 @@ namespace RunHost
         }
 
         private static bool IsAction(string arg) =>
-            arg.Contains(":") || new[] { "build", "impact", "createdb", "copymodel", "setversion", "close" }.Contains(arg);
+            arg.Contains(":") || new[] { "build", "impact", "createdb", "copymodel", "exports", "setversion", "close" }.Contains(arg);
     }
 }

@@ -145,7 +145,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                 {
                     return new string[]
                     {
-                        "K2BActivityLogObjects-a-" + FromVersion + "-.xpz",
+                        "K2BActivityLogObjects-a-" + FromVersion + ".xpz",
                         "K2BActivityLogObjects-b-" + FromVersion + ".xpz",
                     };
                 }
@@ -157,7 +157,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                 {
                     return new string[]
                     {
-                        "K2BActivityLogAnalyzerObjects-" + FromVersion + "-.xpz",
+                        "K2BActivityLogAnalyzerObjects-" + FromVersion + ".xpz",
                     };
                 }
             }
@@ -408,7 +408,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
 				{
 					return new string[]
 					{
-						"K2BAuditAnalyzerNoTools-b-6.0.xpz.xpz",
+						"K2BAuditAnalyzerNoTools-b-6.0.xpz",
 					};
 				}
 			}

@@ -1,0 +1,73 @@
+using System.IO;
+using System.Linq;
+using Jalnora.Architecture.Common.Objects;
+using Jalnora.Architecture.Common.Services;
+using Jalnora.TALTALIN.Packages.Audit;
+using Xunit;
+using Settings = Jalnora.TALTALINAudit.Entities.Settings;
+
+namespace Audit.Tests
+{
+    /// <summary>Upgrading a knowledge base audited with an older version, and migrating its old settings.</summary>
+    public class UpgradeTests
+    {
+        static OutputService Output => (OutputService)CommonServices.Output;
+
+        static RunHost.Host Start(string version, string oldSettings = "")
+        {
+            string folder = RunHostTests.SampleKb(), kb = Path.Combine(folder, "kb.xml");
+            string text = File.ReadAllText(kb).Replace("<Property name=\"K2BAuditVersion\">8.0</Property>", "<Property name=\"K2BAuditVersion\">" + version + "</Property>");
+            File.WriteAllText(kb, text.Replace("      <Settings name=\"Settings\" description=\"Audit settings\">", oldSettings + "      <Settings name=\"Settings\" description=\"Audit settings\">"));
+            Output.Lines.Clear();
+            // Opened in the IDE, as a new process would: no task of an earlier test has run under MSBuild.
+            LanviRa.Utils.Context.IsRunningMsBuild = false;
+            var host = new RunHost.Host();
+            host.Start(folder);
+            return host;
+        }
+
+        [Theory]
+        [InlineData("6.0")]
+        [InlineData("7.0")]
+        public void AnOlderVersionIsUpgradedOnceToTheCurrentOne(string version)
+        {
+            var host = Start(version);
+            Assert.True(Settings.Get(host.KB.DesignModel).NeedsUpgrade);
+
+            host.Perform("task:UpgradeAuditVersion", new string[0]);
+            host.Perform("task:UpgradeAuditVersion", new string[0]);
+
+            Assert.Single(Output.Lines, "Upgrading K2B Audit basic objects from version " + version + ". ended successfully");
+            Assert.Equal("8.0", K2BAuditVersionProperty.Instance.GetValue(Settings.Get(host.KB.DesignModel)));
+            Assert.False(Settings.Get(host.KB.DesignModel).NeedsUpgrade);
+        }
+
+        [Fact]
+        public void TheSettingsAreNotSavedWhileAnUpgradeIsPending()
+        {
+            var host = Start("6.3");
+            Settings settings = Settings.Get(host.KB.DesignModel);
+            ExecuteCreateTriggersCodeProperty.Instance.SetValue(settings, true);
+
+            settings.Save();
+
+            Assert.Contains("warning: Audit settings not saved. Version migration or upgrade is pending", Output.Lines);
+            Assert.True(settings.Dirty);
+        }
+
+        [Fact]
+        public void MigrationCopiesTheOldSettingsIntoTheSettingsObject()
+        {
+            var host = Start("8.0", "<Settings name=\"K2BAuditSettings\"><Properties><Property name=\"PostgreSQLSupport\">True</Property>"
+                + "<Property name=\"InsertTriggerNameStructure\">Ins&lt;Table&gt;</Property></Properties></Settings>");
+            Settings settings = Settings.Get(host.KB.DesignModel);
+            Assert.True(settings.NeedsMigration);
+
+            settings.Migrate();
+            host.WaitForJobs();
+
+            Assert.Equal("Ins<Table>", Settings.Get(host.KB.DesignModel).GetPropertyValue<string>("InsertTriggerNameStructure"));
+            Assert.Null(KBObject.Get(host.KB.DesignModel, LanviRa.Utils.Constants.AuditSettingsGUID, new QualifiedName("K2BAuditSettings")));
+        }
+    }
+}
