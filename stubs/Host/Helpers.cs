@@ -193,8 +193,9 @@ namespace Jalnora.Common.Properties
 
     public partial class PropertiesObject
     {
-        /// <summary>The properties set on this bag.</summary>
-        public IEnumerable<Property> Properties => PropertyNames.Select(n => new Property(n, GetPropertyValue(n), IsPropertyDefault(n))).ToList();
+        /// <summary>The properties of this bag, as the host lists them: those set and those its definitions give.</summary>
+        public IEnumerable<Property> Properties => PropertyNames.Union(Definitions.Select(d => d.Name), StringComparer.OrdinalIgnoreCase)
+            .Select(n => new Property(n, GetPropertyValue(n), IsPropertyDefault(n))).ToList();
         public string GetPropertyValueString(string name) => PropertyValueStrings.ToText(GetPropertyValue(name));
     }
 }

@@ -68,6 +68,8 @@ namespace Audit.Tests
 
             Assert.Equal("Ins<Table>", Settings.Get(host.KB.DesignModel).GetPropertyValue<string>("InsertTriggerNameStructure"));
             Assert.Null(KBObject.Get(host.KB.DesignModel, LanviRa.Utils.Constants.AuditSettingsGUID, new QualifiedName("K2BAuditSettings")));
+            Assert.Contains("TALTALIN Audit convertion to version 8.0 ended successfully", Output.Lines);
+            Assert.Contains("K2B Audit installation ended successfully", Output.Lines);
         }
     }
 }
