@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.Common.Services;
 using Jalnora.Genexus.Common;
@@ -35,13 +34,7 @@ namespace Audit.Tests
         [Fact]
         public void WithoutTheAuditDataStoreTheAnalyzerIsNotCreated()
         {
-            string folder = RunHostTests.SampleKb(), kb = Path.Combine(folder, "kb.xml");
-            File.WriteAllText(kb, Regex.Replace(File.ReadAllText(kb), "<DataStore name=\"TALTALINAudit\".*?</DataStore>", "", RegexOptions.Singleline));
-            Output.Lines.Clear();
-            var host = new RunHost.Host();
-            host.Start(folder);
-
-            host.Perform("task:CreateAnalyzerKnowledgeBase", new string[0]);
+            var host = RunHostTests.Start(RunHostTests.WithoutAuditDataStore, "task:CreateAnalyzerKnowledgeBase");
 
             Assert.Contains("error: Could not find 'TALTALINAudit' datastore", Output.Lines);
             Assert.Null(AuditAnalyzerKbDirectoryProperty.Instance.GetStringValue(Settings.Get(host.KB.DesignModel)));

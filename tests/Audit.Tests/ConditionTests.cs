@@ -13,8 +13,7 @@ namespace Audit.Tests
     {
         static Transaction Transaction(string name)
         {
-            var host = new RunHost.Host();
-            host.Start(RunHostTests.SampleKb());
+            var host = RunHostTests.Start(null);
             return (Transaction)KBObject.Get(host.KB.DesignModel, ObjClass.Transaction, new QualifiedName(name));
         }
 

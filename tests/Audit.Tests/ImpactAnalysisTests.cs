@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Jalnora.Architecture.Common.Events;
@@ -15,22 +14,11 @@ namespace Audit.Tests
         static OutputService Output => (OutputService)CommonServices.Output;
 
         /// <summary>The sample knowledge base, or, unaudited, with a target model that has no audit settings yet.</summary>
-        static RunHost.Host Start(bool targetAudited, params string[] actions)
+        static RunHost.Host Start(bool targetAudited, params string[] actions) => RunHostTests.Start(targetAudited ? (System.Func<string, string>)null : text =>
         {
-            string folder = RunHostTests.SampleKb(), kb = Path.Combine(folder, "kb.xml");
-            if (!targetAudited)
-            {
-                string text = File.ReadAllText(kb);
-                int environment = text.IndexOf("<Environment");
-                File.WriteAllText(kb, text.Substring(0, environment) + Regex.Replace(text.Substring(environment), "<Settings name=\"Settings\">.*?</Settings>", "", RegexOptions.Singleline));
-            }
-            Output.Lines.Clear();
-            var host = new RunHost.Host();
-            host.Start(folder);
-            foreach (string action in actions)
-                host.Perform(action, new string[0]);
-            return host;
-        }
+            int environment = text.IndexOf("<Environment");
+            return text.Substring(0, environment) + Regex.Replace(text.Substring(environment), "<Settings name=\"Settings\">.*?</Settings>", "", RegexOptions.Singleline);
+        }, actions);
 
         [Fact]
         public void ABuildOnAKnowledgeBaseWhoseTargetIsNotAuditedTakesTheCreatePath()

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.Common.Services;
 using Jalnora.Genexus.Common;
@@ -19,15 +18,8 @@ namespace Audit.Tests
         [Fact]
         public void SettingTheAuditRoleCreatesTheAuditDataStoreAndImportsTheObjects()
         {
-            string folder = RunHostTests.SampleKb(), kb = Path.Combine(folder, "kb.xml");
-            string text = Regex.Replace(File.ReadAllText(kb), "<DataStore name=\"TALTALINAudit\".*?</DataStore>", "", RegexOptions.Singleline);
-            File.WriteAllText(kb, text.Replace("<Property name=\"TALTALINAuditKbRole\">Audited</Property>", ""));
-            Output.Lines.Clear();
-            var host = new RunHost.Host();
-            host.Start(folder);
-
-            host.Perform("task:SetAuditKnowledgeBaseRole", new[] { "Role=Audited" });
-            host.WaitForJobs();
+            var host = RunHostTests.Start(text => RunHostTests.WithoutAuditDataStore(text).Replace("<Property name=\"TALTALINAuditKbRole\">Audited</Property>", ""),
+                "task:SetAuditKnowledgeBaseRole Role=Audited");
 
             Assert.Equal(AuditKnowledgebaseRole.Audited, KnowledgeBaseRoleProperty.Instance.GetValue(Settings.Get(host.KB.DesignModel)));
             Assert.NotNull(Context.AuditDatastore);

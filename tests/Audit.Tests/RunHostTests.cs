@@ -19,6 +19,31 @@ namespace Audit.Tests
             return folder;
         }
 
+        /// <summary>
+        /// The start on a copy of the sample knowledge base whose kb.xml text is first changed by
+        /// edit (when given): the output is cleared, the host started, and each action
+        /// ("verb:rest Name=Value ...") performed, its background jobs waited for.
+        /// </summary>
+        public static RunHost.Host Start(System.Func<string, string> edit, params string[] actions)
+        {
+            string folder = SampleKb(), kb = Path.Combine(folder, "kb.xml");
+            if (edit != null)
+                File.WriteAllText(kb, edit(File.ReadAllText(kb)));
+            ((OutputService)CommonServices.Output).Lines.Clear();
+            var host = new RunHost.Host();
+            host.Start(folder);
+            foreach (string action in actions)
+            {
+                host.Perform(action.Split(' ')[0], action.Split(' ').Skip(1).ToList());
+                host.WaitForJobs();
+            }
+            return host;
+        }
+
+        /// <summary>The kb.xml text without the audit data store.</summary>
+        public static string WithoutAuditDataStore(string text) =>
+            System.Text.RegularExpressions.Regex.Replace(text, "<DataStore name=\"TALTALINAudit\".*?</DataStore>", "", System.Text.RegularExpressions.RegexOptions.Singleline);
+
         [Fact]
         public void ATaskOnTheSampleKnowledgeBaseSetsTheSettingsAndPrintsItsOutput()
         {

@@ -18,25 +18,15 @@ namespace Audit.Tests
         /// Runs the actions on a copy of the sample knowledge base whose data stores use the given
         /// DBMS and database; returns the host, whose scripts folder holds what was written.
         /// </summary>
-        internal static RunHost.Host Run(string dbms, string database, params string[] actions)
+        internal static RunHost.Host Run(string dbms, string database, params string[] actions) => RunHostTests.Start(kb =>
         {
-            string folder = RunHostTests.SampleKb(), kb = Path.Combine(folder, "kb.xml");
-            string text = File.ReadAllText(kb).Replace("dbms=\"PostgreSQL\"", "dbms=\"" + dbms + "\"").Replace(">sampledb<", ">" + database + "<");
+            string text = kb.Replace("dbms=\"PostgreSQL\"", "dbms=\"" + dbms + "\"").Replace(">sampledb<", ">" + database + "<");
             if (dbms == "MySQL")
                 text = text.Replace(">public<", ">" + database + "<");
             if (dbms == "_DB2_AS400_NATIVE")
                 text = text.Replace("<Property name=\"CS_SERVER\">", "<Property name=\"CS_DBNAME\">SAMPLEDB</Property><Property name=\"CS_SERVER\">");
-            File.WriteAllText(kb, text);
-            ((OutputService)CommonServices.Output).Lines.Clear();
-            var host = new RunHost.Host();
-            host.Start(folder);
-            foreach (string action in actions)
-            {
-                host.Perform(action.Split(' ')[0], action.Split(' ').Skip(1).ToList());
-                host.WaitForJobs();
-            }
-            return host;
-        }
+            return text;
+        }, actions);
 
         internal static string Script(string name) => File.ReadAllText(Path.Combine(BasicObjects.ScriptsFileFullDirectory, name));
 

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.Common.Services;
@@ -15,15 +14,10 @@ namespace Audit.Tests
 
         static RunHost.Host Start(string version, string oldSettings = "")
         {
-            string folder = RunHostTests.SampleKb(), kb = Path.Combine(folder, "kb.xml");
-            string text = File.ReadAllText(kb).Replace("<Property name=\"K2BAuditVersion\">8.0</Property>", "<Property name=\"K2BAuditVersion\">" + version + "</Property>");
-            File.WriteAllText(kb, text.Replace("      <Settings name=\"Settings\" description=\"Audit settings\">", oldSettings + "      <Settings name=\"Settings\" description=\"Audit settings\">"));
-            Output.Lines.Clear();
             // Opened in the IDE, as a new process would: no task of an earlier test has run under MSBuild.
             LanviRa.Utils.Context.IsRunningMsBuild = false;
-            var host = new RunHost.Host();
-            host.Start(folder);
-            return host;
+            return RunHostTests.Start(text => text.Replace("<Property name=\"K2BAuditVersion\">8.0</Property>", "<Property name=\"K2BAuditVersion\">" + version + "</Property>")
+                .Replace("      <Settings name=\"Settings\" description=\"Audit settings\">", oldSettings + "      <Settings name=\"Settings\" description=\"Audit settings\">"));
         }
 
         [Theory]
