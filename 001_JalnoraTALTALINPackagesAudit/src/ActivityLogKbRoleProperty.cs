@@ -129,15 +129,13 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			public void OnAfterResetValueHandler(IPropertyBag properties, PropertyValueChangedArgs e)
 			{
 				// As the audit role does: the role's install is queued with (model, datastore flag, role, old role).
-				var owner = (PropertyManager)properties;
-				KBModel model = owner.Owner as KBModel ?? ((KBObject)owner.Owner).Model;
 				if (m_install == null)
 				{
 					m_install = new InstallActivityLog { FeedbackDialogText = "K2B Activity Log installation" };
 					m_install.WorkComplete += new LanviRa.Utils.Threading.ThreadEventHandler(Install_WorkComplete);
 				}
 				ActivityLogKnowledgebaseRole role = (ActivityLogKnowledgebaseRole)e.Value;
-				m_install.Enqueue(model, (int)role > 0 && Context.AuditDatastore == null, role, (ActivityLogKnowledgebaseRole)e.OldValue);
+				m_install.Enqueue(KBObjectUtils.GetModel(properties), (int)role > 0 && Context.AuditDatastore == null, role, (ActivityLogKnowledgebaseRole)e.OldValue);
 			}
 
 			/// <summary>

@@ -116,8 +116,11 @@ namespace RunHost
                     continue;
                 }
                 foreach (string argument in dialogAnswers)
-                    foreach (var control in form.Controls.Find(argument.Substring(0, argument.IndexOf('=')), true))
-                        control.Text = argument.Substring(argument.IndexOf('=') + 1);
+                {
+                    int eq = argument.IndexOf('=');
+                    foreach (var control in form.Controls.Find(argument.Substring(0, eq), true))
+                        control.Text = argument.Substring(eq + 1);
+                }
                 form.AcceptButton.PerformClick();
             }
         }
@@ -170,9 +173,12 @@ namespace RunHost
         {
             KBObject obj = Find(name);
             foreach (PropDefinition definition in obj.Definitions.Where(d => d.Category == null || !d.Category.StartsWith("Version")))
+            {
+                var offered = Values(obj, definition);
                 Console.WriteLine(obj.QualifiedNameString + "." + definition.Name + " = " + obj.GetPropertyValueString(definition.Name)
                     + (obj.IsPropertyDefault(definition.Name) ? " (default)" : "") + (definition.IsVisible(obj) ? "" : " [hidden]")
-                    + (Values(obj, definition).Count > 0 ? " {" + string.Join("|", Values(obj, definition)) + "}" : ""));
+                    + (offered.Count > 0 ? " {" + string.Join("|", offered) + "}" : ""));
+            }
         }
 
         /// <summary>The values the property grid offers for a property, by name; none for a free value.</summary>
@@ -200,15 +206,16 @@ namespace RunHost
         private void Set(string assignment)
         {
             int eq = assignment.IndexOf('='), dot = assignment.LastIndexOf('.', eq);
-            string property = assignment.Substring(dot + 1, eq - dot - 1);
+            string property = assignment.Substring(dot + 1, eq - dot - 1), text = assignment.Substring(eq + 1);
             KBObject obj = Find(assignment.Substring(0, dot), property);
             // As the property grid does, a value not among those offered, or that the definition's resolvers refuse, is not set.
-            var offered = Values(obj, obj.GetPropertyDefinition(property));
-            object value = offered.Count == 0 || offered.Contains(assignment.Substring(eq + 1), StringComparer.OrdinalIgnoreCase)
-                ? obj.GetPropertyValueFromString(property, assignment.Substring(eq + 1)) : null;
-            if ((offered.Count > 0 && value == null) || obj.GetPropertyDefinition(property)?.IsValid(obj, value) == false)
+            PropDefinition definition = obj.GetPropertyDefinition(property);
+            var offered = Values(obj, definition);
+            bool isOffered = offered.Count == 0 || offered.Contains(text, StringComparer.OrdinalIgnoreCase);
+            object value = isOffered ? obj.GetPropertyValueFromString(property, text) : null;
+            if (!isOffered || definition?.IsValid(obj, value) == false)
             {
-                Console.WriteLine("set " + obj.QualifiedNameString + "." + property + ": the value '" + assignment.Substring(eq + 1) + "' is not valid");
+                Console.WriteLine("set " + obj.QualifiedNameString + "." + property + ": the value '" + text + "' is not valid");
                 return;
             }
             obj.SetPropertyValue(property, value);

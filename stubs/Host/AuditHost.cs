@@ -345,9 +345,7 @@ namespace Jalnora.Common.Properties
         public object GetPropertyValueFromString(string name, string text)
         {
             Type type = GetPropertyDefinition(name)?.Type;
-            if (type == null || type == typeof(string) || text == null) return text;
-            var convert = typeof(PropertiesObject).GetMethod(nameof(Convert)).MakeGenericMethod(type);
-            return convert.Invoke(null, new object[] { text });
+            return type == null ? text : ConvertTo(type, text);
         }
     }
 

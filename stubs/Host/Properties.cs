@@ -137,17 +137,16 @@ namespace Jalnora.Common.Properties
 
         public IEnumerable<string> PropertyNames => values.Keys.ToList();
 
-        /// <summary>The definitions of the properties this bag shows: its own, then the registered ones.</summary>
+        /// <summary>The definitions of the properties this bag shows, each as GetPropertyDefinition finds it.</summary>
         public IEnumerable<PropDefinition> Definitions =>
-            local.Values.Concat(PropertiesDefinitions.All(DefinitionKey)).GroupBy(d => d.Name, StringComparer.OrdinalIgnoreCase).Select(g => g.Last()).ToList();
+            local.Keys.Concat(PropertiesDefinitions.All(DefinitionKey).Select(d => d.Name)).Distinct(StringComparer.OrdinalIgnoreCase).Select(GetPropertyDefinition).ToList();
 
         public object GetPropertyValue(string name)
         {
             var def = GetPropertyDefinition(name);
             // A value read as text from the knowledge-base file is handed out in its definition's type.
             if (values.TryGetValue(name, out var v))
-                return v is string text && def != null && def.Type != typeof(string) && def.Type != typeof(object)
-                    ? typeof(PropertiesObject).GetMethod(nameof(Convert)).MakeGenericMethod(def.Type).Invoke(null, new object[] { text }) : v;
+                return v is string && def?.Type != null ? ConvertTo(def.Type, v) : v;
             return def?.GetDefaultValue(this);
         }
 
@@ -168,19 +167,21 @@ namespace Jalnora.Common.Properties
         public bool IsPropertyDefault(string name) => !values.ContainsKey(name);
         public void ResetPropertyValue(string name) { values.Remove(name); }
 
-        public static T Convert<T>(object value)
+        public static T Convert<T>(object value) => value == null ? default(T) : (T)ConvertTo(typeof(T), value);
+
+        /// <summary>A value in the given type: enums by name, types built from text, the rest by Convert.</summary>
+        public static object ConvertTo(Type type, object value)
         {
-            if (value == null) return default(T);
-            if (value is T t) return t;
-            Type target = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            if (value == null || type.IsInstanceOfType(value)) return value;
+            Type target = Nullable.GetUnderlyingType(type) ?? type;
             if (target.IsEnum)
-                return (T)(value is string s ? Enum.Parse(target, s, true) : Enum.ToObject(target, value));
+                return value is string s ? Enum.Parse(target, s, true) : Enum.ToObject(target, value);
             if (value is string str)
             {
                 var ctor = target.GetConstructor(new[] { typeof(string) });
-                if (ctor != null) return (T)ctor.Invoke(new object[] { str });
+                if (ctor != null) return ctor.Invoke(new object[] { str });
             }
-            return (T)System.Convert.ChangeType(value, target, System.Globalization.CultureInfo.InvariantCulture);
+            return System.Convert.ChangeType(value, target, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
