@@ -56,7 +56,8 @@ namespace Jalnora.Common.Properties
         public bool IsVisible(IPropertyBag bag) => Resolvers.OfType<IVisibleResolver>().All(r => r.IsVisible(bag));
         public bool IsReadOnly(IPropertyBag bag) => Resolvers.OfType<IReadOnlyResolver>().Any(r => r.IsReadOnly(bag));
 
-        internal static object DefaultOf(Type type) => type != null && type.IsValueType ? Activator.CreateInstance(type) : null;
+        /// <summary>As the host does, a text property with no default reads as empty text.</summary>
+        internal static object DefaultOf(Type type) => type == typeof(string) ? "" : type != null && type.IsValueType ? Activator.CreateInstance(type) : null;
     }
 
     /// <summary>The property definitions of one kind of object.</summary>

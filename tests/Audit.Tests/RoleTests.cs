@@ -42,11 +42,16 @@ namespace Audit.Tests
             Assert.Equal(AuditKnowledgebaseRole.Audited, KnowledgeBaseRoleProperty.GetValue());
         }
 
-        [Fact]
-        public void SettingTheActivityLogRoleImportsItsObjectsInTwoSteps()
+        /// <summary>Also on a knowledge base with no settings object yet: the save waits for the install, which records the version.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void SettingTheActivityLogRoleImportsItsObjectsInTwoSteps(bool noSettingsYet)
         {
-            var host = TriggerTests.Run("PostgreSQL", "sampledb", "task:SetActivityLogKnowledgeBaseRole Role=Logged");
+            var host = RunHostTests.Start(text => noSettingsYet ? System.Text.RegularExpressions.Regex.Replace(text, "<Settings .*?</Settings>", "", System.Text.RegularExpressions.RegexOptions.Singleline) : text,
+                "task:SetActivityLogKnowledgeBaseRole Role=Logged");
 
+            Assert.Equal("8.0", K2BAuditVersionProperty.GetValue());
             Assert.Contains("Import K2B Activity Log basic objects (A) ended successfully", Output.Lines);
             Assert.Contains("Import K2B Activity Log basic objects (B) ended successfully", Output.Lines);
             Assert.True(InstallActivityLog.ActivityLogKeyObjects.All(o => o.Get(host.KB.DesignModel) != null));
