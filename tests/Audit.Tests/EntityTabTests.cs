@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Jalnora.Architecture.Common.Objects;
-using Jalnora.Genexus.Common.Objects;
 using Jalnora.TALTALIN.Packages.Audit;
 using Xunit;
 
@@ -17,17 +16,16 @@ namespace Audit.Tests
             var host = TriggerTests.Run("PostgreSQL", "sampledb");
             KBModel model = host.KB.DesignModel;
 
-            Assert.Equal(new[] { "K2BAuditEntityTab.xpz", "DataViewsToAnalyzer-EntityTab.xpz" }, LanviRa.Utils.Context.TALTALINAuditEntityTabExports().Select(Path.GetFileName));
+            string[] exports = LanviRa.Utils.Context.TALTALINAuditEntityTabExports().ToArray();
+            Assert.Equal(new[] { "K2BAuditEntityTab.xpz", "DataViewsToAnalyzer-EntityTab.xpz" }, exports.Select(Path.GetFileName));
 
-            foreach (string name in new[] { "K2BAuditGetAttributeIdFromGUID", "K2BAuditGetEntityIdFromTrnName" })
-                new Procedure(model) { Name = name }.Save();
-            new WebPanel(model) { Name = "HAuditQueryAttributeComponent", Module = LanviRa.Utils.KBObjectUtils.CreateModules("K2BAuditAnalyzer", model) }.Save();
-            new WebPanel(model) { Name = "K2BAuditHistory" }.Save();
-            Assert.Equal(new[] { "DataViewsToAnalyzer-EntityTab.xpz" }, LanviRa.Utils.Context.TALTALINAuditEntityTabExports().Select(Path.GetFileName));
-
-            foreach (string name in new[] { "AuditUserDataView", "AuditEntryDetailDataView", "AuditEntryDataView", "AuditTenantDataView" })
-                new DataView(model) { Name = name }.Save();
-            Assert.Empty(LanviRa.Utils.Context.TALTALINAuditEntityTabExports());
+            // Each listed file ships, and importing it brings in its objects: it leaves the list.
+            for (int i = 0; i < exports.Length; i++)
+            {
+                Assert.True(File.Exists(exports[i]), exports[i]);
+                Jalnora.Architecture.Common.Services.BLServices.KnowledgeManager.Import(model, exports[i], LanviRa.Utils.ImportExport.DefaultImportOptions);
+                Assert.Equal(exports.Skip(i + 1), LanviRa.Utils.Context.TALTALINAuditEntityTabExports());
+            }
         }
 
         [Fact]
