@@ -25,20 +25,25 @@ namespace RunHost
         /// Loads the packages as the host does, then opens the knowledge base folder; under MSBuild
         /// the model is left for the first task to open.
         /// </summary>
-        public void Start(string kbFolder, bool msBuild = false)
+        public void Start(string kbFolder, bool msBuild = false, IList<string> answers = null)
         {
+            dialogAnswers = answers ?? new string[0];
             if (!answering)
                 System.Windows.Forms.Application.Idle += AnswerDialogs;
             answering = true;
-            foreach (IGxPackage package in new IGxPackage[] { new Jalnora.TALTALIN.Packages.Audit.Package(), new Jalnora.TALTALIN.Packages.Audit.UI.Package() })
+            // The host loads its packages once, however many knowledge bases it opens.
+            foreach (IGxPackage package in loaded ? new IGxPackage[0] : new IGxPackage[] { new Jalnora.TALTALIN.Packages.Audit.Package(), new Jalnora.TALTALIN.Packages.Audit.UI.Package() })
             {
                 PackageManager.Manager.Register(package);
                 package.Initialize(null);
                 EventBroker.Instance.Register(package);
+                loaded = true;
             }
             KB = KbXml.Load(kbFolder);
             if (!msBuild)
                 LanviRa.Utils.Context.ChangeCurrentModel(KB.DesignModel);
+            WaitForJobs();
+            dialogAnswers = new string[0];
         }
 
         public void Perform(string action, IList<string> arguments)
@@ -100,15 +105,24 @@ namespace RunHost
 
         private static IList<string> dialogAnswers = new string[0];
         [ThreadStatic] private static bool answering;
+        private static bool loaded;
 
         /// <summary>
         /// Answers a dialog as a user would: a form is filled in from the command's Control=Text
-        /// arguments and accepted; a message box is shown (printed) and cancelled.
+        /// arguments and accepted; a message box has the button pressed that an argument names
+        /// (such as OK), else it is shown (printed) and cancelled.
         /// </summary>
         private static void AnswerDialogs(object sender, EventArgs e)
         {
             foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Modal).ToList())
             {
+                var button = form.Controls.OfType<System.Windows.Forms.Button>().FirstOrDefault(b => dialogAnswers.Contains(b.Text));
+                if (button != null && form.GetType().Name.Contains("MessageBox"))
+                {
+                    Console.WriteLine("dialog: " + form.Text + " (" + button.Text + ")");
+                    button.PerformClick();
+                    continue;
+                }
                 if (form.AcceptButton == null || form.GetType().Name.Contains("MessageBox"))
                 {
                     Console.WriteLine("dialog: " + form.Text + " (cancelled)");

@@ -5,7 +5,8 @@ using System.Linq;
 namespace RunHost
 {
     /// <summary>
-    /// RunHost kb-folder action...: opens the folder's knowledge base with the audit packages
+    /// RunHost kb-folder [button...] action...: opens the folder's knowledge base with the audit packages
+    /// (a message box that opens with it has the named button pressed)
     /// loaded, performs each action in order and waits for background jobs. An action is
     /// task:Class (followed by its Name=Value arguments), command:Key, save:Object,
     /// set:Object.Property=Value, props:Object, build, build:fail, impact, createdb, copymodel, exports,
@@ -22,9 +23,13 @@ namespace RunHost
                 return 2;
             }
             var host = new Host();
+            // The arguments before the first action answer the dialogs that open with the knowledge base.
+            int first = 1;
+            while (first < args.Length && !IsAction(args[first]))
+                first++;
             // Run as MSBuild runs the package's tasks: the first task opens the knowledge base.
-            host.Start(args[0], args.Length > 1 && args[1].StartsWith("task:"));
-            for (int i = 1; i < args.Length; i++)
+            host.Start(args[0], first < args.Length && args[first].StartsWith("task:"), args.Skip(1).Take(first - 1).ToList());
+            for (int i = first; i < args.Length; i++)
             {
                 var arguments = new List<string>();
                 while (i + 1 < args.Length && !IsAction(args[i + 1]))
@@ -35,7 +40,7 @@ namespace RunHost
             return 0;
         }
 
-        private static bool IsAction(string arg) =>
+        public static bool IsAction(string arg) =>
             arg.Contains(":") || new[] { "build", "impact", "createdb", "copymodel", "exports", "setversion", "close" }.Contains(arg);
     }
 }

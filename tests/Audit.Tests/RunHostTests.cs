@@ -21,8 +21,9 @@ namespace Audit.Tests
 
         /// <summary>
         /// The start on a copy of the sample knowledge base whose kb.xml text is first changed by
-        /// edit (when given): the output is cleared, the host started, and each action
-        /// ("verb:rest Name=Value ...") performed, its background jobs waited for.
+        /// edit (when given): the output is cleared, the host started (the leading arguments that are no
+        /// action answer its dialogs, as RunHost's do), and each action ("verb:rest Name=Value ...")
+        /// performed, its background jobs waited for.
         /// </summary>
         public static RunHost.Host Start(System.Func<string, string> edit, params string[] actions)
         {
@@ -31,8 +32,8 @@ namespace Audit.Tests
                 File.WriteAllText(kb, edit(File.ReadAllText(kb)));
             ((OutputService)CommonServices.Output).Lines.Clear();
             var host = new RunHost.Host();
-            host.Start(folder);
-            foreach (string action in actions)
+            host.Start(folder, false, actions.TakeWhile(a => !RunHost.Program.IsAction(a)).ToList());
+            foreach (string action in actions.SkipWhile(a => !RunHost.Program.IsAction(a)))
             {
                 host.Perform(action.Split(' ')[0], action.Split(' ').Skip(1).ToList());
                 host.WaitForJobs();

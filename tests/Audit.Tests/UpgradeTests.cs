@@ -12,12 +12,12 @@ namespace Audit.Tests
     {
         static OutputService Output => (OutputService)CommonServices.Output;
 
-        static RunHost.Host Start(string version, string oldSettings = "")
+        static RunHost.Host Start(string version, string oldSettings = "", params string[] answers)
         {
             // Opened in the IDE, as a new process would: no task of an earlier test has run under MSBuild.
             LanviRa.Utils.Context.IsRunningMsBuild = false;
             return RunHostTests.Start(text => text.Replace("<Property name=\"K2BAuditVersion\">8.0</Property>", "<Property name=\"K2BAuditVersion\">" + version + "</Property>")
-                .Replace("      <Settings name=\"Settings\" description=\"Audit settings\">", oldSettings + "      <Settings name=\"Settings\" description=\"Audit settings\">"));
+                .Replace("      <Settings name=\"Settings\" description=\"Audit settings\">", oldSettings + "      <Settings name=\"Settings\" description=\"Audit settings\">"), answers);
         }
 
         [Theory]
@@ -50,15 +50,10 @@ namespace Audit.Tests
         }
 
         [Fact]
-        public void MigrationCopiesTheOldSettingsIntoTheSettingsObject()
+        public void OpeningWithTheMigrationPromptAnsweredOkCopiesTheOldSettingsIntoTheSettingsObject()
         {
             var host = Start("8.0", "<Settings name=\"K2BAuditSettings\"><Properties><Property name=\"PostgreSQLSupport\">True</Property>"
-                + "<Property name=\"InsertTriggerNameStructure\">Ins&lt;Table&gt;</Property></Properties></Settings>");
-            Settings settings = Settings.Get(host.KB.DesignModel);
-            Assert.True(settings.NeedsMigration);
-
-            settings.Migrate();
-            host.WaitForJobs();
+                + "<Property name=\"InsertTriggerNameStructure\">Ins&lt;Table&gt;</Property></Properties></Settings>", "OK");
 
             Assert.Equal("Ins<Table>", Settings.Get(host.KB.DesignModel).GetPropertyValue<string>("InsertTriggerNameStructure"));
             Assert.Null(KBObject.Get(host.KB.DesignModel, LanviRa.Utils.Constants.AuditSettingsGUID, new QualifiedName("K2BAuditSettings")));
