@@ -49,6 +49,7 @@ namespace LanviRa.Utils
         public static bool IsNumericDataType(eDBType dataType)
 	    {
                 return dataType == eDBType.INT16 ||
+			    dataType == eDBType.NUMERIC ||
 			    dataType == eDBType.INT32 ||
 			    dataType == eDBType.INT64 ||
 			    dataType == eDBType.DECIMAL;

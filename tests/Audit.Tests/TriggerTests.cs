@@ -68,7 +68,7 @@ namespace Audit.Tests
         }
 
         [Theory]
-        [InlineData("SqlServer", "CREATE OR ALTER TRIGGER public.CustomerInsertTrigger ON [public].[Customer] AFTER Insert AS", "DROP TRIGGER public.CustomerInsertTrigger", "SELECT CustomerId, CustomerName, CustomerBirthDate FROM inserted")]
+        [InlineData("SqlServer", "CREATE OR ALTER TRIGGER public.CustomerInsertTrigger ON [public].[Customer] AFTER Insert AS", "DROP TRIGGER public.CustomerInsertTrigger", "DECLARE @CustomerCredit NUMERIC(10,2);")]
         [InlineData("Oracle", "CREATE OR REPLACE TRIGGER CustomerInsertTrigger AFTER Insert ON public.Customer", "DROP TRIGGER CustomerInsertTrigger", "IF NOT :new.CustomerName = 'Nobody' THEN")]
         [InlineData("DB2UDB", "CREATE OR REPLACE TRIGGER public.CustomerInsertTrigger AFTER Insert ON \"PUBLIC\".\"CUSTOMER\"", "K2BAuditDropTrigger('public.CustomerInsertTrigger')", "WHEN (NOT n.CustomerName = 'Nobody')")]
         [InlineData("_DB2_AS400_NATIVE", "CREATE TRIGGER CustomerInsertTrigger AFTER Insert ON Customer", "DROP TRIGGER CustomerInsertTrigger;", "rtrim(n.CustomerName)")]
@@ -105,7 +105,10 @@ namespace Audit.Tests
             }
         }
 
-        const string Changes = "INSERT INTO Customer VALUES (1, 'Ann', NULL); INSERT INTO Customer VALUES (2, 'Nobody', NULL);"
+        const string Tables = "CREATE TABLE Customer (CustomerId NUMERIC(6) PRIMARY KEY, CustomerName CHAR(40) NOT NULL, CustomerBirthDate DATE, CustomerCredit NUMERIC(10,2));"
+            + " CREATE TABLE InvoiceLine (InvoiceId NUMERIC(8), InvoiceLineId NUMERIC(4), InvoiceLineAmount NUMERIC(10,2) NOT NULL, ProductId NUMERIC(6) NOT NULL, PRIMARY KEY (InvoiceId, InvoiceLineId));";
+
+        const string Changes = "INSERT INTO Customer VALUES (1, 'Ann', NULL, NULL); INSERT INTO Customer VALUES (2, 'Nobody', NULL, NULL);"
             + " UPDATE Customer SET CustomerName = 'Anna' WHERE CustomerId = 1; UPDATE Customer SET CustomerName = CustomerName;"
             + " INSERT INTO InvoiceLine VALUES (1, 1, 9.5, 7); UPDATE InvoiceLine SET ProductId = 8; DELETE FROM Customer WHERE CustomerId = 1;";
 
@@ -117,6 +120,8 @@ namespace Audit.Tests
             Assert.Contains("UPD Customer <As V=\"1\"><A N=\"CustomerId\" K=\"T\" O=\"1\"/><A N=\"CustomerName\" O=\"Ann\" C=\"Anna\"/>", rows[1]);
             Assert.StartsWith("INS InvoiceLine <As V=\"1\"><A N=\"InvoiceId\" K=\"T\" C=\"1\"/><A N=\"InvoiceLineId\" K=\"T\" C=\"1\"/><A N=\"InvoiceLineAmount\" C=\"9.50\"/></As>", rows[2]);
             Assert.StartsWith("DLT Customer <As V=\"1\"><A N=\"CustomerId\" K=\"T\" O=\"1\"/><A N=\"CustomerName\" O=\"Anna\"/>", rows[3]);
+            foreach (int i in new[] { 0, 1, 3 })
+                Assert.Contains("<A N=\"CustomerCredit\" ", rows[i]);
         }
 
         [Fact]
@@ -128,8 +133,7 @@ namespace Audit.Tests
             try
             {
                 string psql = "-d " + db + " -v ON_ERROR_STOP=1 -q -t -A";
-                Client("psql", psql, "CREATE TABLE Customer (CustomerId NUMERIC(6) PRIMARY KEY, CustomerName CHAR(40) NOT NULL, CustomerBirthDate DATE);"
-                    + " CREATE TABLE InvoiceLine (InvoiceId NUMERIC(8), InvoiceLineId NUMERIC(4), InvoiceLineAmount NUMERIC(10,2) NOT NULL, ProductId NUMERIC(6) NOT NULL, PRIMARY KEY (InvoiceId, InvoiceLineId));");
+                Client("psql", psql, Tables);
                 Client("psql", psql, Script("K2BauditInitializationCommands.sql"));
                 foreach (string file in Directory.GetFiles(BasicObjects.ScriptsFileFullDirectory, "*TriggerCreate.sql"))
                     Client("psql", psql, File.ReadAllText(file));
@@ -151,8 +155,7 @@ namespace Audit.Tests
             Client("mysql", "", "CREATE DATABASE " + db + ";");
             try
             {
-                Client("mysql", db, "CREATE TABLE Customer (CustomerId NUMERIC(6) PRIMARY KEY, CustomerName CHAR(40) NOT NULL, CustomerBirthDate DATE);"
-                    + " CREATE TABLE InvoiceLine (InvoiceId NUMERIC(8), InvoiceLineId NUMERIC(4), InvoiceLineAmount NUMERIC(10,2) NOT NULL, ProductId NUMERIC(6) NOT NULL, PRIMARY KEY (InvoiceId, InvoiceLineId));");
+                Client("mysql", db, Tables);
                 Client("mysql", db, Script("K2BauditInitializationCommands.sql"));
                 // The create procedure puts the analyzer database in place of its keyword before it runs a script.
                 foreach (string file in Directory.GetFiles(BasicObjects.ScriptsFileFullDirectory, "*TriggerCreate.sql"))
