@@ -60,9 +60,14 @@ namespace RunHost
                     Console.WriteLine("command " + rest + ": " + UIServices.CommandDispatcher.Dispatch(UIServices.CommandDispatcher.Find(rest) ?? new Jalnora.Common.Framework.Commands.CommandKey(Guid.Empty, rest)));
                     dialogAnswers = new string[0];
                     break;
-                case "save": Save(rest); break;
-                case "set": Set(rest); break;
-                case "props": Props(rest); break;
+                case "save": case "set": case "props":
+                    // A name that no object has is reported, as the host's object lookup does, and the run goes on.
+                    try
+                    {
+                        if (verb == "save") Save(rest); else if (verb == "set") Set(rest); else Props(rest);
+                    }
+                    catch (KeyNotFoundException e) { Console.WriteLine(action + ": " + e.Message); }
+                    break;
                 case "build":
                     Fire("event://Genexus/BeforeBuild", new BuildEventArgs(design, target, null));
                     Fire("event://Genexus/AfterBuild", new BuildResultEventArgs(design, rest != "fail"));
@@ -179,24 +184,33 @@ namespace RunHost
             // A transaction and its table share a name: the one that has the property, else the transaction, is meant.
             return KB.DesignModel.Objects.OrderBy(o => property != null && o.GetPropertyDefinition(property) == null).ThenBy(o => o is Jalnora.Genexus.Common.Objects.Table)
                 .FirstOrDefault(o => string.Equals(o.QualifiedNameString, name, StringComparison.OrdinalIgnoreCase))
-                ?? throw new ArgumentException("No object named " + name);
+                ?? throw new KeyNotFoundException("No object named " + name);
+        }
+
+        /// <summary>The properties a name shows: an object's, or a transaction attribute's as Transaction.Attribute.</summary>
+        private PropertiesObject Bag(string name, string property = null)
+        {
+            int dot = name.IndexOf('.');
+            var transaction = dot < 0 ? null : KB.DesignModel.Objects.OfType<Jalnora.Genexus.Common.Objects.Transaction>().FirstOrDefault(t => string.Equals(t.Name, name.Substring(0, dot), StringComparison.OrdinalIgnoreCase));
+            return transaction?.Structure.GetLevels().SelectMany(l => l.Attributes).FirstOrDefault(a => string.Equals(a.Name, name.Substring(dot + 1), StringComparison.OrdinalIgnoreCase))?.Properties
+                ?? (PropertiesObject)Find(name, property);
         }
 
         /// <summary>Shows an object's properties as the property grid does: value, whether it is the default, and hidden ones marked.</summary>
         private void Props(string name)
         {
-            KBObject obj = Find(name);
+            PropertiesObject obj = Bag(name);
             foreach (PropDefinition definition in obj.Definitions.Where(d => d.Category == null || !d.Category.StartsWith("Version")))
             {
                 var offered = Values(obj, definition);
-                Console.WriteLine(obj.QualifiedNameString + "." + definition.Name + " = " + obj.GetPropertyValueString(definition.Name)
+                Console.WriteLine(name + "." + definition.Name + " = " + obj.GetPropertyValueString(definition.Name)
                     + (obj.IsPropertyDefault(definition.Name) ? " (default)" : "") + (definition.IsVisible(obj) ? "" : " [hidden]")
                     + (offered.Count > 0 ? " {" + string.Join("|", offered) + "}" : ""));
             }
         }
 
         /// <summary>The values the property grid offers for a property, by name; none for a free value.</summary>
-        private static List<string> Values(KBObject obj, PropDefinition definition) =>
+        private static List<string> Values(PropertiesObject obj, PropDefinition definition) =>
             definition == null ? new List<string>() : definition.Resolvers.OfType<IValuesResolver>().SelectMany(r => r.GetValues(obj)).Select(v => v.Name).ToList();
 
         /// <summary>Saves an object; the host's save events fire, and a refused save prints its messages.</summary>
@@ -220,20 +234,28 @@ namespace RunHost
         private void Set(string assignment)
         {
             int eq = assignment.IndexOf('='), dot = assignment.LastIndexOf('.', eq);
-            string property = assignment.Substring(dot + 1, eq - dot - 1), text = assignment.Substring(eq + 1);
-            KBObject obj = Find(assignment.Substring(0, dot), property);
-            // As the property grid does, a value not among those offered, or that the definition's resolvers refuse, is not set.
+            string property = assignment.Substring(dot + 1, eq - dot - 1), text = assignment.Substring(eq + 1), name = assignment.Substring(0, dot);
+            PropertiesObject obj = Bag(name, property);
+            // As the property grid does, a property the object does not show, a value not among those
+            // offered, not of the property's type, or that the definition's resolvers refuse, is not set.
             PropDefinition definition = obj.GetPropertyDefinition(property);
-            var offered = Values(obj, definition);
-            bool isOffered = offered.Count == 0 || offered.Contains(text, StringComparer.OrdinalIgnoreCase);
-            object value = isOffered ? obj.GetPropertyValueFromString(property, text) : null;
-            if (!isOffered || definition?.IsValid(obj, value) == false)
+            if (definition == null)
             {
-                Console.WriteLine("set " + obj.QualifiedNameString + "." + property + ": the value '" + text + "' is not valid");
+                Console.WriteLine("set " + name + "." + property + ": " + name + " has no such property");
+                return;
+            }
+            var offered = Values(obj, definition);
+            object value = null;
+            bool isOffered = offered.Count == 0 || offered.Contains(text, StringComparer.OrdinalIgnoreCase);
+            try { value = isOffered ? obj.GetPropertyValueFromString(property, text) : null; }
+            catch (Exception e) when (e is ArgumentException || e is FormatException) { isOffered = false; }
+            if (!isOffered || !definition.IsValid(obj, value))
+            {
+                Console.WriteLine("set " + name + "." + property + ": the value '" + text + "' is not valid");
                 return;
             }
             obj.SetPropertyValue(property, value);
-            Console.WriteLine("set " + obj.QualifiedNameString + "." + property + " = " + obj.GetPropertyValueString(property));
+            Console.WriteLine("set " + name + "." + property + " = " + obj.GetPropertyValueString(property));
         }
     }
 }

@@ -302,6 +302,11 @@ namespace Jalnora.Architecture.Common.Objects
         protected virtual void ExtendObjectPropertyDefinition(PropertiesDefinition propDefinition) { }
 
         public override PropDefinition GetPropertyDefinition(string name) { EnsureTypeDefinition(); return base.GetPropertyDefinition(name); }
+        public override IEnumerable<PropDefinition> Definitions { get { EnsureTypeDefinition(); return base.Definitions; } }
+
+        /// <summary>The name, description and qualified name are the object's own, read through its properties too.</summary>
+        public override object GetPropertyValue(string name) =>
+            name == "Name" ? Name : name == "Description" ? Description : name == "FullyQualifiedName" ? QualifiedNameString : base.GetPropertyValue(name);
         public void ResetProperty(string name) => ResetPropertyValue(name);
         public IEnumerable<EntityReference> GetReferencesTo() => Model.GetReferencesTo(this);
 

@@ -72,7 +72,7 @@ namespace Jalnora.Common.Properties
             items.Add(definition);
         }
         public PropDefinition GetPropDefinition(string name) => items.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase));
-        public IEnumerable<PropDefinition> Definitions => items;
+        public virtual IEnumerable<PropDefinition> Definitions => items;
     }
 
     /// <summary>Registered property definitions, by definition key.</summary>
@@ -139,10 +139,10 @@ namespace Jalnora.Common.Properties
         public IEnumerable<string> PropertyNames => values.Keys.ToList();
 
         /// <summary>The definitions of the properties this bag shows, each as GetPropertyDefinition finds it.</summary>
-        public IEnumerable<PropDefinition> Definitions =>
+        public virtual IEnumerable<PropDefinition> Definitions =>
             local.Keys.Concat(PropertiesDefinitions.All(DefinitionKey).Select(d => d.Name)).Distinct(StringComparer.OrdinalIgnoreCase).Select(GetPropertyDefinition).ToList();
 
-        public object GetPropertyValue(string name)
+        public virtual object GetPropertyValue(string name)
         {
             var def = GetPropertyDefinition(name);
             // A value read as text from the knowledge-base file is handed out in its definition's type.

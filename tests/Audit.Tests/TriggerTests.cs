@@ -56,11 +56,13 @@ namespace Audit.Tests
         }
 
         [Fact]
-        public void ATransactionNoLongerAuditedLosesItsTriggerSourcesAndTheCreateProcedureRunsWhenTheSettingsSaySo()
+        public void ATransactionOrAttributeNoLongerAuditedLosesItsTriggerSourcesAndTheCreateProcedureRunsWhenTheSettingsSaySo()
         {
-            var host = Run("PostgreSQL", "sampledb", "task:CreateAuditTriggers", "set:Customer.HasAudit=False", "set:Settings.ExecuteCreateTriggersCode=True", "task:CreateAuditTriggers");
+            var host = Run("PostgreSQL", "sampledb", "task:CreateAuditTriggers", "set:Customer.HasAudit=False", "set:InvoiceLine.InvoiceLineAmount.AuditAttribute=False",
+                "set:Settings.ExecuteCreateTriggersCode=True", "task:CreateAuditTriggers");
             var output = (OutputService)CommonServices.Output;
 
+            Assert.DoesNotContain("InvoiceLineAmount", Script("InvoiceLineUpdateTriggerCreate.sql"));
             Assert.Empty(Directory.GetFiles(BasicObjects.ScriptsFileFullDirectory, "Customer*"));
             Assert.Null(KBObject.Get(host.KB.DesignModel, ObjClass.Procedure, new QualifiedName("CustomerAuditMetadata")));
             Assert.DoesNotContain("Customer", Script("TALTALINAuditCreateAllTriggers.sql"));
