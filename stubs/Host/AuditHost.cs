@@ -21,7 +21,6 @@ namespace Jalnora.Architecture.Common.Location
         public KBObjectPosition(KBObjectPart part) { Object = part?.KBObject; }
         public KBObjectPosition(KBObject obj) { Object = obj; }
         public KBObject Object { get; }
-        public virtual string Description => Object?.QualifiedNameString ?? "";
     }
 
     /// <summary>Any part of an object.</summary>
@@ -35,7 +34,6 @@ namespace Jalnora.Architecture.Common.Location
     {
         public KBObjectPropertyPosition(KBObject obj, string propertyName) : base(obj) { PropertyName = propertyName; }
         public string PropertyName { get; }
-        public override string Description => base.Description + "." + PropertyName;
     }
 
 }
@@ -48,7 +46,6 @@ namespace Jalnora.Common.Location
         public UrlPosition(string url, string text) { Url = url; Text = text; }
         public string Url { get; }
         public string Text { get; }
-        public string Description => Text;
     }
 }
 
@@ -230,7 +227,6 @@ namespace Jalnora.Genexus.Common.Parts
     /// <summary>How a data view maps to one DBMS: its properties (schema, name, external name...).</summary>
     public class DataViewStructurePlatform
     {
-        public DataViewStructurePlatform(int dbms, string description) { Dbms = dbms; Description = description; Properties = new PropertyManager(this, "DataViewPlatform"); }
         public int Dbms { get; }
         public string Description { get; }
         public PropertyManager Properties { get; }

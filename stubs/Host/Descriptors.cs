@@ -117,7 +117,6 @@ namespace Jalnora.Architecture.Common.Events
     {
         public KBModelCancelEventArgs(KBModel model) { KBModel = model; }
         public KBModel KBModel { get; }
-        public bool Cancel { get; set; }
     }
 
     public class CopyModelEventArgs : EventArgs
@@ -146,7 +145,6 @@ namespace Jalnora.Genexus.Common.CustomTypes
     /// <summary>The DBMS of an environment's data source.</summary>
     public class DbmsCustomType
     {
-        public DbmsCustomType(int dbms) { Dbms = dbms; }
         public int Dbms { get; }
         public override string ToString() => ((Jalnora.Genexus.Common.Entities.DbmsType)Dbms).ToString();
     }
@@ -154,13 +152,11 @@ namespace Jalnora.Genexus.Common.CustomTypes
     /// <summary>The language an environment generates.</summary>
     public class GeneratedLanguage
     {
-        public GeneratedLanguage(int identifier, string name) { Definition = new LanguageDefinition(identifier, name); }
         public LanguageDefinition Definition { get; }
         public override string ToString() => Definition.Name;
 
         public class LanguageDefinition
         {
-            public LanguageDefinition(int identifier, string name) { Identifier = identifier; Name = name; }
             public int Identifier { get; }
             public string Name { get; }
         }

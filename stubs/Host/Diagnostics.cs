@@ -8,10 +8,7 @@ using Jalnora.Common.Location;
 
 namespace Jalnora.Common.Location
 {
-    public interface IPosition
-    {
-        string Description { get; }
-    }
+    public interface IPosition { }
 }
 
 namespace Jalnora.Common.Diagnostics
@@ -29,7 +26,6 @@ namespace Jalnora.Common.Diagnostics
 
     public partial class OutputError : BaseMessage
     {
-        public OutputError(string text) : this(null, text, MessageLevel.Error) { }
         public OutputError(string code, string text, MessageLevel level, params IPosition[] positions)
         {
             Code = code; Text = text; Level = level; Positions = positions ?? new IPosition[0];
@@ -47,9 +43,7 @@ namespace Jalnora.Common.Diagnostics
         public void Add(BaseMessage message) { items.Add(message); }
         public void AddRange(IEnumerable<BaseMessage> messages) { items.AddRange(messages); }
         public void Clear() { items.Clear(); }
-        public int Count => items.Count;
         public bool HasErrors => items.Any(m => m.Level == MessageLevel.Error);
-        public bool HasWarnings => items.Any(m => m.Level == MessageLevel.Warning);
         public IEnumerator<BaseMessage> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
     }
@@ -59,15 +53,7 @@ namespace Jalnora.Common.Diagnostics
         void AddLine(string value);
         void AddErrorLine(string value);
         void AddWarningLine(string value);
-        void AddText(string value);
         void StartSection(string sectionName);
-        void StartSection(string sectionName, bool reuseSection);
-        void StartSection(string sectionId, string sectionName);
-        void StartSection(string sectionId, string sectionName, bool reuseSection);
         void EndSection(string sectionName, bool success);
-        void EndSection(string sectionId, string sectionName, bool success);
-        void Clear();
-        void AddAll(IOutputMessages output, bool textOnly);
-        void Show();
     }
 }

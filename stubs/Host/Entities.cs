@@ -61,16 +61,12 @@ namespace Jalnora.Genexus.Common.ModelParts
 {
     public partial class DataStoresPart
     {
-        public DataStoresPart(KBModel model) { Model = model; }
-        public KBModel Model { get; }
         public List<GxDataStore> DataStores { get; } = new List<GxDataStore>();
         public GxDataStore GetDataStore(string name) => DataStores.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase));
     }
 
     public partial class GeneratorsPart
     {
-        public GeneratorsPart(KBModel model) { Model = model; }
-        public KBModel Model { get; }
         public List<GxGenerator> Generators { get; } = new List<GxGenerator>();
     }
 }

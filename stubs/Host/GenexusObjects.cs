@@ -187,7 +187,6 @@ namespace Jalnora.Genexus.Common.Parts.SDT
     /// <summary>An item or level of a structure.</summary>
     public interface IStructureItem
     {
-        string Name { get; }
         IEnumerable<T> GetAllItems<T>() where T : class;
     }
 
@@ -305,7 +304,6 @@ namespace Jalnora.Genexus.Common.Objects
         private static readonly Dictionary<KnowledgeBase, List<TranslationMessage>> all = new Dictionary<KnowledgeBase, List<TranslationMessage>>();
         public TranslationMessage(KnowledgeBase kb, string name) : base("TranslationMessage") { KB = kb; Name = name; }
         public KnowledgeBase KB { get; }
-        public void Save() { if (!all.TryGetValue(KB, out var list)) all[KB] = list = new List<TranslationMessage>(); if (!list.Contains(this)) list.Add(this); }
         public void Delete() { if (all.TryGetValue(KB, out var list)) list.Remove(this); }
         public static IEnumerable<TranslationMessage> GetAll(KnowledgeBase kb) => all.TryGetValue(kb, out var list) ? list.ToList() : new List<TranslationMessage>();
     }

@@ -1,4 +1,4 @@
-// Stand-in for the outside host IDE's SDK (helpers, packages, build, UI services, themes, images,
+// Stand-in for the outside host IDE's SDK (helpers, packages, build, UI services, themes,
 // languages): the members this project calls, doing plain real work.
 using System;
 using System.Collections;
@@ -102,7 +102,7 @@ namespace Jalnora.Common.Framework
 
 namespace Jalnora.Common.Collections
 {
-    public interface IBaseCollection<T> : IEnumerable<T> { int Count { get; } }
+    public interface IBaseCollection<T> : IEnumerable<T> { }
     public class BaseCollection<T> : List<T>, IBaseCollection<T> { }
 }
 
@@ -111,9 +111,7 @@ namespace Jalnora.Common.Diagnostics
     /// <summary>A refused operation with its messages.</summary>
     public class ValidationException : Exception
     {
-        public ValidationException(string message) : base(message) { Messages = new OutputMessages(); Messages.Add(new OutputError(message)); }
         public ValidationException(string message, OutputMessages messages) : base(message) { Messages = messages; }
-        public ValidationException(OutputMessages messages) : base(string.Join(Environment.NewLine, messages.Select(m => m.Text))) { Messages = messages; }
         public OutputMessages Messages { get; }
         public string FullMessage => string.Join(Environment.NewLine, new[] { Message }.Concat(Messages.Select(m => m.Text)).Distinct());
     }
@@ -153,7 +151,6 @@ namespace Jalnora.Common.Properties
     /// <summary>Hides a property.</summary>
     public class InvisibleResolver : IVisibleResolver
     {
-        public string[] GetDependencies() => new string[0];
         public bool IsVisible(IPropertyBag properties) => false;
     }
 
@@ -247,7 +244,6 @@ namespace Jalnora.Architecture.Common.Packages
     public partial interface IGxPackage
     {
         Guid Id { get; }
-        string Name { get; }
         void Initialize(Jalnora.Architecture.Common.Services.IGxServiceProvider services);
     }
 
@@ -258,7 +254,6 @@ namespace Jalnora.Architecture.Common.Packages
         private readonly List<IGxPackage> packages = new List<IGxPackage>();
         public void Register(IGxPackage package) { if (!packages.Contains(package)) packages.Add(package); }
         public IGxPackage GetPackage(Guid id) => packages.FirstOrDefault(p => p.Id == id);
-        public IEnumerable<IGxPackage> Packages => packages;
 
         public Jalnora.Architecture.Common.Descriptors.KBObjectDescriptor GetKBObjectDescriptor(Guid type) => Jalnora.Architecture.Common.Descriptors.KBObjectDescriptor.Get(type);
     }
@@ -279,13 +274,6 @@ namespace Jalnora.Genexus.Common.Services
     {
         bool IsBuilding { get; }
         void Run(EntityKey objectKey);
-    }
-
-    public class BuildService : IBuildService
-    {
-        public List<EntityKey> Built { get; } = new List<EntityKey>();
-        public bool IsBuilding => false;
-        public void Run(EntityKey objectKey) { Built.Add(objectKey); Console.WriteLine("build and run: " + objectKey); }
     }
 
     /// <summary>The UI services of the host, when it runs with a UI.</summary>
@@ -362,9 +350,7 @@ namespace Jalnora.Architecture.UI.Framework.Services
             commands[key] = (execute, isEnabled ?? (() => true));
         }
 
-        public IEnumerable<CommandKey> Commands => commands.Keys;
         public CommandKey Find(string name) => commands.Keys.FirstOrDefault(k => string.Equals(k.Name, name, StringComparison.OrdinalIgnoreCase));
-        public bool IsEnabled(CommandKey key) => commands.TryGetValue(key, out var c) && c.IsEnabled();
 
         /// <summary>Runs the command; false when it is unknown, disabled or fails.</summary>
         public bool Dispatch(CommandKey key)
@@ -434,13 +420,6 @@ namespace Jalnora.Genexus.Common.CustomTypes
     public partial class EnumValues
     {
         public List<EnumValue> Values { get; } = new List<EnumValue>();
-
-        /// <summary>Replaces the value with the same name, or adds it.</summary>
-        public void AddOrUpdate(EnumValue value)
-        {
-            int i = Values.FindIndex(v => string.Equals(v.Name, value.Name, StringComparison.OrdinalIgnoreCase));
-            if (i >= 0) Values[i] = value; else Values.Add(value);
-        }
     }
 
     public partial class DirectoryType
@@ -588,7 +567,6 @@ namespace Jalnora.Genexus.Common.Objects
     public partial class ThemeStyleCollection : List<ThemeStyle>
     {
         public ThemeStyle GetStyle(string name) => this.FirstOrDefault(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase));
-        public IEnumerable<ThemeStyle> GetAllStyles() => this;
     }
 
     public partial class Theme

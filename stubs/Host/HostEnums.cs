@@ -28,9 +28,6 @@ namespace Jalnora.Genexus.Common.Properties.ATT
 }
 namespace Jalnora.Genexus.Common.CustomTypes
 {
-    /// <summary>The list of values of a control: a list of value/description pairs.</summary>
-    public partial class CT_GXTXVAL_type
-    {
-        public System.Collections.Generic.List<EnumValue> Values { get; } = new System.Collections.Generic.List<EnumValue>();
-    }
+    /// <summary>The type of a control's list of values.</summary>
+    public partial class CT_GXTXVAL_type { }
 }

@@ -35,11 +35,7 @@ namespace Jalnora.Architecture.Common.Services
     }
 
     /// <summary>An object listed in an export file.</summary>
-    public interface IExportItem
-    {
-        string ObjectName { get; }
-        Guid Type { get; }
-    }
+    public interface IExportItem { }
 
     public partial class KnowledgeManagerService
     {
@@ -80,11 +76,8 @@ namespace Jalnora.Architecture.Common.Services
             {
                 string module = (string)e.Attribute("module");
                 Name = new QualifiedName((string.IsNullOrEmpty(module) ? "" : module + ".") + (string)e.Attribute("name"));
-                Type = Jalnora.Host.KbXml.TypeOf(e.Name.LocalName).GUID;
             }
             public QualifiedName Name { get; }
-            public string ObjectName => Name.ToString();
-            public Guid Type { get; }
         }
 
         /// <summary>Writes one object's export XML into the given object.</summary>

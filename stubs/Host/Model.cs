@@ -191,7 +191,7 @@ namespace Jalnora.Architecture.Common.Objects
         internal KBModel(KnowledgeBase kb, KBVersion version, KBEnvironment environment) : base("KBModel")
         {
             KB = kb; KBVersion = version; ownEnvironment = environment;
-            Parts = new ModelPartCollection(this);
+            Parts = new ModelPartCollection();
         }
 
         private readonly KBEnvironment ownEnvironment;
@@ -232,13 +232,11 @@ namespace Jalnora.Architecture.Common.Objects
     /// <summary>The parts of a model (data stores, generators), created on first use.</summary>
     public class ModelPartCollection
     {
-        private readonly KBModel model;
         private readonly Dictionary<Type, object> parts = new Dictionary<Type, object>();
-        internal ModelPartCollection(KBModel model) { this.model = model; }
-        public T Get<T>() where T : class
+        public T Get<T>() where T : class, new()
         {
             if (!parts.TryGetValue(typeof(T), out object part))
-                parts[typeof(T)] = part = Activator.CreateInstance(typeof(T), model);
+                parts[typeof(T)] = part = new T();
             return (T)part;
         }
     }
@@ -258,7 +256,6 @@ namespace Jalnora.Architecture.Common.Objects
         public Module Module { get; set; }
         public KBObject Parent { get; set; }
         public KBObjectPartCollection Parts { get; }
-        public bool IsSaved => Model.Objects.Contains(this);
         public virtual KBObjectDescriptor TypeDescriptor => KBObjectDescriptor.Get(GetType());
         public KnowledgeBase KB => Model.KB;
         public QualifiedName QualifiedName => new QualifiedName(Module, Name);
@@ -311,7 +308,6 @@ namespace Jalnora.Architecture.Common.Objects
         public static KBObject Get(KBModel model, EntityKey key) => model?.Objects.FirstOrDefault(o => o.Key.Equals(key));
         public static KBObject Get(KBModel model, Guid type, QualifiedName name) => model?.Objects.FirstOrDefault(o => o.Type == type && o.QualifiedName.Equals(name));
         public static EntityKey GetKey(KBModel model, Guid guid) => model?.Objects.FirstOrDefault(o => o.Type == guid)?.Key;
-        public static IEnumerable<T> GetAll<T>(KBModel model) where T : KBObject => model.Objects.OfType<T>();
 
         public override string ToString() => QualifiedNameString;
     }

@@ -134,16 +134,8 @@ namespace Jalnora.MsBuild.Common
             public void AddLine(string value) => Log(value, MessageLevel.Message);
             public void AddErrorLine(string value) => Log(value, MessageLevel.Error);
             public void AddWarningLine(string value) => Log(value, MessageLevel.Warning);
-            public void AddText(string value) => Log(value, MessageLevel.Message);
             public void StartSection(string sectionName) => Log(sectionName, MessageLevel.Message);
-            public void StartSection(string sectionName, bool reuseSection) => StartSection(sectionName);
-            public void StartSection(string sectionId, string sectionName) => StartSection(sectionName);
-            public void StartSection(string sectionId, string sectionName, bool reuseSection) => StartSection(sectionName);
             public void EndSection(string sectionName, bool success) => Log(sectionName, MessageLevel.Message);
-            public void EndSection(string sectionId, string sectionName, bool success) => EndSection(sectionName, success);
-            public void Clear() { }
-            public void AddAll(IOutputMessages output, bool textOnly) { foreach (var m in output) Log(m.Text, m.Level); }
-            public void Show() { }
         }
     }
 }
@@ -154,18 +146,12 @@ namespace Jalnora.Architecture.Language.Parser
 
     public partial interface IVariablesProvider
     {
-        Variable GetVariable(string name);
-        Variable GetVariable(int id);
         IEnumerable<Variable> Variables { get; }
     }
 
     public partial interface ICodeDocument
     {
         T GetInfoProvider<T>() where T : class, ICodeDocumentInfoProvider;
-        KBModel Model { get; }
-        Guid ObjectType { get; }
-        Guid PartType { get; }
-        ParserInfo ParserInfo { get; }
         KBObject KBObject { get; }
     }
 
@@ -186,13 +172,13 @@ namespace Jalnora.Architecture.Language.Parser
         public SourceCodePosition(int line, int ch) { Line = line; Char = ch; }
         public int Line { get; }
         public int Char { get; }
-        public string Description => "line " + Line + ", position " + Char;
     }
 
     /// <summary>
-    /// The host's expression parser is not here. This stand-in checks what it can without the
-    /// host's grammar: balanced parentheses and quotes, known variables and attributes, and the
-    /// "&amp;variable = expression" form of an assignment.
+    /// The host's expression parser is not here. This stand-in checks only what needs no grammar:
+    /// that the expression is not empty, balanced parentheses, closed quotes, that each
+    /// &amp;variable is one the object defines, and the "&amp;variable = expression" form of an
+    /// assignment. Attribute names, functions and operators are not checked.
     /// </summary>
     public partial class ParserManager
     {
@@ -354,7 +340,6 @@ namespace Jalnora.Genexus.Common.Objects
         public TransactionAttribute(TransactionLevel level, Attribute attribute) { Level = level; Attribute = attribute; }
         public TransactionLevel Level { get; }
         public Attribute Attribute { get; }
-        public string Name => Attribute.Name;
         public bool IsKey { get; set; }
         public bool IsInferred { get; set; }
         public bool IsForeignKey { get; set; }

@@ -8,11 +8,11 @@ using System.Xml;
 
 namespace Jalnora.Common.Properties
 {
-    public partial interface IResolver { string[] GetDependencies(); }
+    public partial interface IResolver { }
     public partial interface IDefaultResolver { bool GetDefaultValue(IPropertyBag properties, out object value); }
     public partial interface IVisibleResolver { bool IsVisible(IPropertyBag properties); }
     public partial interface IValidResolver { bool IsValid(IPropertyBag propertyBag, object value); }
-    public partial interface IReadOnlyResolver { bool IsReadOnly(IPropertyBag properties); }
+    public partial interface IReadOnlyResolver { }
     public partial interface IValuesResolver { IEnumerable<ValuesItem> GetValues(IPropertyBag properties); }
 
 
@@ -30,7 +30,6 @@ namespace Jalnora.Common.Properties
     public partial class PropDefinition
     {
         public PropDefinition(string name, Type type) : this(name, type, null, null, DefaultOf(type)) { }
-        public PropDefinition(string name, Type type, object defaultValue) : this(name, type, null, null, defaultValue) { }
         public PropDefinition(string name, Type type, string category, string description, object defaultValue)
         {
             Name = name; Type = type; Category = category; Description = description; DefaultValue = defaultValue;
@@ -54,7 +53,6 @@ namespace Jalnora.Common.Properties
         }
         public bool IsValid(IPropertyBag bag, object value) => Resolvers.OfType<IValidResolver>().All(r => r.IsValid(bag, value));
         public bool IsVisible(IPropertyBag bag) => Resolvers.OfType<IVisibleResolver>().All(r => r.IsVisible(bag));
-        public bool IsReadOnly(IPropertyBag bag) => Resolvers.OfType<IReadOnlyResolver>().Any(r => r.IsReadOnly(bag));
 
         internal static object DefaultOf(Type type) => type != null && type.IsValueType ? Activator.CreateInstance(type) : null;
     }
@@ -94,7 +92,6 @@ namespace Jalnora.Common.Properties
 
     public partial interface IPropertyBag
     {
-        object GetPropertyValue(string name);
         T GetPropertyValue<T>(string name);
         void SetPropertyValue(string name, object value);
         void SilentSetPropertyValue(string name, object value);
@@ -188,7 +185,6 @@ namespace Jalnora.Common.Properties
     /// <summary>The property bag of a model, object or knowledge base.</summary>
     public class PropertyManager : PropertiesObject
     {
-        public PropertyManager() { Owner = this; }
         public PropertyManager(object owner, string definitionKey) : base(definitionKey) { Owner = owner; }
     }
 

@@ -20,9 +20,7 @@ namespace Jalnora.Architecture.Common.Services
         void StartSection(string text);
         void EndSection(string text, bool success);
         void Add(OutputError message);
-        void AddLine(string text);
         void AddErrorLine(string text);
-        void AddWarningLine(string text);
         void AddListener(string id, IOutputTarget listener);
         void RemoveListener(IOutputTarget listener);
     }
@@ -59,14 +57,7 @@ namespace Jalnora.Architecture.Common.Services
             foreach (var l in Listeners) { if (message.Level == MessageLevel.Error) l.AddErrorLine(message.ToString()); else if (message.Level == MessageLevel.Warning) l.AddWarningLine(message.ToString()); else l.AddLine(message.ToString()); }
         }
 
-        public void AddLine(string text)
-        {
-            Write(text);
-            foreach (var l in Listeners) l.AddLine(text);
-        }
-
         public void AddErrorLine(string text) { Add(new OutputError(null, text, MessageLevel.Error)); }
-        public void AddWarningLine(string text) { Add(new OutputError(null, text, MessageLevel.Warning)); }
 
         public void AddListener(string id, IOutputTarget listener) { listeners.Add((id, listener)); }
         public void RemoveListener(IOutputTarget listener) { listeners.RemoveAll(l => l.Target == listener); }
