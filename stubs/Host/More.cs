@@ -81,10 +81,13 @@ namespace Jalnora.Architecture.Common.Services
         public KBObject Clone(KBObject kbObject) => Jalnora.Host.KbXml.Clone(kbObject);
     }
 
-    /// <summary>Updates a module from the host's installed copy (none here: nothing to update).</summary>
+    /// <summary>
+    /// Updates a module from the copy the host installs. The host's installed modules are not
+    /// here, so no module's objects change: the answer, whether something changed, is false.
+    /// </summary>
     public class ModuleManagerService
     {
-        public bool Update(KBModel model, Module module, object options) => module != null && module.Model == model;
+        public bool Update(KBModel model, Module module, object options) => false;
     }
 
     public static class BLServices
