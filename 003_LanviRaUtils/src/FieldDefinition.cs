@@ -177,6 +177,8 @@ namespace LanviRa.Utils
 
             this.Name = name;
             this.Type = (basedOn == BasedOnValue.Domain ? "dom:" : "att:") + basedOnName;
+            // UpdateSDT types an item from Datatype: the based-on object's name, as DataType.ParseInto reads it.
+            this.Datatype = basedOnName;
         }
 
         /// <summary>

@@ -190,9 +190,10 @@ namespace Jalnora.Genexus.Common.Parts.SDT
         IEnumerable<T> GetAllItems<T>() where T : class;
     }
 
-    /// <summary>An item of an SDT level.</summary>
-    public partial class SDTItem : IStructureItem, ITypedObject, IModelable
+    /// <summary>An item of an SDT level; typed by a size or based on a domain.</summary>
+    public partial class SDTItem : IStructureItem, IDomainTypedObject, IModelable
     {
+        private Domain domain;
         public SDTItem(SDTStructurePart part) { Part = part; Type = eDBType.NUMERIC; Length = 4; }
         public SDTStructurePart Part { get; }
         public KBModel Model => Part.Model;
@@ -203,6 +204,13 @@ namespace Jalnora.Genexus.Common.Parts.SDT
         public int Length { get; set; }
         public int Decimals { get; set; }
         public bool IsCollection { get; set; }
+
+        public Domain DomainBasedOn
+        {
+            get => domain;
+            set { domain = value; if (value != null) { Type = value.Type; Length = value.Length; Decimals = value.Decimals; } }
+        }
+
         public virtual IEnumerable<T> GetAllItems<T>() where T : class => Enumerable.Empty<T>();
     }
 
