@@ -187,13 +187,13 @@ namespace Jalnora.Genexus.Common.Parts.SDT
     /// <summary>An item or level of a structure.</summary>
     public interface IStructureItem
     {
-        string Name { get; }
         IEnumerable<T> GetAllItems<T>() where T : class;
     }
 
-    /// <summary>An item of an SDT level.</summary>
-    public partial class SDTItem : IStructureItem, ITypedObject, IModelable
+    /// <summary>An item of an SDT level; typed by a size or based on a domain.</summary>
+    public partial class SDTItem : IStructureItem, IDomainTypedObject, IModelable
     {
+        private Domain domain;
         public SDTItem(SDTStructurePart part) { Part = part; Type = eDBType.NUMERIC; Length = 4; }
         public SDTStructurePart Part { get; }
         public KBModel Model => Part.Model;
@@ -204,6 +204,13 @@ namespace Jalnora.Genexus.Common.Parts.SDT
         public int Length { get; set; }
         public int Decimals { get; set; }
         public bool IsCollection { get; set; }
+
+        public Domain DomainBasedOn
+        {
+            get => domain;
+            set { domain = value; if (value != null) { Type = value.Type; Length = value.Length; Decimals = value.Decimals; } }
+        }
+
         public virtual IEnumerable<T> GetAllItems<T>() where T : class => Enumerable.Empty<T>();
     }
 
@@ -305,7 +312,6 @@ namespace Jalnora.Genexus.Common.Objects
         private static readonly Dictionary<KnowledgeBase, List<TranslationMessage>> all = new Dictionary<KnowledgeBase, List<TranslationMessage>>();
         public TranslationMessage(KnowledgeBase kb, string name) : base("TranslationMessage") { KB = kb; Name = name; }
         public KnowledgeBase KB { get; }
-        public void Save() { if (!all.TryGetValue(KB, out var list)) all[KB] = list = new List<TranslationMessage>(); if (!list.Contains(this)) list.Add(this); }
         public void Delete() { if (all.TryGetValue(KB, out var list)) list.Remove(this); }
         public static IEnumerable<TranslationMessage> GetAll(KnowledgeBase kb) => all.TryGetValue(kb, out var list) ? list.ToList() : new List<TranslationMessage>();
     }
