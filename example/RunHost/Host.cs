@@ -192,7 +192,7 @@ namespace RunHost
         {
             int dot = name.IndexOf('.');
             var transaction = dot < 0 ? null : KB.DesignModel.Objects.OfType<Jalnora.Genexus.Common.Objects.Transaction>().FirstOrDefault(t => string.Equals(t.Name, name.Substring(0, dot), StringComparison.OrdinalIgnoreCase));
-            return transaction?.Structure.GetLevels().SelectMany(l => l.Attributes).FirstOrDefault(a => string.Equals(a.Name, name.Substring(dot + 1), StringComparison.OrdinalIgnoreCase))?.Properties
+            return transaction?.Structure.GetLevels().SelectMany(l => l.Attributes).FirstOrDefault(a => string.Equals(a.Attribute.Name, name.Substring(dot + 1), StringComparison.OrdinalIgnoreCase))?.Properties
                 ?? (PropertiesObject)Find(name, property);
         }
 

@@ -70,7 +70,7 @@ namespace Jalnora.Common.Properties
             items.Add(definition);
         }
         public PropDefinition GetPropDefinition(string name) => items.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase));
-        public virtual IEnumerable<PropDefinition> Definitions => items;
+        public IEnumerable<PropDefinition> Definitions => items;
     }
 
     /// <summary>Registered property definitions, by definition key.</summary>
