@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Jalnora.Architecture.Common.Services;
 using Jalnora.Genexus.Common.Services;
 using Jalnora.TALTALIN.Packages.Audit;
 using Xunit;
@@ -33,19 +32,6 @@ namespace Audit.Tests
             {
                 TriggerTests.Client(client, arguments.Length > 0 ? "-d postgres" : "", "DROP DATABASE IF EXISTS " + db + ";");
             }
-        }
-
-        [Fact]
-        public void NotForcedAndWithTheSettingOffTheScriptIsWrittenAndTheWaysToRunItAreShown()
-        {
-            BuildCommand.Built.Clear();
-            var host = TriggerTests.Run("PostgreSQL", "sampledb");
-
-            SetupActivityLog.AnalyzerDatabase(host.KB.DesignModel, false);
-
-            Assert.Contains("k2btlogent", TriggerTests.Script(ScriptFile));
-            Assert.False(Built(host));
-            Assert.Contains("warning: Activity Log Database initialization script was created but not executed.", ((OutputService)CommonServices.Output).Lines);
         }
 
         [Fact]

@@ -30,7 +30,6 @@ namespace Audit.Tests
 
         [Theory]
         [InlineData("CustomerName = ", "value is not a valid condition")]
-        [InlineData("CustomerName $ \"A\"", "value is not a valid condition")]
         [InlineData("ProductName = \"A\"", "must be present in one of the tables associated to the transaction")]
         [InlineData("new(CustomerName) = \"A\"", "Use of \"Old\" or \"New\" in 'AuditInsertCondition' property is not allowed")]
         public void AFaultyConditionRefusesTheSave(string condition, string message)

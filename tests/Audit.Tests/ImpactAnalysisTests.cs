@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text.RegularExpressions;
 using Jalnora.Architecture.Common.Events;
+using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.Common.Services;
 using Jalnora.TALTALIN.Packages.Audit;
 using Microsoft.Practices.CompositeUI.EventBroker;
@@ -8,7 +9,7 @@ using Xunit;
 
 namespace Audit.Tests
 {
-    /// <summary>Impact analysis of the audited tables, from the host's build, analysis and copy events.</summary>
+    /// <summary>Impact analysis of the audited tables, from the host's build, analysis and copy events and the UI commands.</summary>
     public class ImpactAnalysisTests
     {
         static OutputService Output => (OutputService)CommonServices.Output;
@@ -30,22 +31,26 @@ namespace Audit.Tests
         }
 
         [Fact]
-        public void AFailedBuildDoesNotRunTheGeneratedCode()
+        public void AFailedBuildDoesNotRunTheGeneratedCodeAndTheNextAnalysisStartsClean()
         {
-            Start(false, "build:fail");
+            Start(false, "build:fail", "impact");
 
-            Assert.Contains(Output.Lines, l => l.Contains("TALTALIN Audit create triggers ended successfully"));
+            Assert.Equal(2, Output.Lines.Count(l => l.Contains("TALTALIN Audit create triggers ended successfully")));
             Assert.DoesNotContain(Output.Lines, l => l.Contains("Cannot run"));
         }
 
-        [Fact]
-        public void WithBothModelsAuditedTheLicenceRefusesTheAnalysisAndTheNextBuildStartsClean()
+        [Theory]
+        [InlineData("build")]
+        [InlineData("command:ImpactAuditTriggers")]
+        [InlineData("command:OBDAVEL_ImpactAnalysis ModuleCtl=Audit.Reorg")]
+        public void WithBothModelsAuditedTheLicenceRefusesTheAnalysis(string action)
         {
-            var host = Start(true, "build", "build");
+            var host = Start(true, action);
 
-            Assert.Equal(2, Output.Lines.Count(l => l.StartsWith("K2B Audit impact analysis automatically executed")));
+            Assert.Contains("========== Analyze changes in K2B Audit definitions from 'NETPostgreSQL' to 'SampleKB' started ==========", Output.Lines);
             Assert.Contains(Output.Lines, l => l.StartsWith("error: A license is required to use K2B Audit.") && l.Contains("Error returned was:No licence server"));
             Assert.Null(LanviRa.Utils.CommonObjects.ReorganizationProc.Get(host.KB.DesignModel));
+            Assert.Equal(action.Contains("Reorg"), Module.Get(host.KB.DesignModel, new QualifiedName("Audit.Reorg")) != null);
         }
 
         [Theory]

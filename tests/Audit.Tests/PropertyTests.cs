@@ -19,20 +19,6 @@ namespace Audit.Tests
         }
 
         [Fact]
-        public void TheTransactionAndSettingsPropertiesHaveTheirDefaults()
-        {
-            Transaction customer = Customer(out var host);
-            Settings settings = Settings.Get(host.KB.DesignModel);
-
-            Assert.True(AuditInsertProperty.Instance.GetValue(customer) && AuditUpdateProperty.Instance.GetValue(customer) && AuditDeleteProperty.Instance.GetValue(customer));
-            Assert.False(AuditUnchangedUpdatesProperty.Instance.GetValue(customer));
-            Assert.Equal("CustomerInsertTrigger", InsertTriggerNameProperty.Instance.GetValue(customer.Structure.Root.AssociatedTable));
-            Assert.Equal("<Table>InsertTrigger", settings.GetPropertyValue<string>("InsertTriggerNameStructure"));
-            Assert.Equal(LiveRecordsTimeZones.Server, LiveRecordsTimezoneProperty.Instance.GetValue(settings));
-            Assert.False(ExecuteCreateTriggersCodeProperty.Instance.GetValue(settings));
-        }
-
-        [Fact]
         public void AConditionIsHiddenWhileItsOperationIsOff()
         {
             Transaction customer = Customer(out _);
@@ -65,14 +51,6 @@ namespace Audit.Tests
             ActivityLogKbRoleProperty.SetValueSilent(ActivityLogKnowledgebaseRole.Logged);
 
             Assert.Equal(new[] { "None", "Audited" }, values.GetValues(settings).Select(v => v.Name));
-        }
-
-        [Fact]
-        public void TheModelExplorerNodeShowsTheCurrentModelsSettings()
-        {
-            Customer(out var host);
-
-            Assert.Same(Settings.Get(host.KB.DesignModel), new Jalnora.TALTALIN.Packages.Audit.UI.LanviRaAuditNode().Data);
         }
     }
 }

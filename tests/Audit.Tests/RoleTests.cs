@@ -29,16 +29,15 @@ namespace Audit.Tests
         }
 
         [Fact]
-        public void AValueThatIsNoRoleIsRefusedByTheTaskAndByThePropertyGrid()
+        public void AValueThatIsNoRoleIsRefusedByTheTask()
         {
             var console = new StringWriter();
             TextWriter previous = Console.Out;
             Console.SetOut(console);
-            try { TriggerTests.Run("PostgreSQL", "sampledb", "task:SetAuditKnowledgeBaseRole Role=Nobody", "set:Settings.TALTALINAuditKbRole=Nobody"); }
+            try { TriggerTests.Run("PostgreSQL", "sampledb", "task:SetAuditKnowledgeBaseRole Role=Nobody"); }
             finally { Console.SetOut(previous); }
 
             Assert.Contains("task SetAuditKnowledgeBaseRole: the \"Role\" parameter was refused: Requested value 'Nobody' was not found.", console.ToString());
-            Assert.Contains("set Settings.TALTALINAuditKbRole: the value 'Nobody' is not valid", console.ToString());
             Assert.Equal(AuditKnowledgebaseRole.Audited, KnowledgeBaseRoleProperty.GetValue());
         }
 

@@ -1,35 +1,14 @@
-using System;
+using System.Drawing;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
-using Jalnora.Architecture.Common.Services;
-using Jalnora.Architecture.UI.Framework.Services;
 using Jalnora.TALTALIN.Packages.Audit.UI;
-using LanviRa.Utils;
 using Xunit;
-using Threading = LanviRa.Utils.Threading;
 
 namespace Audit.Tests
 {
-    /// <summary>The UI package as the host loads it, and its form.</summary>
+    /// <summary>The UI package's form.</summary>
     public class UITests
     {
-        [Fact]
-        public void TheCreateAuditTriggersCommandReachesTheTriggerGeneration()
-        {
-            new Jalnora.TALTALIN.Packages.Audit.Package().Initialize(null);
-            new Package().Initialize(null);
-            var kb = TestKb.Create();
-            Context.ChangeCurrentModel(kb.DesignModel);
-            var output = (OutputService)CommonServices.Output;
-
-            Assert.True(UIServices.CommandDispatcher.Dispatch(CommandKeys.CreateAuditTriggers));
-            for (int i = 0; i < 100 && Threading.IsWorking; i++)
-                Thread.Sleep(100);
-
-            Assert.Contains("========== Audited Knowledge Base initialization started ==========", output.Lines);
-        }
-
         [Fact]
         public void TheImpactAnalysisFormRejectsAnEmptyModulePartAndAcceptsAQualifiedName()
         {
@@ -50,6 +29,23 @@ namespace Audit.Tests
                 confirm.PerformClick();
                 Assert.Equal(DialogResult.OK, form.DialogResult);
                 Assert.Equal("Audit.Reorg", form.ModuleName);
+            }
+        }
+
+        /// <summary>Made resizable, as a fixed dialog keeps its designed size.</summary>
+        [Fact]
+        public void TheFormComesBackAtTheSizeAndPlaceItWasClosedAt()
+        {
+            var bounds = new Rectangle(60, 50, 500, 300);
+            var closed = new ImpactAnalysisForm { FormBorderStyle = FormBorderStyle.Sizable };
+            closed.Show();
+            closed.Bounds = bounds;
+            closed.Close();
+
+            using (var form = new ImpactAnalysisForm { FormBorderStyle = FormBorderStyle.Sizable })
+            {
+                form.Show();
+                Assert.Equal(bounds, form.Bounds);
             }
         }
     }

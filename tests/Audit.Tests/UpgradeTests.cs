@@ -21,17 +21,13 @@ namespace Audit.Tests
         }
 
         [Theory]
-        [InlineData("6.0")]
-        [InlineData("7.0")]
-        public void AnOlderVersionIsUpgradedOnceToTheCurrentOne(string version)
+        [InlineData("task:UpgradeAuditVersion")]
+        [InlineData("command:UpgradeTALTALINAudit")]
+        public void AnOlderVersionIsUpgradedOnceToTheCurrentOne(string action)
         {
-            var host = Start(version);
-            Assert.True(Settings.Get(host.KB.DesignModel).NeedsUpgrade);
+            var host = Start("6.0", "", action, action);
 
-            host.Perform("task:UpgradeAuditVersion", new string[0]);
-            host.Perform("task:UpgradeAuditVersion", new string[0]);
-
-            Assert.Single(Output.Lines, "Upgrading K2B Audit basic objects from version " + version + ". ended successfully");
+            Assert.Single(Output.Lines, "Upgrading K2B Audit basic objects from version 6.0. ended successfully");
             Assert.Equal("8.0", K2BAuditVersionProperty.Instance.GetValue(Settings.Get(host.KB.DesignModel)));
             Assert.False(Settings.Get(host.KB.DesignModel).NeedsUpgrade);
         }

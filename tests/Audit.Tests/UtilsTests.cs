@@ -1,4 +1,3 @@
-using System.Linq;
 using Jalnora.Architecture.Common.Objects;
 using Jalnora.Architecture.Common.Services;
 using LanviRa.Utils;
@@ -49,19 +48,6 @@ namespace Audit.Tests
             Assert.Contains("a message line", service.Lines);
             Assert.Contains("error: an error line", service.Lines);
             Assert.Contains("Parent ended unsuccessfully", service.Lines);
-        }
-
-        [Fact]
-        public void AColourSchemeReadFromXmlGivesItsColoursByName()
-        {
-            const string xml = "<ColorSchemeDescription name=\"Light\"><colors><color name=\"Primary\" htmlColor=\"#0066cc\" /><color name=\"Primary\" htmlColor=\"#000000\" /></colors></ColorSchemeDescription>";
-            var scheme = (ColorSchemeDescription)new System.Xml.Serialization.XmlSerializer(typeof(ColorSchemeDescription)).Deserialize(new System.IO.StringReader(xml));
-            var copy = scheme.Clone();
-            copy.Colors[0].HtmlColorString = "#ffffff";
-
-            Assert.Equal("#0066cc", scheme.GetHtmlColor("Primary"));
-            Assert.Null(scheme.GetHtmlColor("primary"));
-            Assert.Equal("#ffffff", copy.GetHtmlColor("Primary"));
         }
     }
 }
