@@ -32,13 +32,14 @@ namespace RunHost
                 System.Windows.Forms.Application.Idle += AnswerDialogs;
             answering = true;
             // The host loads its packages once, however many knowledge bases it opens.
-            foreach (IGxPackage package in loaded ? new IGxPackage[0] : new IGxPackage[] { new Jalnora.TALTALIN.Packages.Audit.Package(), new Jalnora.TALTALIN.Packages.Audit.UI.Package() })
-            {
-                PackageManager.Manager.Register(package);
-                package.Initialize(null);
-                EventBroker.Instance.Register(package);
-                loaded = true;
-            }
+            if (!loaded)
+                foreach (IGxPackage package in new IGxPackage[] { new Jalnora.TALTALIN.Packages.Audit.Package(), new Jalnora.TALTALIN.Packages.Audit.UI.Package() })
+                {
+                    PackageManager.Manager.Register(package);
+                    package.Initialize(null);
+                    EventBroker.Instance.Register(package);
+                }
+            loaded = true;
             KB = KbXml.Load(kbFolder);
             if (!msBuild)
                 LanviRa.Utils.Context.ChangeCurrentModel(KB.DesignModel);
@@ -121,14 +122,15 @@ namespace RunHost
         {
             foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Modal).ToList())
             {
-                var button = form.Controls.OfType<System.Windows.Forms.Button>().FirstOrDefault(b => dialogAnswers.Contains(b.Text));
-                if (button != null && form.GetType().Name.Contains("MessageBox"))
+                bool messageBox = form.GetType().Name.Contains("MessageBox");
+                var button = messageBox ? form.Controls.OfType<System.Windows.Forms.Button>().FirstOrDefault(b => dialogAnswers.Contains(b.Text)) : null;
+                if (button != null)
                 {
                     Console.WriteLine("dialog: " + form.Text + " (" + button.Text + ")");
                     button.PerformClick();
                     continue;
                 }
-                if (form.AcceptButton == null || form.GetType().Name.Contains("MessageBox"))
+                if (form.AcceptButton == null || messageBox)
                 {
                     Console.WriteLine("dialog: " + form.Text + " (cancelled)");
                     form.DialogResult = System.Windows.Forms.DialogResult.Cancel;

@@ -24,11 +24,10 @@ namespace RunHost
             }
             var host = new Host();
             // The arguments before the first action answer the dialogs that open with the knowledge base.
-            int first = 1;
-            while (first < args.Length && !IsAction(args[first]))
-                first++;
+            var answers = args.Skip(1).TakeWhile(a => !IsAction(a)).ToList();
+            int first = 1 + answers.Count;
             // Run as MSBuild runs the package's tasks: the first task opens the knowledge base.
-            host.Start(args[0], first < args.Length && args[first].StartsWith("task:"), args.Skip(1).Take(first - 1).ToList());
+            host.Start(args[0], first < args.Length && args[first].StartsWith("task:"), answers);
             for (int i = first; i < args.Length; i++)
             {
                 var arguments = new List<string>();
