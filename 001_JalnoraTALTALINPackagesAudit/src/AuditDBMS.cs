@@ -414,7 +414,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				return null;
 
 			// The parse tree's root holds one child per top-level condition. Each child is
-			// converted separately and the results are later joined with AND.
+			// converted separately; several results are joined with AND, each in parentheses.
 			CommonTree tree = (CommonTree)(new BooleanConditionsParser(new CommonTokenStream(new BooleanConditionsLexer(new ANTLRInputStream(new MemoryStream(System.Text.Encoding.Default.GetBytes(conditions))))))).startProg().Tree;
 			List<string> convertedConditions = new List<string>();
 
@@ -439,8 +439,10 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			}
 			// When no condition survives, the result is null, the same as when the transaction has
 			// no conditions.
+			if (convertedConditions.Count > 1)
+				return "(" + string.Join(") AND (", convertedConditions.ToArray()) + ")";
 			if (convertedConditions.Count > 0)
-				return string.Join(" AND ", convertedConditions.ToArray());
+				return convertedConditions[0];
 			return null;
 		}
 

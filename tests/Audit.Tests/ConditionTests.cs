@@ -56,5 +56,16 @@ namespace Audit.Tests
 
             Assert.Equal(sql, converted);
         }
+
+        [Fact]
+        public void SeveralConditionsAreEachKeptInParenthesesSoADisjunctionDoesNotBindToItsNeighbour()
+        {
+            Transaction customer = Transaction("Customer");
+            AuditUpdateConditionProperty.Instance.SetValue(customer, "CustomerId = 1 or CustomerId = 2; CustomerName = \"A\";");
+
+            string converted = Constants.SupportedPlatforms.First(p => p.Name == "PostgreSQL").GetConditions(customer, Constants.AUDIT_PROC_DBMS_OPERATION_VALUES.UPD, TALTALINAuditHelpers.GetAuditableAttributes(customer, customer.Structure.Root.AssociatedTable));
+
+            Assert.Equal("(NEW.CustomerId = 1 OR NEW.CustomerId = 2) AND (NEW.CustomerName = 'A')", converted);
+        }
     }
 }
