@@ -79,7 +79,12 @@ namespace Jalnora.TALTALIN.Packages.Audit
 					string auditDBName = ((PropertiesObject)Context.AuditDatastore.Properties).GetPropertyValue<string>("CS_DBNAME");
 					// A name longer than 10 characters only draws a warning and is never added to
 					// the library list, because this check is an if/else-if.
-					if ( auditDBName.Length > 10 )
+					if ( auditDBName == null )
+					{
+						TALTALINOutput.Error("The value of K2BAudit datastore property '" + DS_DB2400.DatabaseName_DisplayName + "' must be specified.");
+						retVal = false;
+					}
+					else if ( auditDBName.Length > 10 )
 					{
 						TALTALINOutput.Warning("The value of K2BAudit datastore property '" + DS_DB2400.DatabaseName_DisplayName + "' exceeds 10 characteres. This may generate execution errors.");
 					}
