@@ -112,7 +112,8 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			if (LogFileName != null)
 			{
 				// An existing file is overwritten on each call. A writer from an earlier call is
-				// replaced without being closed.
+				// closed before being replaced.
+				CloseLogFile();
 				LogFile = new StreamWriter(LogFileName);
 			}
 		}
