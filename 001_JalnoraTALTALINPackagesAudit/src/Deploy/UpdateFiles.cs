@@ -119,6 +119,8 @@ namespace Jalnora.TALTALIN.Packages.Audit.Deploy
 				string fileFullPath = Path.Combine(BasicObjects.ScriptsFileFullDirectory, scriptData.FileName);
 				try
 				{
+					if (!File.Exists(fileFullPath))
+						throw new System.IO.FileNotFoundException(null, fileFullPath);
 					// Disk content is copied in only when the file on disk is at least as new as
 					// the KB object, so an object changed later in the KB is not overwritten.
 					if (File.GetLastWriteTimeUtc(fileFullPath) >= ((KBObjectPart)newFile.BlobPart).KBObject.Timestamp)
