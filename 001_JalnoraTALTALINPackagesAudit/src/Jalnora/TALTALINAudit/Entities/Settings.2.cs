@@ -129,7 +129,7 @@ namespace Jalnora.TALTALINAudit.Entities
             }
 
             if (Dirty)
-                TALTALINAuditVersionProperty.Instance.SetValue(Instance, "7.0");
+                TALTALINAuditVersionProperty.Instance.SetValue(this, "7.0");
 
             ForcedSave();
         }

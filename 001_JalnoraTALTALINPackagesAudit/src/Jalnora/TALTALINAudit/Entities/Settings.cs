@@ -164,7 +164,7 @@ namespace Jalnora.TALTALINAudit.Entities
 					// Stamping "8.0" on a real change keeps NeedsUpgrade false for later reads,
 					// since "8.0".CompareTo("8.0") is 0.
 					if (Dirty)
-						K2BAuditVersionProperty.Instance.SetValue(Instance, "8.0");
+						K2BAuditVersionProperty.Instance.SetValue(this, "8.0");
 					ForcedSave();
 				}
 		}
