@@ -401,9 +401,9 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			trigger.Outdent();
 
 			if (operation == Constants.AUDIT_PROC_DBMS_OPERATION_VALUES.INS || operation == Constants.AUDIT_PROC_DBMS_OPERATION_VALUES.UPD)
-				trigger.AppendLine("CLOSE insRegs;");
+				trigger.AppendLine("CLOSE insRegs; DEALLOCATE insRegs;");
 			else if (operation == Constants.AUDIT_PROC_DBMS_OPERATION_VALUES.DLT)
-				trigger.AppendLine("CLOSE delRegs;");
+				trigger.AppendLine("CLOSE delRegs; DEALLOCATE delRegs;");
 
 			return trigger.Content;
 		}

@@ -71,6 +71,7 @@ namespace Audit.Tests
 
         [Theory]
         [InlineData("SqlServer", "CREATE OR ALTER TRIGGER public.CustomerInsertTrigger ON [public].[Customer] AFTER Insert AS", "DROP TRIGGER public.CustomerInsertTrigger", "DECLARE @CustomerCredit NUMERIC(10,2);")]
+        [InlineData("SqlServer", "CREATE OR ALTER TRIGGER public.CustomerInsertTrigger ON [public].[Customer] AFTER Insert AS", "DROP TRIGGER public.CustomerInsertTrigger", "CLOSE insRegs; DEALLOCATE insRegs;")]
         [InlineData("Oracle", "CREATE OR REPLACE TRIGGER CustomerInsertTrigger AFTER Insert ON public.Customer", "DROP TRIGGER CustomerInsertTrigger", "IF NOT :new.CustomerName = 'Nobody' THEN")]
         [InlineData("DB2UDB", "CREATE OR REPLACE TRIGGER public.CustomerInsertTrigger AFTER Insert ON \"PUBLIC\".\"CUSTOMER\"", "K2BAuditDropTrigger('public.CustomerInsertTrigger')", "WHEN (NOT n.CustomerName = 'Nobody')")]
         [InlineData("_DB2_AS400_NATIVE", "CREATE TRIGGER CustomerInsertTrigger AFTER Insert ON Customer", "DROP TRIGGER CustomerInsertTrigger;", "rtrim(n.CustomerName)")]
