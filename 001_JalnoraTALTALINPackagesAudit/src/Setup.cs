@@ -414,7 +414,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			if (auditedKbInfo.AuditRole == AuditKnowledgebaseRole.Audited)
 				result = AnalyzerKB(kb.Model);
 			if (auditedKbInfo.ActivityLogRole == ActivityLogKnowledgebaseRole.Logged)
-				result = InstallActivityLog.AnalyzerKB(kb.Model);
+				result = InstallActivityLog.AnalyzerKB(kb.Model) && result;
 
 			// The audited KB may have been closed while the analyzer KB was created or opened. It
 			// is reopened before its settings are updated with the analyzer location.
