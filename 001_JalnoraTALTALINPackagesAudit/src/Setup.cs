@@ -253,7 +253,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 				if (createScriptOk)
 				{
-					Uri scriptFileName = new Uri(defaultDBMS.InitializatioScriptFileName, UriKind.Relative);
+					Uri scriptFileName = new Uri(defaultDBMS.InitializatioScriptFileName, UriKind.RelativeOrAbsolute);
 					TALTALINOutput.Message(
 						$"Audited database initialization commands for '{defaultDBMS.Description}' stored in script {defaultDBMS.InitializatioScriptFileName}.",
 						new UrlPosition(scriptFileName.ToString(), scriptFileName.ToString()));
@@ -284,7 +284,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				result = LanviRa.Utils.Context.BuildAndRun(model, procedure.Key);
 			else
 			{
-				Uri scriptFileName = new Uri(defaultDBMS.InitializatioScriptFileName, UriKind.Relative);
+				Uri scriptFileName = new Uri(defaultDBMS.InitializatioScriptFileName, UriKind.RelativeOrAbsolute);
 				TALTALINOutput.Message($"Audited database initialization commands were NOT executed as specified by '{ExecuteAuditedDbInitializationScriptProperty.Instance.DisplayName}' property.",
 									new KBObjectPropertyPosition(Jalnora.TALTALINAudit.Entities.Settings.Instance, ExecuteAuditedDbInitializationScriptProperty.Instance.Name));
 				TALTALINOutput.Warning("To manually execute the initialization commands:");

@@ -53,9 +53,9 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 // no run, even though the script file was still opened and closed.
                 if (initialized)
                 {
-                    // The script file name is treated as a relative URI for the link in the
-                    // warning output, not as an absolute path.
-                    Uri uri = new Uri(builder.LogFileName, UriKind.Relative);
+                    // The script file name is turned into a URI for the link in the warning
+                    // output; a full path becomes an absolute URI.
+                    Uri uri = new Uri(builder.LogFileName, UriKind.RelativeOrAbsolute);
                     Procedure procedure = LanviRa.Utils.CommonObjects.ExecuteActivityLogInitializationScript.GetExisting<Procedure>(model);
 
                     // forceExec lets a caller run the procedure even when the setting is off. If
