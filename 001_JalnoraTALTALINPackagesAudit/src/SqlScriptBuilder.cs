@@ -102,7 +102,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 }
                 return true;
             }
-            statement = Regex.Replace(statement, keyword, value, RegexOptions.IgnoreCase);
+            statement = Regex.Replace(statement, keyword, m => value, RegexOptions.IgnoreCase);
             return true;
         }
     }
