@@ -105,12 +105,12 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 string.Compare(ToString(), ((AuditTransactionListItem)obj).ToString(), StringComparison.CurrentCultureIgnoreCase) == 0;
         }
         /// <summary>
-        /// The hash comes from the Transaction rather than the name used by Equals, so items that
-        /// compare equal can still hash differently in hashed collections.
+        /// The hash comes from the same name and comparison used by Equals, so items that
+        /// compare equal hash alike in hashed collections.
         /// </summary>
         public override int GetHashCode()
         {
-            return Transaction.GetHashCode();
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(ToString());
         }
     }
 }
