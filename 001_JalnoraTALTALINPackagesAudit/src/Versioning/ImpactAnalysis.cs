@@ -936,14 +936,6 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                         if (rowsWritten > GenerateSubEveryXChanges)
                         {
                             rowsWritten = 0;
-                            // A subroutine is only open after the first split, so EndSub is
-                            // emitted only when count shows one was started.
-                            if (count > 0)
-                            {
-                                // End the previous subroutine
-                                reorgSource.EndSub();
-                            }
-
                             count++;
 
                             // The call to the new subroutine and a commit are written into the
@@ -951,6 +943,15 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                             // block to the next and commits the work done so far.
                             reorgSource.DoSub(string.Format("Sub{0}", count));
                             reorgSource.Commit();
+
+                            // A subroutine is only open after the first split, so EndSub is
+                            // emitted only when count shows one was started.
+                            if (count > 1)
+                            {
+                                // End the previous subroutine
+                                reorgSource.EndSub();
+                            }
+
                             reorgSource.Sub(string.Format("Sub{0}", count));
                         }
                     }
