@@ -34,10 +34,9 @@ namespace Jalnora.TALTALIN.Packages.Audit.UI
                 {
                     if (K2BPackage.ObjectDesignerPackage.IsInstalled)
                     {
-                        // The version check is an ordinal string comparison, not a numeric one:
-                        // "13.10" passes against "13.1", but "9.0" also passes because '9' sorts
-                        // after '1'.
-                        if (string.Compare(K2BPackage.ObjectDesignerPackage.Version, MinimumVersionToMigrate) >= 0)
+                        // The version check compares each dot-separated part numerically:
+                        // "13.10" passes against "13.1", and "9.0" does not.
+                        if (Version.TryParse(K2BPackage.ObjectDesignerPackage.Version, out Version version) && version >= new Version(MinimumVersionToMigrate))
                         {
                             Settings.Instance.Migrate();
                         }
