@@ -108,6 +108,8 @@ namespace LanviRa.Utils
 									if (colorDefault == null)
 									{
 										colorDefault = schemeColor.GetDefaultColorDefault()?.Clone();
+										if (colorDefault == null)
+											continue;
 										colorDefault.ColorVariant = variant;
 										schemeColor.ColorDefaults.Add(colorDefault);
 									}
@@ -162,6 +164,8 @@ namespace LanviRa.Utils
 				if (odpVariant == null)
 				{
 					odpVariant = schemeColor.GetDefaultVariant()?.Clone();
+					if (odpVariant == null)
+						continue;
 					odpVariant.Name = variant;
 					schemeColor.ColorVariants.Add(odpVariant);
 				}
