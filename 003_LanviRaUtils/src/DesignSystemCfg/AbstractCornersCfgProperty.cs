@@ -140,6 +140,7 @@ namespace LanviRa.Utils.DesignSystemCfg
             clone.RightCorner = (BorderRightCornerCfgProperty)RightCorner.Clone();
             clone.BottomCorner = (BorderBottomCornerCfgProperty)BottomCorner.Clone();
             clone.LeftCorner = (BorderLeftCornerCfgProperty)LeftCorner.Clone();
+            clone.m_components = null;
 
             return clone;
         }
