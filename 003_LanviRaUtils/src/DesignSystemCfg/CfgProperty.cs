@@ -379,7 +379,11 @@ namespace LanviRa.Utils.DesignSystemCfg
 			set
 			{
 				if (IsValidValue(value))
-					OptionValueNone.Value = ParseValue(value, out OptionValueNone.Important);
+				{
+					bool important;
+					OptionValueNone.Value = ParseValue(value, out important);
+					OptionValueNone.Important = important;
+				}
 			}
 		}
 		
