@@ -65,8 +65,8 @@ namespace LanviRa.Utils.DesignSystemCfg
 		}
 
 		/// <summary>
-		/// Copies changed theme properties into the stored settings. Nothing is copied when
-		/// changedOnly is false, because both conditions must hold.
+		/// Copies theme properties into the stored settings. When changedOnly is true only
+		/// changed properties are copied; otherwise every property is copied.
 		/// </summary>
 		public static void LoadThemeSettings(IEnumerable<SizableItem> SelectedSizes, bool changedOnly)
 		{
@@ -74,7 +74,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 			{
 				foreach (CfgProperty cfgProperty in element.CfgProperty.PropertiesToSet)
 				{
-					if (cfgProperty.Changed() && changedOnly)
+					if (!changedOnly || cfgProperty.Changed())
 					{
 						DesignSystemConfigurationWizard.SizableElement mainSelEl = Instance.GetOrAddSizableElement(element.SelectorType, element.SelectorId, element.VariableId, cfgProperty.Type);
 						mainSelEl.DefaultValueVariableId = element.DefaultValueVariableId;
