@@ -645,7 +645,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 					colorMaps = new List<HtmlColorMap>();
 				}
 
-				foreach (SchemeColor item in GetColorScheme(colorSchemeName).Colors)
+				foreach (SchemeColor item in GetColorScheme(colorSchemeName)?.Colors ?? Enumerable.Empty<SchemeColor>())
 				{
 					if (colorMaps.Find(x => x.Name == item.Name) == null)
 						colorMaps.Add(new HtmlColorMap(item));
