@@ -95,8 +95,8 @@ namespace LanviRa.Utils.DesignSystemCfg
 			}
 		}
 
-		private PaddingTopCfgProperty paddingTopProperty;
-		private PaddingBottomCfgProperty paddingBottomProperty;
+		private PaddingTopCfgProperty paddingTopProperty = new PaddingTopCfgProperty();
+		private PaddingBottomCfgProperty paddingBottomProperty = new PaddingBottomCfgProperty();
 
 		/// <summary>
 		/// Top padding must stay first, since the CSS name, Value and OldValue all read element 0.
