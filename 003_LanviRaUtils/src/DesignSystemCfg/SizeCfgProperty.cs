@@ -59,7 +59,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 			// Only plain unsigned numbers are accepted: "1.5em" gives 1.5 and "em", while "-2px"
 			// and ".5em" fail. The lazy unit group still takes the whole word because of the
 			// anchor.
-			Match match = Regex.Match(value, "^\\s*(\\d+(?:\\" + NumberFormat.NumberDecimalSeparator + "\\d+)?)(\\w*?)\\s*$");
+			Match match = Regex.Match(value, "^\\s*(\\d+(?:\\" + NumberFormat.NumberDecimalSeparator + "\\d+)?)([\\w%]*?)\\s*$");
 			if (match.Success)
 			{
 				string numberStr = match.Groups[1].Value;
