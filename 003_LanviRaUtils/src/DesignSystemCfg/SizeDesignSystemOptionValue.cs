@@ -22,6 +22,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 		{
 			get
 			{
+				InitValue();
 				// For example, 1.5 with "em" gives "1.5em".
 				if (!m_nullValue)
 					return DecimalValueString + Unit;
@@ -43,14 +44,14 @@ namespace LanviRa.Utils.DesignSystemCfg
 			}
 			set
 			{
+				InitValue();
 				m_unitValue = value;
 				m_nullValue = false;
 			}
 		}
 
 		/// <summary>
-		/// Parses OldValue lazily on first read, so fields already set are overwritten if the parse
-		/// has not run yet.
+		/// Parses OldValue lazily on first access, before any field is read or set.
 		/// </summary>
 		private void InitValue()
 		{
@@ -77,6 +78,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 			}
 			set
 			{
+				InitValue();
 				m_numericValue = value;
 				m_nullValue = false;
 			}
