@@ -314,9 +314,9 @@ namespace LanviRa.Utils
 				w.Formatting = Formatting.Indented;
 				doc.WriteContentTo(w);
 			}
-			// Here the caller supplies both paths, so the package is written regardless of its
-			// extension, and the indented XML is removed only after a successful zip.
-			if (ZipResultIfNecessary(tmpxml, exportFile))
+			// The package is written only for an .xpz target; otherwise the indented XML is the
+			// export file. The XML is removed only after a successful zip.
+			if (OutputIsXPZ(exportFile) && ZipResultIfNecessary(tmpxml, exportFile))
 				FileUtils.Delete(tmpxml);
 		}
 	}
