@@ -185,7 +185,7 @@ namespace LanviRa.Utils
 		{
 			foreach (HTMLTag tag in FindControlsByType(HTMLTag))
 			{
-				return this;
+				return tag;
 			}
 			return null;
 		}
