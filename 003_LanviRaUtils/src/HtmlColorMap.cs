@@ -103,9 +103,13 @@ namespace LanviRa.Utils
 		{
 			foreach (SchemeColor.ColorVariant colorVariant in schemeColor.ColorVariants)
 			{
-				// Every variant in the scheme must already have a state here. An unmatched name
-				// gives null and the next line throws.
+				// A variant in the scheme with no state here gets a new state added to this map.
 				HtmlColorMap.ColorState colorState = GetColorState(colorVariant.Name);
+				if (colorState == null)
+				{
+					colorState = new HtmlColorMap.ColorState { ColorVariant = colorVariant.Name };
+					ColorStates.Add(colorState);
+				}
 				colorState.DefaultHtmlColor = colorVariant.HtmlColor;
 				// The stored value is only seeded when absent, so a previously saved colour
 				// survives a refresh. The selection is overwritten only when forced or unset.
