@@ -23,9 +23,9 @@ namespace LanviRa.Utils
 
             if (options == null)
             {
-                // A null options argument returns true when the item has any options, which is the
-                // opposite of what the method name suggests for an empty request.
-                return currentOptions.Count > 0;
+                // A null options argument is treated as an empty request, so it matches only when
+                // the item has no options.
+                return currentOptions.Count == 0;
             }
 
             // Both directions are checked so extra keys on either side make the result false;
