@@ -229,7 +229,7 @@ namespace LanviRa.Utils.Preview
                         else if (ch == '{')
                         {
                             status.state = STATE_DEFINITION;
-                            status.definitionStart = i;
+                            status.definitionStart = i + 1;
                         }
                         else if (ch == '/')
                         {
