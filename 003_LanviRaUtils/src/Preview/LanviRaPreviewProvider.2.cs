@@ -424,10 +424,10 @@ namespace LanviRa.Utils.Preview
                     html.Append("<div class=\"gx_usercontrol " + cssClasses_Tab.GetValueForWebFormProperty() + "\" data-gx-class=\"" + cssClasses_Tab.GetValueForWebFormProperty() + "\">");
                     html.Append("<ul class=\"nav nav-tabs\">");
                     int cont = 0;
-                    // The XPath starts with "//", so it searches the whole document, not only this
-                    // tab's subtree; titles and panels of every tab on the form are collected
-                    // here, and the two loops pair them only by position.
-                    foreach (XmlNode tabTitle in node.SelectNodes("//container[starts-with(@containerId, 'title')]"))
+                    // The XPath starts with ".//", so it searches only this tab's subtree; the
+                    // titles and panels collected here are paired by the two loops only by
+                    // position.
+                    foreach (XmlNode tabTitle in node.SelectNodes(".//container[starts-with(@containerId, 'title')]"))
                     {
                         var classactive = (cont == 0 ? "active" : string.Empty);
                         html.Append("<li class=\"" + classactive + "\">");
@@ -440,10 +440,10 @@ namespace LanviRa.Utils.Preview
 
                     cont = 0;
 
-                    // Same whole-document search as the titles above; the first panel found gets
+                    // Same subtree search as the titles above; the first panel found gets
                     // "active", matching the first title, so both lists must come out in the same
                     // document order.
-                    foreach (XmlNode tabPanel in node.SelectNodes("//container[starts-with(@containerId, 'panel')]"))
+                    foreach (XmlNode tabPanel in node.SelectNodes(".//container[starts-with(@containerId, 'panel')]"))
                     {
                         var idactive = "tab-pane" + (cont == 0 ? " active" : string.Empty);
                         html.Append("<div class=\"" + idactive + "\">");
@@ -472,8 +472,8 @@ namespace LanviRa.Utils.Preview
                     break;
                 case "#text":
                     html.Append("<span>");
-                    // Text node data is appended without encoding.
-                    html.Append(((XmlText)node).Data);
+                    // Text node data is HTML-encoded before it is appended.
+                    html.Append(WebUtility.HtmlEncode(((XmlText)node).Data));
                     html.Append("</span>");
                     break;
                 default:
