@@ -66,7 +66,7 @@ namespace LanviRa.Utils.Preview
 			// Range filters get fixed sample values: names ending in "_from" show 0 and names
 			// ending in "_to" show 99, matched case-insensitively. These checks come before the
 			// caption branch, so a numeric range field never shows its caption.
-			if (attributeValues.itemDatatype == eDBType.NUMERIC && attributeValues.controlName.EndsWith("_from", StringComparison.InvariantCultureIgnoreCase))
+			else if (attributeValues.itemDatatype == eDBType.NUMERIC && attributeValues.controlName.EndsWith("_from", StringComparison.InvariantCultureIgnoreCase))
 			{
 				html.Append(" value=\"0\"");
 			}
@@ -385,7 +385,10 @@ namespace LanviRa.Utils.Preview
 			if (imageItem != null)
 			{
 				imageItem.ImageReference = Model.ReferenceResolver.ResolveUrl(filePath);
-				imageItem.ImageFile.FilePath = Path.GetFullPath(filePath);
+				if (imageItem.ImageFile != null)
+				{
+					imageItem.ImageFile.FilePath = Path.GetFullPath(filePath);
+				}
 			}
 		}
 	}
