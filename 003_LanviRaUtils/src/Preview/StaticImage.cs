@@ -119,7 +119,7 @@ namespace LanviRa.Utils.Preview
 
                 // Guarantees an item exists for the given style, so later lookups for this theme
                 // find one and do not add a duplicate.
-                if (!ImageUtils.HasImagesFor(m_image, styleKbObject.Key, null, null, null))
+                if (!ImageUtils.HasImagesFor(m_image, styleKbObject?.Key, null, null, null))
                 {
                     AddImageItem(styleKbObject);
                 }
