@@ -70,7 +70,7 @@ namespace LanviRa.Utils
 				if (optionValue.Important || optionValue.CustomValue)
 				{
 					propertiesObject.DeletePropertyValue(property.Name);
-					SetCustomPropertyValue(propertiesObject, property, val, text);
+					SetCustomPropertyValue(propertiesObject, property, DesignSystemCfg.CfgProperty.GetValue(val, optionValue.Important), text);
 					return;
 				}
 
