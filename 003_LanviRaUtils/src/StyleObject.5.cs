@@ -104,7 +104,7 @@ namespace LanviRa.Utils
                             return appropriateTokenSet.Times;
                         case "opacity":
                             return appropriateTokenSet.Opacity;
-                        case "zindez":
+                        case "zindex":
                             return appropriateTokenSet.Zindex;
                         case "timingfunction":
                             return appropriateTokenSet.TimingFunction;

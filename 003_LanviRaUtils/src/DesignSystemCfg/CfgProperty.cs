@@ -28,11 +28,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 			public const string MediaQueries = "mediaqueries";
 			public const string Times = "times";
 			public const string Opacity = "opacity";
-			/// <summary>
-			/// The string differs from the member name; token references built from it use this
-			/// exact text.
-			/// </summary>
-			public const string Zindex = "zindez";
+			public const string Zindex = "zindex";
 			public const string TimingFunction = "timingfunction";
 		}
 		public class DesignSystemOption
