@@ -54,7 +54,7 @@ namespace LanviRa.Utils
 							break;
 
 						case "}":
-							source.Unindent();
+							source.Outdent();
 							source.NewLine();
 							source.Append(text);
 							source.NewLine();
