@@ -142,11 +142,14 @@ namespace LanviRa.Utils
               // map is cloned so that the stored value can be set to the current Light scheme
               // colour without changing the caller's dictionary entry.
               ImportExport.ImportInObject(defXml.OuterXml, ImportExport.DefaultImportOptions, genexusImage);
-              // Find returns null when no scheme is named "Light", and the GetSchemeColor call
-              // would then throw.
-              var currentSchemeColor = dscTheme.ActualColorSchemes.Find(s => s.Name == "Light").GetSchemeColor(htmlColorMap.Name);
-              htmlColorMap = htmlColorMap.Clone();
-              htmlColorMap.UpdateStoredValue(currentSchemeColor);
+              // Find returns null when no scheme is named "Light", and the map is then used as is.
+              var lightScheme = dscTheme.ActualColorSchemes.Find(s => s.Name == "Light");
+              if (lightScheme != null)
+              {
+                var currentSchemeColor = lightScheme.GetSchemeColor(htmlColorMap.Name);
+                htmlColorMap = htmlColorMap.Clone();
+                htmlColorMap.UpdateStoredValue(currentSchemeColor);
+              }
             }
             else
             {
