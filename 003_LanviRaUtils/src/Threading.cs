@@ -168,7 +168,7 @@ namespace LanviRa.Utils
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void CancelAll()
         {
-            while (m_Queue.Count > 0) { currentThread.Set(m_Queue.Dequeue()).Cancel(); }
+            while (m_Queue.Count > 0) { m_Queue.Dequeue().Cancel(); }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -234,7 +234,7 @@ namespace LanviRa.Utils
         public bool Enqueue(params object[] parameters)
         {
             this.TaskParameters = parameters;
-            if (this.Status == Statuses.Available)
+            if (Availability == Statuses.Available)
             {
                 currentThread.Set(this);
                 return currentThread.Value.DoInBackground(parameters);
@@ -275,6 +275,7 @@ namespace LanviRa.Utils
             // The counter is decremented before CheckQueue runs, so the next job sees room under
             // the limit of 4.
             WorkingThreadsNo = WorkingThreadsNo-1;
+            if (e.Error != null) { Threading.output(e.Error.ToString()); }
             ThreadEventHandler wc = WorkComplete;
             if (wc != null) { wc(this, this.TaskParameters); }
             if (!feedbackDialogKey.Equals(Guid.Empty))
@@ -291,7 +292,8 @@ namespace LanviRa.Utils
 
         /// <summary>
         /// Starts the first queued job that has not been cancelled, then returns. Cancelled jobs
-        /// are dequeued and dropped. If the queue is empty, currentThread is left null.
+        /// are dequeued and dropped; a job that cannot start yet (a build is running) stays queued.
+        /// If no job is started, currentThread is left null.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void CheckQueue()
@@ -299,11 +301,13 @@ namespace LanviRa.Utils
             currentThread.Set(null);
             while (m_Queue.Count > 0)
             {
+                if (!m_Queue.Peek().CancelRequested && m_Queue.Peek().Status != Statuses.Available) return;
                 currentThread.Set(m_Queue.Dequeue());
                 if (currentThread.Value.CancelRequested) continue;
                 currentThread.Value.DoInBackground(currentThread.Value.TaskParameters);
                 return;
             }
+            currentThread.Set(null);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

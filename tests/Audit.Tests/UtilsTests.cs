@@ -49,5 +49,28 @@ namespace Audit.Tests
             Assert.Contains("error: an error line", service.Lines);
             Assert.Contains("Parent ended unsuccessfully", service.Lines);
         }
+
+        class Job : Threading
+        {
+            public readonly System.Threading.ManualResetEventSlim Started = new System.Threading.ManualResetEventSlim(), Release = new System.Threading.ManualResetEventSlim();
+            public override bool Task(params object[] parameters) { Started.Set(); Release.Wait(); return true; }
+        }
+
+        [Fact]
+        public void AJobEnqueuedWhileAnotherRunsWaitsForIt()
+        {
+            Job first = new Job(), second = new Job();
+            first.Enqueue();
+            Assert.True(first.Started.Wait(5000));
+            second.Enqueue();
+            second.Release.Set();
+
+            Assert.False(second.Started.Wait(500));
+            first.Release.Set();
+            Assert.True(second.Started.Wait(5000));
+            while (Threading.IsWorking)
+                System.Threading.Thread.Sleep(10);
+            Assert.True(second.ReturnValue);
+        }
     }
 }
