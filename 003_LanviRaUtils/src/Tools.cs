@@ -64,7 +64,7 @@ namespace LanviRa.Utils
                             }
                         case ProcessModelIdentityType.LocalSystem:
                             {
-                                IISUserName = "NT AUTHORITY\\NETWORK SERVICE";
+                                IISUserName = "NT AUTHORITY\\SYSTEM";
                                 break;
                             }
                         case ProcessModelIdentityType.SpecificUser:
