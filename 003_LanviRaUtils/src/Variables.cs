@@ -193,8 +193,8 @@ namespace LanviRa.Utils
         public static void RemoveUnused(VariablesPart variablesPart)
         {
             // The full reference list is built once, before any variable is removed, so every name
-            // is checked against the same snapshot. Name matching here is exact and
-            // case-sensitive, unlike GetByName and the single-variable overload.
+            // is checked against the same snapshot. Name matching here ignores case,
+            // like GetByName and the single-variable overload.
             var referencedVariables = new List<VariableReference>(GetReferencedVariables(variablesPart.KBObject));
             var variablesToRemove = new List<Jalnora.Genexus.Common.Variable>();
 
@@ -202,7 +202,7 @@ namespace LanviRa.Utils
             foreach (Jalnora.Genexus.Common.Variable var in variablesPart.Variables)
             {
                 //Locate the variable in the referenced list
-                if (referencedVariables.FirstOrDefault(x => x.Name == var.Name) == null)
+                if (referencedVariables.FirstOrDefault(x => x.Name.Equals(var.Name, System.StringComparison.InvariantCultureIgnoreCase)) == null)
                 {
                     //Keep standard variables
                     if (var.IsStandard)
