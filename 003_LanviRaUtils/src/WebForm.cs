@@ -92,12 +92,11 @@ namespace LanviRa.Utils
             HTMLContainerTag Layout1 = this.AddChild(new HTMLContainerTag("Form", "Form", this));
             Layout1.AddProperty("id", ThemeName);
             Layout1.AddProperty("type", "layout");
-            // The detail node is attached to this form's child list, while its parent is given as
-            // the Form node. The layout node is only created as the table's parent and is never
-            // added to any child list.
-            HTMLContainerTag Detail = this.AddChild(new HTMLContainerTag("detail", "detail", Layout1));
-
-            FormTag = this.AddChild(new ResponsiveTable(MainTableName, new HTMLContainerTag("layout", "layout", Detail)));
+            // Each node is attached to the child list of its parent: Form, then detail, then
+            // layout, then the main table.
+            HTMLContainerTag Detail = Layout1.AddChild(new HTMLContainerTag("detail", "detail", Layout1));
+            HTMLContainerTag Layout = Detail.AddChild(new HTMLContainerTag("layout", "layout", Detail));
+            FormTag = Layout.AddChild(new ResponsiveTable(MainTableName, Layout));
         } // Clear
 
         /// <summary>
@@ -596,13 +595,12 @@ namespace LanviRa.Utils
                 set { this.AddBooleanProperty("ReadOnly", value); }
             }
             /// <summary>
-            /// The getter reads an ordinary property, while the setter writes a custom property of
-            /// the same name.
+            /// The getter and the setter both use the ordinary FieldSpecifier property.
             /// </summary>
             virtual public string FieldItem
             {
                 get { return this.GetProperty<string>("FieldSpecifier"); }
-                set { this.AddCustomProperty("FieldSpecifier", value); }
+                set { this.AddProperty("FieldSpecifier", value); }
             }
             /// <summary>
             /// Resolved once and then cached in m_ControlName. Later changes to FieldName or
