@@ -28,11 +28,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 			public const string MediaQueries = "mediaqueries";
 			public const string Times = "times";
 			public const string Opacity = "opacity";
-			/// <summary>
-			/// The string differs from the member name; token references built from it use this
-			/// exact text.
-			/// </summary>
-			public const string Zindex = "zindez";
+			public const string Zindex = "zindex";
 			public const string TimingFunction = "timingfunction";
 		}
 		public class DesignSystemOption
@@ -379,7 +375,11 @@ namespace LanviRa.Utils.DesignSystemCfg
 			set
 			{
 				if (IsValidValue(value))
-					OptionValueNone.Value = ParseValue(value, out OptionValueNone.Important);
+				{
+					bool important;
+					OptionValueNone.Value = ParseValue(value, out important);
+					OptionValueNone.Important = important;
+				}
 			}
 		}
 		
