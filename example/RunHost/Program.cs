@@ -6,8 +6,8 @@ namespace RunHost
 {
     /// <summary>
     /// RunHost kb-folder [button...] action...: opens the folder's knowledge base with the audit packages
-    /// (a message box that opens with it has the named button pressed)
-    /// loaded, performs each action in order and waits for background jobs. An action is
+    /// loaded (a message box that opens with it has the named button pressed), performs each action in
+    /// order and waits for background jobs. An action is
     /// task:Class (followed by its Name=Value arguments), command:Key, save:Object,
     /// set:Object.Property=Value, props:Object, build, build:fail, impact, createdb, copymodel, exports,
     /// setversion or close.

@@ -355,9 +355,9 @@ namespace Jalnora.Architecture.UI.Framework.Services
         /// <summary>Runs the command; false when it is unknown, disabled or fails.</summary>
         public bool Dispatch(CommandKey key)
         {
-            if (!commands.TryGetValue(key, out var c)) { Console.WriteLine("unknown command: " + key); return false; }
-            if (!c.IsEnabled()) { Console.WriteLine("command disabled: " + key); return false; }
-            return c.Execute();
+            if (!commands.TryGetValue(key, out var command)) { Console.WriteLine("unknown command: " + key); return false; }
+            if (!command.IsEnabled()) { Console.WriteLine("command disabled: " + key); return false; }
+            return command.Execute();
         }
     }
 

@@ -101,45 +101,45 @@ namespace Jalnora.Host
             var result = new List<KBObject>();
             if (objects == null) return result;
             // Attributes and domains first, so that structures and variables can name them.
-            foreach (var o in objects.Elements().OrderBy(x => x.Name.LocalName == "Attribute" || x.Name.LocalName == "Domain" ? 0 : 1))
+            foreach (var element in objects.Elements().OrderBy(x => x.Name.LocalName == "Attribute" || x.Name.LocalName == "Domain" ? 0 : 1))
             {
-                Type type = TypeOf(o.Name.LocalName);
+                Type type = TypeOf(element.Name.LocalName);
                 if (type == null) continue;
-                var obj = ReadObject(o, model, type);
+                var obj = ReadObject(element, model, type);
                 keep(obj);
                 result.Add(obj);
             }
             return result;
         }
 
-        private static KBObject ReadObject(XElement o, KBModel model, Type type)
+        private static KBObject ReadObject(XElement element, KBModel model, Type type)
         {
-            var name = new QualifiedName(((string)o.Attribute("module") is string m && m.Length > 0 ? m + "." : "") + (string)o.Attribute("name"));
+            var name = new QualifiedName(((string)element.Attribute("module") is string m && m.Length > 0 ? m + "." : "") + (string)element.Attribute("name"));
             var obj = KBObject.Get(model, type.GUID, name) ?? (KBObject)Activator.CreateInstance(type, model);
-            return Apply(o, obj, name);
+            return Apply(element, obj, name);
         }
 
-        public static KBObject Apply(XElement o, KBObject obj) =>
-            Apply(o, obj, new QualifiedName(((string)o.Attribute("module") is string m && m.Length > 0 ? m + "." : "") + (string)o.Attribute("name")));
+        public static KBObject Apply(XElement element, KBObject obj) =>
+            Apply(element, obj, new QualifiedName(((string)element.Attribute("module") is string m && m.Length > 0 ? m + "." : "") + (string)element.Attribute("name")));
 
-        private static KBObject Apply(XElement o, KBObject obj, QualifiedName name)
+        private static KBObject Apply(XElement element, KBObject obj, QualifiedName name)
         {
             KBModel model = obj.Model;
             obj.Name = name.ObjectName;
-            obj.Description = (string)o.Attribute("description") ?? obj.Description;
+            obj.Description = (string)element.Attribute("description") ?? obj.Description;
             if (name.ModuleName.Length > 0) obj.Module = EnsureModule(model, name.ModuleName);
-            if (obj is ITypedObject typed && o.Attribute("type") != null) ReadType(o, typed);
-            ReadProperties(o.Element("Properties"), obj);
-            if (o.Element("Source") != null) obj.Parts.Get<SourcePart>().Source = o.Element("Source").Value;
-            if (o.Element("Rules") != null) obj.Parts.Get<RulesPart>().Source = o.Element("Rules").Value;
-            foreach (var v in o.Elements("Variable"))
+            if (obj is ITypedObject typed && element.Attribute("type") != null) ReadType(element, typed);
+            ReadProperties(element.Element("Properties"), obj);
+            if (element.Element("Source") != null) obj.Parts.Get<SourcePart>().Source = element.Element("Source").Value;
+            if (element.Element("Rules") != null) obj.Parts.Get<RulesPart>().Source = element.Element("Rules").Value;
+            foreach (var v in element.Elements("Variable"))
             {
                 var variable = new Variable((string)v.Attribute("name"), obj.Parts.Get<VariablesPart>());
                 if (!DataType.ParseInto(model, (string)v.Attribute("type") ?? "", variable)) ReadType(v, variable);
                 obj.Parts.Get<VariablesPart>().Add(variable);
             }
-            if (obj is Transaction trn && o.Element("Level") != null)
-                ReadLevel(o.Element("Level"), trn.Structure.Root, model);
+            if (obj is Transaction trn && element.Element("Level") != null)
+                ReadLevel(element.Element("Level"), trn.Structure.Root, model);
             return obj;
         }
 

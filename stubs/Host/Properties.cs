@@ -129,7 +129,7 @@ namespace Jalnora.Common.Properties
 
         public virtual PropDefinition GetPropertyDefinition(string name)
         {
-            if (local.TryGetValue(name, out var d)) return d;
+            if (local.TryGetValue(name, out var definition)) return definition;
             return PropertiesDefinitions.Find(DefinitionKey, name);
         }
 

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Audit.Tests
 {
-    /// <summary>Context tracking and output: what every job of the package rests on.</summary>
+    /// <summary>Context tracking, output and background jobs: what the rest of the package rests on.</summary>
     public class UtilsTests
     {
         [Fact]
