@@ -348,15 +348,15 @@ namespace LanviRa.Utils
 
 		// private methods
 
-		static void LogAccess(ActivityLogValue activityLogValue, ActivityLogDefaultItems activityLogDefaultItems, object activityLogItems, object EntryType, object entryClass, object actionName, object objectParameters, object gridKey, object missingPermission, object sb)
+		static void LogAccess(ActivityLogValue activityLogValue, ActivityLogDefaultItems activityLogDefaultItems, ActivityLogItemsCollection activityLogItems, string entryType, string entryClass, string actionName, Parameters objectParameters, GridKey gridKey, string missingPermission, StringBuilder sb)
 		{
 			if (activityLogValue != ActivityLogValue.Enabled)
 				return;
 
-			StartLogEntry(activityLogDefaultItems, (string)actionName, (Parameters)objectParameters, (string)missingPermission, (StringBuilder)sb);
-			AddGridKeyItems(activityLogDefaultItems, (GridKey)gridKey, (StringBuilder)sb);
-			AddActivityLogItems((ActivityLogItemsCollection)activityLogItems, (StringBuilder)sb);
-			AddLogEntry((string)EntryType, (string)entryClass, (StringBuilder)sb);
+			StartLogEntry(activityLogDefaultItems, actionName, objectParameters, missingPermission, sb);
+			AddGridKeyItems(activityLogDefaultItems, gridKey, sb);
+			AddActivityLogItems(activityLogItems, sb);
+			AddLogEntry(entryType, entryClass, sb);
 		}
 
 		public static void AddGridKeyItems(ActivityLogDefaultItems activityLogDefaultItems, GridKey gridKey, StringBuilder sb)

@@ -206,7 +206,7 @@ namespace LanviRa.Utils
 
             // The translator is rebuilt from the new Model before Opened fires, so listeners can
             // call GetTranslation in their handlers.
-            knowledgebase = new KnowledgeBase((KBModel)model);
+            knowledgebase = new KnowledgeBase(model);
             m_translate = new Translate(Context.Model);
             if (Context.Opened != null) Context.Opened(Model);
         }

@@ -24,7 +24,7 @@ namespace LanviRa.Utils
         /// <param name="description">The description from Attribute or another GxObject </param>
         /// <param name="model">The model</param>
         /// <returns>boolean</returns>
-        private static bool IsDynamicDescription(object description, object model)
+        private static bool IsDynamicDescription(string description, KBModel model)
         {
             return GetDynamicDescriptionInformation(description, model).Item1;
         }
@@ -112,25 +112,23 @@ namespace LanviRa.Utils
         /// <summary>
         /// isTitle picks the title; otherwise the column title.
         /// </summary>
-        private static string GetAttribteStandardDescriptionValue(object attribute, bool isTitle)
+        private static string GetAttribteStandardDescriptionValue(Jalnora.Genexus.Common.Objects.Attribute attribute, bool isTitle)
         {
-            return isTitle ? ((Jalnora.Genexus.Common.Objects.Attribute)attribute).Title : ((Jalnora.Genexus.Common.Objects.Attribute)attribute).ColumnTitle;
+            return isTitle ? attribute.Title : attribute.ColumnTitle;
         }
 
-        private static Tuple<bool, Jalnora.Genexus.Common.Objects.Attribute, string> GetDynamicDescriptionInformation(object description, object model)
+        private static Tuple<bool, Jalnora.Genexus.Common.Objects.Attribute, string> GetDynamicDescriptionInformation(string description, KBModel model)
         {
             if (description != null)
             {
-                // Throws InvalidCastException if a non-string object is passed.
-                Match m = DynamicDescriptionRegexp.Match((string)description);
+                Match m = DynamicDescriptionRegexp.Match(description);
                 // The pattern has two capture groups, so a successful match always reports three
                 // groups (whole match plus two); the count check never rejects a match.
                 if (m.Success && m.Groups.Count == 3)
                 {
                     string attributeName = m.Groups[1].Value;
                     String descriptionType = m.Groups[2].Value;
-                    // Throws InvalidCastException if model is not a KBModel.
-                    Jalnora.Genexus.Common.Objects.Attribute attribute = Jalnora.Genexus.Common.Objects.Attribute.Get((KBModel)model, attributeName);
+                    Jalnora.Genexus.Common.Objects.Attribute attribute = Jalnora.Genexus.Common.Objects.Attribute.Get(model, attributeName);
                     if (attribute != null)
                     {
                         return Tuple.Create(true, attribute, descriptionType);
@@ -171,16 +169,16 @@ namespace LanviRa.Utils
         /// Returns the text now rather than an expression; the Empty kind yields an empty string
         /// instead of null.
         /// </summary>
-        private static string GetAttributeTitleText(AttributeTitleTypes titleType, object att)
+        private static string GetAttributeTitleText(AttributeTitleTypes titleType, Jalnora.Genexus.Common.Objects.Attribute att)
         {
             switch (titleType)
             {
                 case AttributeTitleTypes.Title:
-                    return ((Jalnora.Genexus.Common.Objects.Attribute)att).Title;
+                    return att.Title;
                 case AttributeTitleTypes.ContextualTitle:
-                    return ((Jalnora.Genexus.Common.Objects.Attribute)att).ContextualTitleProperty;
+                    return att.ContextualTitleProperty;
                 case AttributeTitleTypes.ColumnTitle:
-                    return ((Jalnora.Genexus.Common.Objects.Attribute)att).ColumnTitle;
+                    return att.ColumnTitle;
                 default:
                     return string.Empty;
             }

@@ -22,7 +22,7 @@ namespace LanviRa.Utils
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string GenerateExceptionString(object e, object model)
+        private static string GenerateExceptionString(Exception e, KBModel model)
         {
             StringBuilder result = new StringBuilder();
 
@@ -30,10 +30,9 @@ namespace LanviRa.Utils
 
             result.Append(e.ToString());
             result.Append("-");
-            // Casts e to Exception, so any other object throws InvalidCastException here.
-            result.AppendLine(((Exception)e).Message);
+            result.AppendLine(e.Message);
             result.Append("StackTrace:");
-            result.Append(((Exception)e).StackTrace);
+            result.Append(e.StackTrace);
 
             // Longer text is cut to 32667 characters so the Windows event log, which rejects
             // entries over 32766 bytes, still accepts the entry.
@@ -72,11 +71,10 @@ namespace LanviRa.Utils
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void AddKbInfo(object result, object model)
+        private static void AddKbInfo(StringBuilder result, KBModel model)
         {
-            KBModel kbModel = (KBModel)model;
-            if (kbModel != null)
-                ((StringBuilder)result).AppendLine("Knowledge base: " + kbModel.KB?.Name + " at " + kbModel.KB?.Location);
+            if (model != null)
+                result.AppendLine("Knowledge base: " + model.KB?.Name + " at " + model.KB?.Location);
         }
 
         #endregion

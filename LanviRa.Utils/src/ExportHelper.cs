@@ -21,9 +21,9 @@ namespace LanviRa.Utils
 		static readonly Regex extension = new Regex(@"XPZ$", RegexOptions.IgnoreCase);
 		private static string temporaryPath = FileUtils.GetTemporaryDirectory("TALTALINTemp");
 
-		private static bool OutputIsXPZ(object outputFile)
+		private static bool OutputIsXPZ(string outputFile)
 		{
-			return ((string)outputFile).EndsWith((string)".xpz", StringComparison.InvariantCultureIgnoreCase);
+			return outputFile.EndsWith(".xpz", StringComparison.InvariantCultureIgnoreCase);
 		}
 
 		public static string GetXmlOutputFile(string outputFile)

@@ -84,15 +84,11 @@ namespace LanviRa.Utils
 			return false;
 		}
 
-		/// <summary>
-		/// The object-typed parameters are cast straight back, so passing anything but a KBModel,
-		/// string and KBObject throws InvalidCastException.
-		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static bool IsValid(object model, ParserType expressionType, object expression, object kbObject, List<string> messages)
+		private static bool IsValid(KBModel model, ParserType expressionType, string expression, KBObject kbObject, List<string> messages)
 		{
 			OutputMessages outputMessages = new OutputMessages();
-			bool result = ExpressionValidation.IsValid((KBModel)model, expressionType, (string)expression, (KBObject)kbObject, outputMessages);
+			bool result = ExpressionValidation.IsValid(model, expressionType, expression, kbObject, outputMessages);
 			foreach (BaseMessage baseMessage in outputMessages)
 			{
 				if (baseMessage is OutputError)
@@ -132,7 +128,7 @@ namespace LanviRa.Utils
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public BaseCodeDocument(ExpressionValidation.VariablesProvider variablesProvider)
 			{
-				this.fx = typeof(SourcePart).GUID;
+				this.m_PartType = typeof(SourcePart).GUID;
 				this.m_variablesProvider = variablesProvider;
 			}
 
@@ -170,7 +166,7 @@ namespace LanviRa.Utils
 				[MethodImpl(MethodImplOptions.NoInlining)]
 				get
 				{
-					return this.fx;
+					return this.m_PartType;
 				}
 			}
 
@@ -196,7 +192,7 @@ namespace LanviRa.Utils
 
 			private ExpressionValidation.VariablesProvider m_variablesProvider;
 
-			private readonly Guid fx;
+			private readonly Guid m_PartType;
 		}
 
 		public class VariablesProvider : IVariablesProvider, ICodeDocumentInfoProvider

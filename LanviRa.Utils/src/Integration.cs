@@ -82,11 +82,11 @@ namespace LanviRa.Utils
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static bool ExecuteUpdateResources(object method, object model)
+        private static bool ExecuteUpdateResources(MethodInfo method, KBModel model)
         {
             // The target is invoked as a static method taking the model and must return bool, or
             // the cast throws.
-            return method != null && ((bool)((MethodInfo)method).Invoke(null, new object[] { model }));
+            return method != null && ((bool)method.Invoke(null, new object[] { model }));
         }
     }
 }

@@ -448,7 +448,7 @@ namespace LanviRa.Utils
 			var sdt = Get<SDT>(model, sdtInfo);
 			SdtStructure sdtStructure = new SdtStructure(sdt.SDTStructure);
 
-			//1.2) Process all variables
+			// Process all variables
 			foreach (VariableDefinition varDef in elements)
 			{
 				var sdtItem = sdtStructure.GetOrAddItem(varDef.NameNoAmp);
@@ -466,7 +466,7 @@ namespace LanviRa.Utils
 				}
 			}
 
-			//1.3) Save updated SDT
+			// Save updated SDT
 			try
 			{
 				sdt.Save();
@@ -625,13 +625,13 @@ namespace LanviRa.Utils
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			public static KBModel GetVersionModel(Jalnora.Architecture.Common.Objects.KnowledgeBase kb, string versionName)
 			{
-				object version = KBVersion.Get(kb, versionName);
+				KBVersion version = KBVersion.Get(kb, versionName);
 
 				if (version == null)
 				{
 					return null;
 				}
-				return ((KBVersion)version).Model;
+				return version.Model;
 
 			}
 		}
@@ -894,15 +894,15 @@ namespace LanviRa.Utils
 		}
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static IEnumerable<TranslationMessage> ToolsTranslationMessages(object model)
+        private static IEnumerable<TranslationMessage> ToolsTranslationMessages(KBModel model)
         {
-            return TranslationMessage.GetAll(((KBModel)model).KB).Where(x => x.Name.StartsWith("K2BT_"));
+            return TranslationMessage.GetAll(model.KB).Where(x => x.Name.StartsWith("K2BT_"));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static IEnumerable<TranslationMessage> ToolsReferencedTranslationMessages(object model)
+        private static IEnumerable<TranslationMessage> ToolsReferencedTranslationMessages(KBModel model)
         {
-            return ToolsTranslationMessages(model).Where(x => ((KBModel)model).GetReferencesTo(x).Any());
+            return ToolsTranslationMessages(model).Where(x => model.GetReferencesTo(x).Any());
         }
 
         /// <summary>
@@ -961,11 +961,11 @@ namespace LanviRa.Utils
 		{
 			List<TranslationMessage> messagesToBeDeleted = new List<TranslationMessage>();
 			
-			foreach (var n in ToolsTranslationMessages(model))
+			foreach (var translationMessage in ToolsTranslationMessages(model))
 			{
-				if (!model.GetReferencesTo(n).Any())
+				if (!model.GetReferencesTo(translationMessage).Any())
 				{
-					messagesToBeDeleted.Add(n);
+					messagesToBeDeleted.Add(translationMessage);
 				}
 			}
 

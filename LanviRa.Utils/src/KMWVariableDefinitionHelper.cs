@@ -18,10 +18,10 @@ namespace LanviRa.Utils
             {
                 // A domain outside the root module is named as "Name,QualifiedModule" with no
                 // space after the comma, while the SDT and transaction names below use ", ".
-                if (((Domain)typeObject as Domain).Module.IsRoot)
+                if (((Domain)typeObject).Module.IsRoot)
                     return Variables.BasedOnDomain(variableName, ((Domain)typeObject).Name, properties);
                 else
-                    return Variables.BasedOnDomain(variableName, ((Domain)typeObject).Name + "," + ((Domain)typeObject as Domain).Module.QualifiedName.ToString(), properties);
+                    return Variables.BasedOnDomain(variableName, ((Domain)typeObject).Name + "," + ((Domain)typeObject).Module.QualifiedName.ToString(), properties);
             }
             // Only attributes and domains can be a base; any other typed object ends here with an
             // exception naming the variable.

@@ -27,11 +27,10 @@ namespace LanviRa.Utils
 
 		/// <summary>
 		/// The message is split into its formatted code and its text before the base diagnostic is
-		/// built. A null msg fails with a NullReferenceException inside GetFormattedCode, and an
-		/// argument that is not a Message fails with an InvalidCastException. The empty position
-		/// array gives an error entry with no location.
+		/// built. A null msg fails with a NullReferenceException inside GetFormattedCode. The empty
+		/// position array gives an error entry with no location.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]public OutputError(Message msg) : this((string)GetFormattedCode(msg), (string)GetText(msg), Jalnora.Common.Diagnostics.MessageLevel.Error, new Jalnora.Common.Location.IPosition [0])
+		[MethodImpl(MethodImplOptions.NoInlining)]public OutputError(Message msg) : this(GetFormattedCode(msg), GetText(msg), Jalnora.Common.Diagnostics.MessageLevel.Error, new Jalnora.Common.Location.IPosition [0])
 		{
 		}
 
@@ -39,7 +38,7 @@ namespace LanviRa.Utils
 		/// A caller that passes no positions gets an empty params array, the same as the
 		/// single-argument constructor.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]public OutputError(Message msg, params IPosition[] position) : this((string)GetFormattedCode(msg), (string)GetText(msg), Jalnora.Common.Diagnostics.MessageLevel.Error, position)
+		[MethodImpl(MethodImplOptions.NoInlining)]public OutputError(Message msg, params IPosition[] position) : this(GetFormattedCode(msg), GetText(msg), Jalnora.Common.Diagnostics.MessageLevel.Error, position)
 		{
 		}
 
@@ -47,23 +46,20 @@ namespace LanviRa.Utils
 		/// This constructor is internal so that OutputMessage and OutputWarning can reuse the
 		/// Message split with their own MessageLevel. Public callers always get MessageLevel.Error.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]internal OutputError(Message msg, Jalnora.Common.Diagnostics.MessageLevel level, params IPosition[] position) : this((string)GetFormattedCode(msg), (string)GetText(msg), level, position)
+		[MethodImpl(MethodImplOptions.NoInlining)]internal OutputError(Message msg, Jalnora.Common.Diagnostics.MessageLevel level, params IPosition[] position) : this(GetFormattedCode(msg), GetText(msg), level, position)
 		{
 		}
 
-		/// <summary>
-		/// Takes object rather than Message, so the type check happens only at the cast.
-		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-internal static object GetFormattedCode(object message)
+internal static string GetFormattedCode(Message message)
 		{
-			return ((Message)  message).FormattedCode;
+			return message.FormattedCode;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-internal static object GetText(object message)
+internal static string GetText(Message message)
 		{
-			return ((Message)  message).Text;
+			return message.Text;
 		}
 	}
 
@@ -86,7 +82,7 @@ internal static object GetText(object message)
 		/// as the base ones, so either binding gives the same code and text.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public OutputMessage(Message msg, params IPosition[] position) : base((string)GetFormattedCode(msg), (string)GetText(msg), Jalnora.Common.Diagnostics.MessageLevel.Message, position)
+		public OutputMessage(Message msg, params IPosition[] position) : base(GetFormattedCode(msg), GetText(msg), Jalnora.Common.Diagnostics.MessageLevel.Message, position)
 		{
 		}
 
@@ -95,15 +91,15 @@ internal static object GetText(object message)
 		/// be made in all three classes to stay consistent.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-new internal static object GetFormattedCode(object message)
+new internal static string GetFormattedCode(Message message)
 		{
-			return ((Message)  message).FormattedCode;
+			return message.FormattedCode;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-new internal static object GetText(object message)
+new internal static string GetText(Message message)
 		{
-			return ((Message)  message).Text;
+			return message.Text;
 		}
 	}
 
@@ -121,7 +117,7 @@ new internal static object GetText(object message)
 		{
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]public OutputWarning(Message msg, params IPosition[] position) : base((string)GetFormattedCode(msg), (string)GetText(msg), Jalnora.Common.Diagnostics.MessageLevel.Warning, position)
+		[MethodImpl(MethodImplOptions.NoInlining)]public OutputWarning(Message msg, params IPosition[] position) : base(GetFormattedCode(msg), GetText(msg), Jalnora.Common.Diagnostics.MessageLevel.Warning, position)
 		{
 		}
 
@@ -130,15 +126,15 @@ new internal static object GetText(object message)
 		/// OutputMessage.
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-new internal static object GetFormattedCode(object message)
+new internal static string GetFormattedCode(Message message)
 		{
-			return ((Message)  message).FormattedCode;
+			return message.FormattedCode;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-new internal static object GetText(object message)
+new internal static string GetText(Message message)
 		{
-			return ((Message)  message).Text;
+			return message.Text;
 		}
 	}
 

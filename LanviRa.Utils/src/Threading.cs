@@ -49,7 +49,7 @@ namespace LanviRa.Utils
                 }
             }
         }
-        internal static void output(object a) { TALTALINOutput.InternalError((string)a); }
+        internal static void output(string text) { TALTALINOutput.InternalError(text); }
 
         private static int m_WorkingThreadsNo;
         private static object m_AnyThreadIsWorkingLock;

@@ -105,7 +105,7 @@ namespace LanviRa.Utils.Language
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public Version GetCurrentVersion()
 		{
-			object[] array = (object[])m_type.Assembly.GetCustomAttributes(typeof(AssemblyInformationalVersionAttribute), inherit: false);
+			object[] array = m_type.Assembly.GetCustomAttributes(typeof(AssemblyInformationalVersionAttribute), inherit: false);
 			if (array == null || !array.Any())
 			{
 				// With no informational version attribute the tool counts as 0.1, which is still

@@ -46,10 +46,10 @@ namespace LanviRa.Utils.PropertiesDefinition
 
         private class Resolver : IVisibleResolver, IResolver, IDefaultResolver
         {
-            static readonly object dependencies = new string[0];
+            static readonly string[] dependencies = new string[0];
 
 			public string[] GetDependencies() 
-				=> (string[])Resolver.dependencies;
+				=> Resolver.dependencies;
 
 			public bool IsVisible(IPropertyBag properties) 
 				=> ActivityLog.GetActivityLogSettingsVisible((KBModel)ResolverHelper.GetModel(properties));
@@ -61,8 +61,7 @@ namespace LanviRa.Utils.PropertiesDefinition
 			public bool GetDefaultValue(IPropertyBag properties, out object value)
             {
                 KBObject kBObject = ResolverHelper.GetObject(properties);
-                var flag = kBObject is Jalnora.Packages.Patterns.Objects.PatternInstance;
-                if (flag)
+                if (kBObject is Jalnora.Packages.Patterns.Objects.PatternInstance)
                 {
                     kBObject = ((Jalnora.Packages.Patterns.Objects.PatternInstance)kBObject).KBObject;
                     if (kBObject != null)
@@ -72,8 +71,7 @@ namespace LanviRa.Utils.PropertiesDefinition
                     }
                 }
 
-                var activityLogSettingsValue = ActivityLog.GetActivityLogSettingsValue((KBModel)ResolverHelper.GetModel(properties));
-                value = activityLogSettingsValue;
+                value = ActivityLog.GetActivityLogSettingsValue((KBModel)ResolverHelper.GetModel(properties));
                 return true;
             }
         }

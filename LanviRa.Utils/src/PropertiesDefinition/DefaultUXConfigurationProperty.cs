@@ -21,7 +21,7 @@ namespace LanviRa.Utils.PropertiesDefinition
 		public bool GetDefaultValue(IPropertyBag properties, out object value)
 		{
 			value = null;
-			KBModel kbModel = (KBModel)KBObjectUtils.GetModel(properties);
+			KBModel kbModel = KBObjectUtils.GetModel(properties);
 			if (kbModel != null)
 			{
 				value = WebFormDefaultsProperty.IsResponsive(kbModel) ? DefaultUXConfiguration.TALTALINFlat : DefaultUXConfiguration.TALTALINOrion;
@@ -47,16 +47,16 @@ namespace LanviRa.Utils.PropertiesDefinition
 
 		private class defaultResolver : IDefaultResolver, IResolver
 		{
-			private readonly object _dependencies;
+			private readonly string[] _dependencies;
 
 			public bool GetDefaultValue(IPropertyBag properties, out object value)
 			{
-				return ((DefaultUxConfigurationProperty)Instance).GetDefaultValue(properties, out value);
+				return Instance.GetDefaultValue(properties, out value);
 			}
 
 			public string[] GetDependencies()
 			{
-				return (string[])_dependencies;
+				return _dependencies;
 			}
 
 			/// <summary>
