@@ -484,7 +484,6 @@ namespace LanviRa.Utils
 
 		public static bool UpdateEntryClassDomain(KBModel model)
 		{
-			bool result = true;
 			// The domain is looked up first by qualified name and then by the fixed GUID. If
 			// neither finds it, a new domain is created. A found domain (by either path) is
 			// renamed, moved and given the fixed GUID, so later lookups by either key succeed.
@@ -505,7 +504,7 @@ namespace LanviRa.Utils
 			items.SetTo(entryClassDomain);
 			// Saved on every call, even when nothing changed. The result is always true.
 			entryClassDomain.Save();
-			return result;
+			return true;
 		}
 	}
 }

@@ -26,7 +26,6 @@ namespace LanviRa.Utils
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public TData GetValue(KBModel model)
 		{
-			TData result;
 			// One lock per TData type serialises every read and first creation across all models
 			// and keys.
 			lock (CacheInModelProperty<TData>._creation_lock)
@@ -43,9 +42,8 @@ namespace LanviRa.Utils
 						this.SetValue(model, tdata);
 					}
 				}
-				result = tdata;
+				return tdata;
 			}
-			return result;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -68,9 +68,9 @@ namespace LanviRa.Utils
                 // object and returns the command result. The key is not reset on this path.
                 DevelopmentWorkingSet reopenderWS = new DevelopmentWorkingSet(model.Environment.TargetModel);
                 BuildOptions options = BuildOptions.CreateSourcesAndForce | BuildOptions.Rule;
-                BuildArgs args1 = new BuildArgs(reopenderWS, options, new[] { objectKey });
+                BuildArgs buildArgs = new BuildArgs(reopenderWS, options, new[] { objectKey });
                 BuildingObjectKey.Instance.SetValue(model, objectKey);
-                var cmd = BuildCommandFactory.Factory.Create(args1);
+                var cmd = BuildCommandFactory.Factory.Create(buildArgs);
                 return cmd.Do();
             }
         }
@@ -112,13 +112,13 @@ namespace LanviRa.Utils
         /// </summary>
         static Context()
         {
-            string tbItem = "LanviRa.Utils.Context";
+            string contextTypeName = "LanviRa.Utils.Context";
             try
             {
                 Assembly generalAssembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => x.GetName().Name == "LanviRa.Utils");
                 if (generalAssembly != null)
                 {
-                    m_ToolsCommonClass = generalAssembly.GetType(tbItem);
+                    m_ToolsCommonClass = generalAssembly.GetType(contextTypeName);
                     // The lookup needs an exact match: static, non-public, with a single KBModel
                     // parameter, as CurrentModelChanged is declared.
                     if (m_ToolsCommonClass != null)
@@ -136,7 +136,7 @@ namespace LanviRa.Utils
                     Assembly auditAssembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(x => x.GetName().Name == "LanviRa.Utils.Audit");
                     if (auditAssembly != null)
                     {
-                        m_AuditClass = auditAssembly.GetType(tbItem);
+                        m_AuditClass = auditAssembly.GetType(contextTypeName);
                         if (m_AuditClass != null)
                             m_AuditCurrentModelChanged = m_AuditClass.GetMethod("CurrentModelChanged", BindingFlags.Static | BindingFlags.NonPublic, null, new Type[] { typeof(KBModel) }, null);
                     }

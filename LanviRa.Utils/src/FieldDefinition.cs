@@ -48,20 +48,20 @@ namespace LanviRa.Utils
         [System.Xml.Serialization.XmlIgnore]
         public string KWMDefinition;
 
-        private string fv;
+        private string m_Name;
         [System.Xml.Serialization.XmlAttribute]
         public virtual string Name
         {
-            get { return this.fv; }
-            set { this.fv = value; }
+            get { return this.m_Name; }
+            set { this.m_Name = value; }
         }
 
-        private string fw;
+        private string m_Description;
         [System.Xml.Serialization.XmlAttribute]
         public virtual string Description
         {
-            get { return this.fw; }
-            set { this.fw = value; }
+            get { return this.m_Description; }
+            set { this.m_Description = value; }
         }
 
         [System.Xml.Serialization.XmlAttribute]

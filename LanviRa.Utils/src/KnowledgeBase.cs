@@ -111,9 +111,7 @@ namespace LanviRa.Utils
 		{
 			get
 			{
-				KnowledgeBase model = this;
-
-				var part = model.DataStoresPart;
+				var part = DataStoresPart;
 				if (part == null)
 					yield break;
 

@@ -2,12 +2,12 @@ namespace LanviRa.Utils
 {
     public class Message
     {
-        private string kw;
+        private string m_CodeString;
 
         public string Code
         {
-            get { return kw; }
-            private set { kw = value; }
+            get { return m_CodeString; }
+            private set { m_CodeString = value; }
         }
 
         public string FormattedCode

@@ -6,7 +6,7 @@ namespace LanviRa.Utils
 
         public readonly Jalnora.Architecture.Common.Objects.QualifiedName QualifiedName;
 
-        private System.Guid kv;
+        private System.Guid m_TypeGuid;
 
         public string TypeName
         {
@@ -25,8 +25,8 @@ namespace LanviRa.Utils
 
         public System.Guid TypeGuid
         {
-            get { return kv; }
-            private set { kv = value; }
+            get { return m_TypeGuid; }
+            private set { m_TypeGuid = value; }
         }
 
         private System.Collections.Generic.HashSet<ObjectDefinition> references;
@@ -37,8 +37,7 @@ namespace LanviRa.Utils
             TypeGuid = objectType; this.references = new System.Collections.Generic.HashSet<ObjectDefinition>();
             for (int i = 0; i < references.Length; i += 1)
             {
-                ObjectDefinition reference = references[i];
-                AddReference(reference);
+                AddReference(references[i]);
             }
 
             // QualifiedName is assigned last, so AddReference must not depend on this object's

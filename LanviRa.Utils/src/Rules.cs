@@ -56,13 +56,11 @@ namespace LanviRa.Utils
 						{
 							Source.Append(",");
 						}
-						ParameterUsage usage = p.Usage;
-
 						Source.Append(" ");
 
 						// An unlisted usage value writes no prefix here and throws nothing, unlike
 						// ParameterUsageToString.
-						switch (usage)
+						switch (p.Usage)
 						{
 							case ParameterUsage.IN:
 								Source.Append("in:");

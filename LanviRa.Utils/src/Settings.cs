@@ -193,8 +193,8 @@ namespace LanviRa.Utils
             using (XmlWriter newSettings = XmlWriter.Create(allSettings.DocumentElement.CreateNavigator().AppendChild(), writerSettings))
             {
                 newSettings.WriteWhitespace("");
-                XmlSerializer comm = new XmlSerializer(typeof(T));
-                comm.Serialize(newSettings, newValue, EmptyNamespaces);
+                XmlSerializer serializer = new XmlSerializer(typeof(T));
+                serializer.Serialize(newSettings, newValue, EmptyNamespaces);
             }
             // Saving happens only after the node has been replaced, so an unchanged value never
             // reaches SaveUserSettings.

@@ -549,7 +549,6 @@ namespace LanviRa.Utils
         public void StatusMessage(string msg, string[] parameters)
         {
             int i;
-            string var;
 
             Tabs();
 
@@ -567,9 +566,8 @@ namespace LanviRa.Utils
                 Source.Append("'");
                 for (i = 0; i < parameters.Length; i++)
                 {
-                    var = parameters[i];
                     Source.Append(", ");
-                    Source.Append(var);
+                    Source.Append(parameters[i]);
                 }
                 Source.Append(")");
             }

@@ -267,7 +267,7 @@ namespace LanviRa.Utils
 		{
 			// Remembers the selected pane so it can be restored after the section header is
 			// written; the caller's selection is left unchanged.
-			string value = TALTALINOutput.CurrentWindow;
+			string previousWindow = TALTALINOutput.CurrentWindow;
 			TALTALINOutput.CurrentWindow = window;
 			// The pane is only brought to front when the section moves to a different, non-default
 			// pane, so ordinary sections do not steal focus from the default pane.
@@ -286,7 +286,7 @@ namespace LanviRa.Utils
 			}
 			// The selection is restored before the push, because the push changes CurrentSection
 			// and later code reads the section's window, not the selected pane.
-			TALTALINOutput.CurrentWindow = value;
+			TALTALINOutput.CurrentWindow = previousWindow;
 			TALTALINOutput.openSections.Push(new TALTALINOutput.OutputSection(text, window));
 		}
 
@@ -303,7 +303,7 @@ namespace LanviRa.Utils
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void Message(OutputError oe, string window = null)
 		{
-			string value = TALTALINOutput.CurrentWindow;
+			string previousWindow = TALTALINOutput.CurrentWindow;
 			// Messages go to the given pane, or else to the current section's pane, and the
 			// selection is restored afterwards. Only Error level marks the section failed;
 			// warnings do not.
@@ -317,7 +317,7 @@ namespace LanviRa.Utils
 			{
 				TALTALINOutput.CurrentSection.Success = false;
 			}
-			TALTALINOutput.CurrentWindow = value;
+			TALTALINOutput.CurrentWindow = previousWindow;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -344,7 +344,7 @@ namespace LanviRa.Utils
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void Messages(IOutputMessages OutputMessage, string window = null)
 		{
-			string value = TALTALINOutput.CurrentWindow;
+			string previousWindow = TALTALINOutput.CurrentWindow;
 			TALTALINOutput.CurrentWindow = window ?? (string)TALTALINOutput.CurrentSection.Window;
 			// Each entry is cast to OutputError as it is enumerated. Failure is decided once from
 			// HasErrors, not per message.
@@ -360,7 +360,7 @@ namespace LanviRa.Utils
 			{
 				TALTALINOutput.CurrentSection.Success = false;
 			}
-			TALTALINOutput.CurrentWindow = value;
+			TALTALINOutput.CurrentWindow = previousWindow;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -538,14 +538,14 @@ namespace LanviRa.Utils
 				// can be ended again and its Success flag keeps whatever value was last set.
 				outputSection = TALTALINOutput.CurrentSection;
 			}
-			string value = TALTALINOutput.CurrentWindow;
+			string previousWindow = TALTALINOutput.CurrentWindow;
 			TALTALINOutput.CurrentWindow = (string)outputSection.Window;
 			IOutputService outputService = (IOutputService)CommonServices.Output;
 			if (outputService != null)
 			{
 				outputService.EndSection((string)outputSection.Name, outputSection.Success);
 			}
-			TALTALINOutput.CurrentWindow = value;
+			TALTALINOutput.CurrentWindow = previousWindow;
 			// A failed child marks its parent failed, but a successful child never clears an
 			// earlier failure in the parent. Sections opened through StartSection have no parent,
 			// so their result stays local.

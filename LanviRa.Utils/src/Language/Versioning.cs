@@ -79,9 +79,9 @@ namespace LanviRa.Utils.Language
 		public void DefineVersionProperties(AbstractPackage package)
 		{
 			string propertiesDefinitionKey = DefinitionsHelper.GetPropertiesDefinitionKey<Jalnora.Architecture.Common.Objects.KBModel>();
-			Jalnora.Common.Properties.PropertiesDefinition package2 = new Jalnora.Common.Properties.PropertiesDefinition(propertiesDefinitionKey);
-			DefineVersionProperties(package2);
-			package.AddPropertiesDefinition(propertiesDefinitionKey,package2);
+			Jalnora.Common.Properties.PropertiesDefinition propertiesDefinition = new Jalnora.Common.Properties.PropertiesDefinition(propertiesDefinitionKey);
+			DefineVersionProperties(propertiesDefinition);
+			package.AddPropertiesDefinition(propertiesDefinitionKey,propertiesDefinition);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
