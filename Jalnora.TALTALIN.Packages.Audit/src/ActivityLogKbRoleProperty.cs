@@ -55,7 +55,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			/// Listing the audit role setting as a dependency makes the offered values and
 			/// visibility be re-evaluated when that role changes.
 			/// </summary>
-			private static object dependencies = new string[] { "TALTALINAuditKbRole" };
+			private static string[] dependencies = new string[] { "TALTALINAuditKbRole" };
 
 			public bool GetNonExclusiveValuesSupported()
 			{
@@ -108,7 +108,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 			public string[] GetDependencies()
 			{
-				return (string[])dependencies;
+				return dependencies;
 			}
 
 			public bool IsVisible(IPropertyBag properties)

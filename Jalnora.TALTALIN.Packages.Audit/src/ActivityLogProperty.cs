@@ -22,11 +22,11 @@ namespace Jalnora.TALTALIN.Packages.Audit
 		}
 		private class Resolver : IVisibleResolver, IResolver
 		{
-			private static readonly object dependencies;
+			private static readonly string[] dependencies;
 
 			public string[] GetDependencies()
 			{
-				return (string[])dependencies;
+				return dependencies;
 			}
 
 			public bool IsVisible(IPropertyBag properties)

@@ -415,7 +415,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 			// The parse tree's root holds one child per top-level condition. Each child is
 			// converted separately; several results are joined with AND, each in parentheses.
-			CommonTree tree = (CommonTree)(new BooleanConditionsParser(new CommonTokenStream(new BooleanConditionsLexer(new ANTLRInputStream(new MemoryStream(System.Text.Encoding.Default.GetBytes(conditions))))))).startProg().Tree;
+			CommonTree tree = (new BooleanConditionsParser(new CommonTokenStream(new BooleanConditionsLexer(new ANTLRInputStream(new MemoryStream(System.Text.Encoding.Default.GetBytes(conditions))))))).startProg().Tree;
 			List<string> convertedConditions = new List<string>();
 
 			foreach (CommonTree commonTree in tree.Children)

@@ -23,7 +23,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			/// <summary>
 			/// With no dependencies listed, nothing here triggers the default to be recomputed.
 			/// </summary>
-			static object dependencies = new string[0];
+			static string[] dependencies = new string[0];
 			public bool GetDefaultValue(IPropertyBag properties, out object value)
 			{
 				var deployProp = DeployToCloudProperty.Instance;
@@ -41,7 +41,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 			public string[] GetDependencies()
 			{
-				return (string[])dependencies;
+				return dependencies;
 			}
 		}
 	}

@@ -59,13 +59,13 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			/// Names of the properties whose changes make the visibility be evaluated again; keep
 			/// them in step with the values read in IsVisible.
 			/// </summary>
-			private static object depends = new string[]
+			private static string[] depends = new string[]
 			{
 					KnowledgeBaseRoleProperty.Instance.Name,
 					AuditSetAttributesDescriptionsProperty.Instance.Name,
 					ActivityLogKbRoleProperty.Instance.Name,
 			};
-			public string[] GetDependencies() => (string[])depends;
+			public string[] GetDependencies() => depends;
 
 			public bool IsVisible(IPropertyBag properties)
 			{
@@ -99,12 +99,12 @@ namespace Jalnora.TALTALIN.Packages.Audit
 		/// </summary>
 		private class PropertyResolvers : IVisibleResolver
 		{
-			private static object depends = new string[]
+			private static string[] depends = new string[]
 			{
 					KnowledgeBaseRoleProperty.Instance.Name,
 					AuditSetAttributesDescriptionsProperty.Instance.Name
 			};
-			public string[] GetDependencies() => (string[])depends;
+			public string[] GetDependencies() => depends;
 
 			public bool IsVisible(IPropertyBag properties)
 			{

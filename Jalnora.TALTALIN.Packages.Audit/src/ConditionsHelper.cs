@@ -30,21 +30,21 @@ namespace Jalnora.TALTALIN.Packages.Audit
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-				private static void GetAttributeNamesInCondition_Recursive(object tree, List<string> result)
+				private static void GetAttributeNamesInCondition_Recursive(BaseTree tree, List<string> result)
         {
 						// For an attribute, New or Old node the first child is the attribute name;
 						// recursion stops there.
-						if (((BaseTree)tree).Text == "A_ATT" || ((BaseTree)tree).Text == "A_NEW" || ((BaseTree)tree).Text == "A_OLD")
+						if (tree.Text == "A_ATT" || tree.Text == "A_NEW" || tree.Text == "A_OLD")
             {
-                result.Add(((CommonTree)((BaseTree)tree).Children[0]).Text);
+                result.Add(((CommonTree)tree.Children[0]).Text);
             }
             else
             {
 								// Literal nodes are not descended into, so text inside a number or
 								// string literal is never collected as an attribute name.
-								if (((BaseTree)tree).Children != null && ((BaseTree)tree).Text != "V_NUM" && ((BaseTree)tree).Text != "V_STRING")
+								if (tree.Children != null && tree.Text != "V_NUM" && tree.Text != "V_STRING")
                 {
-										foreach (CommonTree t in ((BaseTree)tree).Children)
+										foreach (CommonTree t in tree.Children)
 										{
 											GetAttributeNamesInCondition_Recursive(t, result);
 										}
@@ -60,7 +60,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
         };
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-				private static bool ValidateOldAndNewInCondition(ConditionMode mode, object tree)
+				private static bool ValidateOldAndNewInCondition(ConditionMode mode, BaseTree tree)
         {
             bool ret = false;
 						// Update allows Old and New anywhere; for Insert and Delete one Old or New
@@ -69,7 +69,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 						{
 							return true;
 						}
-						else if (((BaseTree)tree).Text == "A_NEW" || ((BaseTree)tree).Text == "A_OLD")
+						else if (tree.Text == "A_NEW" || tree.Text == "A_OLD")
 						{
 							return false;
 						}
@@ -78,9 +78,9 @@ namespace Jalnora.TALTALIN.Packages.Audit
 							ret = true;
 						}
 
-						if (((BaseTree)tree).Children != null)
+						if (tree.Children != null)
             {
-								foreach (CommonTree tree2 in ((BaseTree)tree).Children)
+								foreach (CommonTree tree2 in tree.Children)
 								{
 									// Once ret is false, the && skips the remaining child checks.
 									ret = ret && ValidateOldAndNewInCondition(mode, tree2);
@@ -91,7 +91,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-				internal static bool Validate(object trn, object outputMessages)
+				internal static bool Validate(Transaction trn, OutputMessages outputMessages)
         {
             // The modes are checked in order and stop at the first failure, so at most one error
             // is reported per call.
@@ -101,14 +101,14 @@ namespace Jalnora.TALTALIN.Packages.Audit
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-				private static bool ValidateCondition(object trn, LanviRa.Utils.Property<bool> auditProperty, LanviRa.Utils.Property<string> auditConditionProperty, ConditionMode mode, object outputMessages)
+				private static bool ValidateCondition(Transaction trn, LanviRa.Utils.Property<bool> auditProperty, LanviRa.Utils.Property<string> auditConditionProperty, ConditionMode mode, OutputMessages outputMessages)
         {
-            bool isAudit = auditProperty.GetValue((IPropertyBag)trn);
+            bool isAudit = auditProperty.GetValue(trn);
             // With auditing off for this mode, the condition is not checked at all.
             if (!isAudit)
                 return true;
 
-            string condition = auditConditionProperty.GetValue((IPropertyBag)trn);
+            string condition = auditConditionProperty.GetValue(trn);
             // An empty or null condition is accepted without parsing.
             if (!string.IsNullOrEmpty(condition))
             {
@@ -117,7 +117,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 if (!condition.EndsWith(";")) // For Antlr to parse the symbols and not asume EOF
                 {
                     condition += ";";
-                    auditConditionProperty.SetValue((IPropertyBag)trn, condition);
+                    auditConditionProperty.SetValue(trn, condition);
                 }
 
 
@@ -130,16 +130,16 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 // Any syntax error stops validation here, before the table and Old/New checks.
                 if (parser.NumberOfSyntaxErrors > 0)
                 {
-                    ((OutputMessages)outputMessages).Add(
+                    outputMessages.Add(
                     new OutputError(
                         "Property '" + auditConditionProperty.DisplayName + "' value is not a valid condition.",
-                        new IPosition[] { new KBObjectPropertyPosition((KBObject)trn, auditConditionProperty.Name) })
+                        new IPosition[] { new KBObjectPropertyPosition(trn, auditConditionProperty.Name) })
                     );
 
                     return false;
                 }
 
-                IEnumerable<Table> tables = ((Transaction)trn).Structure.GetLevels().Select(level => (Table)level.AssociatedTable);
+                IEnumerable<Table> tables = trn.Structure.GetLevels().Select(level => (Table)level.AssociatedTable);
 
                 foreach (CommonTree child in ((BaseTree)t).Children)
                 {
@@ -149,10 +149,10 @@ namespace Jalnora.TALTALIN.Packages.Audit
                     // may draw on different tables.
                     if (tables.All(table => !TableContainsAllAttributes(table, attNames)))
                     {
-                        ((OutputMessages)outputMessages).Add(
+                        outputMessages.Add(
                             new OutputError(
                                 "All attributes referenced in '" + auditConditionProperty.DisplayName + "' property must be present in one of the tables associated to the transaction.",
-                                new IPosition[] { new KBObjectPropertyPosition((KBObject)trn, auditConditionProperty.Name) })
+                                new IPosition[] { new KBObjectPropertyPosition(trn, auditConditionProperty.Name) })
                             );
                         return false;
                     }
@@ -160,10 +160,10 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
                 if (!ValidateOldAndNewInCondition(mode, t))
                 {
-                    ((OutputMessages)outputMessages).Add(
+                    outputMessages.Add(
                         new OutputError(
                             "Use of \"Old\" or \"New\" in '" + auditConditionProperty.DisplayName + "' property is not allowed.",
-                            new IPosition[] { new KBObjectPropertyPosition((KBObject)trn, auditConditionProperty.Name) })
+                            new IPosition[] { new KBObjectPropertyPosition(trn, auditConditionProperty.Name) })
                         );
                     return false;
                 }
@@ -173,9 +173,8 @@ namespace Jalnora.TALTALIN.Packages.Audit
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-				private static bool TableContainsAllAttributes(object table, List<string> attNames)
+				private static bool TableContainsAllAttributes(Table tbl, List<string> attNames)
         {
-            Table tbl = (Table)table;
             // A level with no associated table counts as holding every attribute, so one such
             // level lets every child pass the table check.
             if (tbl == null)

@@ -60,7 +60,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
                 // When targetModule is null the procedure is looked up relative to the
                 // transaction; otherwise it is placed relative to the module.
-                Procedure saveEntityProc = (Procedure)KBObjectUtils.GetProcedure(model, tableMetadataOpenProc, (KBObject)targetModule ?? trn);
+                Procedure saveEntityProc = KBObjectUtils.GetProcedure(model, tableMetadataOpenProc, (KBObject)targetModule ?? trn);
                 TALTALINOutput.Message($"Generating {saveEntityProc.QualifiedNameString}");
                 // The property is written only when it differs, so an unchanged procedure is not
                 // modified just by regenerating.

@@ -44,9 +44,9 @@ namespace Jalnora.TALTALIN.Packages.Audit
                         // Each step is chained with &&, so once a step fails every later step in
                         // this role is skipped.
                         result = result && UpdateAuditObjects(model, forced);
-                        var auditDataStore = (GxDataStore) Context.AuditDatastore;
+                        var auditDataStore = Context.AuditDatastore;
                         if (result && auditDataStore == null)
-                            auditDataStore = (GxDataStore) Context.CreateAuditDatastore();
+                            auditDataStore = Context.CreateAuditDatastore();
 
                         // if this step fails, Dataviews to Analyzer are not imported
                         if (forced || !BasicObjects.CheckDataViews(model, false))
@@ -107,37 +107,37 @@ namespace Jalnora.TALTALIN.Packages.Audit
             return result;
         }
 
-        static bool UpdateAuditAnalyzerObjects(object model, bool forced)
+        static bool UpdateAuditAnalyzerObjects(KBModel model, bool forced)
         {
             var result = true;
 
             //model validation
-            if (!forced && BasicObjects.CheckAnalyzerKbObjects((KBModel) model, false))
+            if (!forced && BasicObjects.CheckAnalyzerKbObjects(model, false))
             {
                 TALTALINOutput.Message("K2B Audit Analyzer objects are up to date.");
             }
             else
             {
-                result = result && Setup.AnalyzerKB((KBModel) model);
+                result = result && Setup.AnalyzerKB(model);
             }
 
 
             // Data store and schema names are generated even when the analyzer setup failed or was
             // skipped.
-            ReorganizeAudit.GenerateTALTALINAuditDatastoreName((KBModel) model);
-            ReorganizeAudit.GenerateTALTALINAuditSchemeName((KBModel) model);
+            ReorganizeAudit.GenerateTALTALINAuditDatastoreName(model);
+            ReorganizeAudit.GenerateTALTALINAuditSchemeName(model);
 
             return result;
         }
 
-        static bool UpdateAuditObjects(object model, bool forced)
+        static bool UpdateAuditObjects(KBModel model, bool forced)
         {
             var result = true;
 
-            var options = (ImportOptions) Utils.DefaultAuditImportOptions;
+            var options = Utils.DefaultAuditImportOptions;
 
             //model validation
-            if (!forced && BasicObjects.CheckAnalyzedKbObjects((KBModel) model, false))
+            if (!forced && BasicObjects.CheckAnalyzedKbObjects(model, false))
             {
                 TALTALINOutput.Message("K2B Audit basic objects are up to date.");
                 // Returning early also skips the active language version check below.
@@ -147,22 +147,22 @@ namespace Jalnora.TALTALIN.Packages.Audit
             //Do not reimport objects that must never be overwritten (Audit events has to remain while reorganization duplicates the table)
             options.ImportType = new ImportExport.ImportAllButTheseImportType(ImportExport.NeverOverwriteObjects);
 
-            result = result && ImportExport.ImportXPZ("K2BAuditBasicObjects.xpz", "Packages\\LanviRa\\Audit", (KBModel) model, options,
+            result = result && ImportExport.ImportXPZ("K2BAuditBasicObjects.xpz", "Packages\\LanviRa\\Audit", model, options,
                 "Import K2B Audit basic objects");
 
 
-            Language.Versioning.Instance.CheckActiveLanguagesVersions((KBModel) model);
+            Language.Versioning.Instance.CheckActiveLanguagesVersions(model);
 
             return result;
         }
 
-        static void RemoveDataViews(object model)
+        static void RemoveDataViews(KBModel model)
         {
             // All stops at the first failed Delete, and the remaining data views stay. No failure
             // is reported to the caller.
             BasicObjects.AuditedDataViewsToAnalyzerTables.All(od =>
             {
-                return KBObjectUtils.Delete((KBModel) model, od.TypeGuid, od.QualifiedName);
+                return KBObjectUtils.Delete(model, od.TypeGuid, od.QualifiedName);
             });
         }
     }

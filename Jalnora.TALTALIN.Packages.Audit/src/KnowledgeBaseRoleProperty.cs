@@ -80,7 +80,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			/// The offered values depend on the activity-log role, so this property is re-resolved
 			/// when that setting changes.
 			/// </summary>
-			private static object dependencies = new string[] { "TALTALINActivityLogKbRole" };
+			private static string[] dependencies = new string[] { "TALTALINActivityLogKbRole" };
 			public bool GetNonExclusiveValuesSupported()
 			{
 				return false;
@@ -141,7 +141,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 			public string[] GetDependencies()
 			{
-				return (string[])Resolver.dependencies;
+				return Resolver.dependencies;
 			}
 		}
 

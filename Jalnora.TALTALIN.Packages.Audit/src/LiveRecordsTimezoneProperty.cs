@@ -17,9 +17,8 @@ namespace Jalnora.TALTALIN.Packages.Audit
 {
     public class LiveRecordsTimezoneProperty : Property<LiveRecordsTimeZones>
     {
-        private static IEnumerable<LiveRecordsTimeZones> ValidValues(object auditDBMS)
+        private static IEnumerable<LiveRecordsTimeZones> ValidValues(AuditDBMS dbms)
         {
-            AuditDBMS dbms = (AuditDBMS)auditDBMS;
             // A non-null now-code marks support for that zone, so the order here sets which zone
             // wins as fallback.
             if (dbms.NowCodeUTC != null)
@@ -41,7 +40,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
                     value = LiveRecordsTimeZones.UTC;
                 else
                     value = LiveRecordsTimeZones.Server;
-                AuditDBMS dbms = (AuditDBMS) Context.GetDefaultDBMS(model);
+                AuditDBMS dbms = Context.GetDefaultDBMS(model);
                 // The chosen zone is kept only when the default DBMS supports it; otherwise the
                 // first supported one is used, UTC before Server.
                 if (!ValidValues(dbms).Contains((LiveRecordsTimeZones)value))
@@ -73,7 +72,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
                     return false;
                 LiveRecordsTimeZones timeZone = (LiveRecordsTimeZones)value;
                 KBModel model = Model(propertyBag);
-                AuditDBMS dbms = (AuditDBMS) Context.GetDefaultDBMS(model);
+                AuditDBMS dbms = Context.GetDefaultDBMS(model);
                 if (ValidValues(dbms).Contains(timeZone)) 
                     return true;
                 

@@ -124,7 +124,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void InitializeActivityLog(object model, AnalysisResult result, List<ImpactAnalysisResult> Items)
+        private static void InitializeActivityLog(KBModel model, AnalysisResult result, List<ImpactAnalysisResult> Items)
         {
             // Only an analysis whose objects differ without redundancy can leave the activity log
             // table needing an analyzer database update; every other outcome returns early.
@@ -139,7 +139,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 // first match triggers one AnalyzerDatabase call and stops the loop.
                 if (!emp.IsRedundancyProc && String.Equals(emp.TableName, "K2BTLogEnt", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    SetupActivityLog.AnalyzerDatabase((Jalnora.Architecture.Common.Objects.KBModel)model, false);
+                    SetupActivityLog.AnalyzerDatabase(model, false);
                     return;
                 }
             }

@@ -258,10 +258,9 @@ namespace Jalnora.TALTALIN.Packages.Audit {
         }
         
         /// <summary>
-        /// Parameters are typed object and cast back, so callers must pass an AuditDBMS and a
-        /// Settings instance or the casts throw.
+        /// Removes the trigger sources of the tables no audited transaction uses.
         /// </summary>
-        private static void RemoveNotAuditedTablesTriggers(object currentPlatform, object settings)
+        private static void RemoveNotAuditedTablesTriggers(AuditDBMS currentPlatform, Settings settings)
         {
             TALTALINOutput.Message("Removing triggers sources for not audited tables ...");
 
@@ -270,7 +269,7 @@ namespace Jalnora.TALTALIN.Packages.Audit {
             {
                 // With no target module, names and script directories are resolved against the
                 // transaction itself.
-                RemoveTableTriggersSources(t.Model, tbl, t, null, (AuditDBMS)currentPlatform, (Settings)settings);
+                RemoveTableTriggersSources(t.Model, tbl, t, null, currentPlatform, settings);
             }
         }
 

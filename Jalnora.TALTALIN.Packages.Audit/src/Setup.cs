@@ -188,25 +188,25 @@ namespace Jalnora.TALTALIN.Packages.Audit
 		}
 
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
-		private static bool SetKBObjectReferenceProperty(object kbobject, Property<KBObjectReference> property, object defaultEnvironment, object model)
+		private static bool SetKBObjectReferenceProperty(KBObject kbobject, Property<KBObjectReference> property, GxGenerator defaultEnvironment, KBModel model)
 		{
 			// A missing procedure leaves the environment property untouched and returns false.
-			if ((KBObject)kbobject == null)
+			if (kbobject == null)
 				return false;
 
-			KBObjectReference oldValue = property.GetValue(((GxGenerator)defaultEnvironment).Properties);
-			KBObjectReference newValue = new KBObjectReference((KBObject)kbobject);
+			KBObjectReference oldValue = property.GetValue(defaultEnvironment.Properties);
+			KBObjectReference newValue = new KBObjectReference(kbobject);
 			if (oldValue != newValue)
 			{
-				property.SetValue(((GxGenerator)defaultEnvironment).Properties, newValue);
+				property.SetValue(defaultEnvironment.Properties, newValue);
 				// The old name is null when no value was set or the old reference no longer
 				// resolves. In that case the change is reported as a plain message instead of a
 				// warning.
-				string oldName = (oldValue?.GetKBObject((KBModel)model)?.QualifiedName.ToString());
+				string oldName = (oldValue?.GetKBObject(model)?.QualifiedName.ToString());
 				if (oldName == null)
-					TALTALINOutput.Message($"Property '{property.DisplayName}' set to '{((KBObject)kbobject).QualifiedName}'.");
+					TALTALINOutput.Message($"Property '{property.DisplayName}' set to '{kbobject.QualifiedName}'.");
 				else
-					TALTALINOutput.Warning($"Property '{property.DisplayName}' changed from '{oldName}' to '{((KBObject)kbobject).QualifiedName}'.");
+					TALTALINOutput.Warning($"Property '{property.DisplayName}' changed from '{oldName}' to '{kbobject.QualifiedName}'.");
 			}
 			else
 				TALTALINOutput.Message("Property '" + property.DisplayName + "' value is ok.");
@@ -215,12 +215,12 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
-		private static void ResetKBObjectReferenceProperty(Property<KBObjectReference> property, object defaultEnvironment)
+		private static void ResetKBObjectReferenceProperty(Property<KBObjectReference> property, GxGenerator defaultEnvironment)
 		{
 			// An already empty property is left alone, so no message is written.
-			if (property.GetValue(((GxGenerator)defaultEnvironment).Properties) == null)
+			if (property.GetValue(defaultEnvironment.Properties) == null)
 				return;
-			property.SetValue(((GxGenerator)defaultEnvironment).Properties, null);
+			property.SetValue(defaultEnvironment.Properties, null);
 			TALTALINOutput.Message("Property '" + property.DisplayName + "' was reset.");
 		}
 

@@ -22,17 +22,15 @@ internal sealed class StringHashHelper
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    internal static char HashStringChar(object s, int i)
+    internal static char HashStringChar(string s, int i)
     {
-        string s1 = (string)s;
-        return s1[i];
+        return s[i];
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    internal static int LengthEx(object s)
+    internal static int LengthEx(string s)
     {
-        string s1 = (string)s;
-        return s1.Length;
+        return s.Length;
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -189,9 +189,9 @@ namespace Jalnora.TALTALIN.Packages.Audit.Deploy
 
 		//Retrieve the a triggerfile object (in memory), creating it if it does not exist
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		static WikiFileKBObject GetOrCreateFileForScript(object environmentName, TriggerScriptDescription scriptData)
+		static WikiFileKBObject GetOrCreateFileForScript(string environmentName, TriggerScriptDescription scriptData)
 		{
-			QualifiedName fileName = TriggerFileObjectName(scriptData.FileName, (string)environmentName);
+			QualifiedName fileName = TriggerFileObjectName(scriptData.FileName, environmentName);
 			WikiFileKBObject newFile = WikiFileKBObject.Get(Context.Model, fileName);
 			if (newFile == null)
 			{
@@ -209,30 +209,29 @@ namespace Jalnora.TALTALIN.Packages.Audit.Deploy
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		static void SetPropertyValue(object obj, object propertyName, object value, object propertyNames)
+		static void SetPropertyValue(PropertiesObject obj, string propertyName, string value, string[] propertyNames)
 		{
 			// Every name in propertyNames is either set or reset: the one equal to propertyName
 			// gets value, the rest go back to their defaults. With a null propertyName none match,
 			// so the whole group is reset.
-			string[] attributes = (string[])propertyNames;
-			for (int i = 0; i < attributes.Length; i++)
+			for (int i = 0; i < propertyNames.Length; i++)
 			{
-				string propName = attributes[i];
-				if (string.Equals(propName, (string)propertyName))
+				string propName = propertyNames[i];
+				if (string.Equals(propName, propertyName))
 				{
 					// A property that already holds the value is skipped, so the object is not
 					// marked Dirty and DiskToFileObjects does not save it again.
-					if (((PropertiesObject)obj).GetPropertyValueString(propName).Equals((string)value))
+					if (obj.GetPropertyValueString(propName).Equals(value))
 						continue;
-					((PropertiesObject)obj).SetPropertyValue(propName, ((PropertiesObject)obj).GetPropertyValueFromString(propName, (string)value));
+					obj.SetPropertyValue(propName, obj.GetPropertyValueFromString(propName, value));
 				}
 				else
 				{
 					// A property already at its default is skipped for the same reason, so an
 					// unchanged file is never saved.
-					if (((PropertiesObject)obj).IsPropertyDefault(propName))
+					if (obj.IsPropertyDefault(propName))
 						continue;
-					((PropertiesObject)obj).ResetProperty(propName);
+					obj.ResetProperty(propName);
 				}
 			}
 		}

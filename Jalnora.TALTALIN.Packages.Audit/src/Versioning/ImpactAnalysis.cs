@@ -137,7 +137,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             AnalyzeChanges(designModel, prodModel, outputWindow, out changes);
             // Messages are captured during analysis so they can be shown again in the default
             // window if the reorganization is run.
-            analysisMessages = (OutputMessages)TALTALINOutput.EndCapture();
+            analysisMessages = TALTALINOutput.EndCapture();
 
             // Changes are only generated when the analysis found at least one. Otherwise the
             // method returns false and nothing is written or run.
@@ -147,7 +147,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                 changes.ReorganizationProcedure = reorganizationProc;
                 changes.ReorganizeMetadataProc = reorganizeMetadataProc;
                 changes.RebuildEnabled = rebuildEnabled;
-                doAudit = GenerateChanges(changes, designModel, prodModel, (AuditDBMS)Context.AuditDBMS, Jalnora.TALTALINAudit.Entities.Settings.Instance, this);
+                doAudit = GenerateChanges(changes, designModel, prodModel, Context.AuditDBMS, Jalnora.TALTALINAudit.Entities.Settings.Instance, this);
                 if (doAudit && run)
                 {
                     if (ExecuteCreateTriggersCodeProperty.Instance.GetValue(Jalnora.TALTALINAudit.Entities.Settings.Instance))
@@ -392,7 +392,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             // The state is set to Running before the build, so the next Execute call resets it and
             // does not run the program twice.
             ImpactAnalysisState.Instance.SetValue(model, BuildState.Running);
-            currentPlatform = (AuditDBMS)Context.GetDefaultDBMS(model);
+            currentPlatform = Context.GetDefaultDBMS(model);
             if (Setup.CreateInitializationScript(model, currentPlatform))
             {
                 Setup.ExecuteInitializationScript(model, currentPlatform);
@@ -409,7 +409,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             AuditDBMS currentPlatform;
 
             ImpactAnalysisState.Instance.SetValue(model, BuildState.Running);
-            currentPlatform = (AuditDBMS)Context.GetDefaultDBMS(model);
+            currentPlatform = Context.GetDefaultDBMS(model);
             // The DBMS initialization script is executed only when CreateInitializationScript
             // returns true.
             if (Setup.CreateInitializationScript(model, currentPlatform))
@@ -428,7 +428,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
             Jalnora.TALTALINAudit.Entities.Settings settings;
             Data changes;
 
-            currentPlatform = (AuditDBMS)Context.AuditDBMS;
+            currentPlatform = Context.AuditDBMS;
             settings = Jalnora.TALTALINAudit.Entities.Settings.Instance;
             AnalyzeChanges(designModel, prodModel, "Build", out changes);
             changes.ReorganizationProcedure = LanviRa.Utils.CommonObjects.ReorganizationProc;
@@ -861,7 +861,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                                 wasParametrized.Add(ch.Transaction);
                                 // Trigger sources are generated once per transaction, even when
                                 // several changes of one run refer to the same transaction.
-                                CreateAuditTriggers.ForTransaction(GenerateToModel, ch.Transaction, (AuditDBMS)Context.AuditDBMS, changes.TargetModule);
+                                CreateAuditTriggers.ForTransaction(GenerateToModel, ch.Transaction, Context.AuditDBMS, changes.TargetModule);
                             }
                         }
                         else if (change is TableNoLongerAudited)
@@ -887,7 +887,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                             if (!wasParametrized.Contains(ch.DesignTransaction))
                             {
                                 wasParametrized.Add(ch.DesignTransaction);
-                                CreateAuditTriggers.ForTransaction(GenerateToModel, ch.DesignTransaction, (AuditDBMS)Context.AuditDBMS, changes.TargetModule);
+                                CreateAuditTriggers.ForTransaction(GenerateToModel, ch.DesignTransaction, Context.AuditDBMS, changes.TargetModule);
                             }
                         }
                         else if (change is TableRenamed)
@@ -904,7 +904,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                             if (!wasParametrized.Contains(ch.DesignTransaction))
                             {
                                 wasParametrized.Add(ch.DesignTransaction);
-                                CreateAuditTriggers.ForTransaction(GenerateToModel, ch.DesignTransaction, (AuditDBMS)Context.AuditDBMS, changes.TargetModule);
+                                CreateAuditTriggers.ForTransaction(GenerateToModel, ch.DesignTransaction, Context.AuditDBMS, changes.TargetModule);
                             }
                         }
                         else if (change is AuditModeEnabled)

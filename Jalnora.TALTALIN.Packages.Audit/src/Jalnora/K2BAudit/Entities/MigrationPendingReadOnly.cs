@@ -18,7 +18,7 @@ namespace Jalnora.K2BAudit.Entities
         {
             // Read-only when no model is open, or the audit settings still need migration or an
             // upgrade; any one condition locks them.
-            return !(LanviRa.Utils.Context.IsOpen) || ((Settings)(Settings.Instance)).NeedsMigration || (((Settings)(Settings.Instance)).NeedsUpgrade);
+            return !(LanviRa.Utils.Context.IsOpen) || Settings.Instance.NeedsMigration || Settings.Instance.NeedsUpgrade;
         }
     }
 }
