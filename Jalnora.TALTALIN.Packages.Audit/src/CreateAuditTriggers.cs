@@ -221,8 +221,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
             // The non-short-circuit & makes EndSection run even when result is already false, so
             // the section opened at line 50 is always closed.
-            result = TALTALINOutput.EndSection() & result;
-            return result;
+            return TALTALINOutput.EndSection() & result;
         }
 
         /// <summary>

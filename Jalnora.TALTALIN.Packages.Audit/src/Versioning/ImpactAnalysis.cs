@@ -207,11 +207,9 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
         {
             bool doAudit;
             string outputWindow;
-            KBModel model;
 
             outputWindow = "Build";
             TALTALINOutput.CurrentWindow = outputWindow;
-            model = designModel;
             if (!Enabled)
             {
                 return false;
@@ -230,14 +228,14 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
 
             // Skipped when the object being executed is the reorganization program, which would
             // otherwise start analysis again from its own build.
-            if (Context.IsRunningReorganizationObject(model, mainEntityKey))
+            if (Context.IsRunningReorganizationObject(designModel, mainEntityKey))
             {
                 // Recursive execution may happen if the reorganization object itself is being executed
                 return false;
             }
 
             // Since we're going to push code, ensure there was no other code being pushed
-            if (ImpactAnalysisState.Instance.GetValue(model) != BuildState.None)
+            if (ImpactAnalysisState.Instance.GetValue(designModel) != BuildState.None)
             {
                 return false;
             }
@@ -271,15 +269,15 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
                 // Set current build state
                 if (callingEvent == CallingEvent.AfterImpact)
                 {
-                    ImpactAnalysisState.Instance.SetValue(model, BuildState.GeneratedByImpact);
+                    ImpactAnalysisState.Instance.SetValue(designModel, BuildState.GeneratedByImpact);
                 }
                 else if (callingEvent == CallingEvent.AfterCreate)
                 {
-                    ImpactAnalysisState.Instance.SetValue(model, BuildState.GeneratedByCreate);
+                    ImpactAnalysisState.Instance.SetValue(designModel, BuildState.GeneratedByCreate);
                 }
                 else
                 {
-                    ImpactAnalysisState.Instance.SetValue(model, BuildState.GeneratedByBuild);
+                    ImpactAnalysisState.Instance.SetValue(designModel, BuildState.GeneratedByBuild);
                 }
             }
             return doAudit;

@@ -483,9 +483,8 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
 				switch (role)
 				{
 					case AuditKnowledgebaseRole.AllRoles:
-						string[] allXpzs = AuditObjectsXpz;
 						letter = string.Empty;
-                        foreach (string f in allXpzs)
+                        foreach (string f in AuditObjectsXpz)
 						{
 							letter = GetNextLetter(AuditObjectsXpz, letter);
                             // Once one import returns false, the && short-circuits and the
@@ -602,8 +601,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
 				// are left as they are in the model.
 				enableslContent.FailIfCantDelete = false;
 				enableslContent.ImportType = new LanviRa.Utils.ImportExport.ImportAllButTheseImportType(LanviRa.Utils.ImportExport.NeverOverwriteObjects);
-				bool bChange = LanviRa.Utils.ImportExport.ImportXPZ(xpzFileName, directory, model, enableslContent, sectionName);
-				return bChange;
+				return LanviRa.Utils.ImportExport.ImportXPZ(xpzFileName, directory, model, enableslContent, sectionName);
 			}
 		}
 #endregion versions classes

@@ -87,9 +87,8 @@ namespace Jalnora.TALTALINAudit.Entities
 			// null.
 			if (model.IsReadOnly)
 				return false;
-			foreach(Entity ent in model.GetEntitiesByType(Constants.AuditSettingsGUID))
+			foreach(Entity sett in model.GetEntitiesByType(Constants.AuditSettingsGUID))
 			{
-				Entity sett = ent;
 
 				// Only settings entities under a name other than the current settings object are
 				// checked; the current one is never treated as a migration source.
