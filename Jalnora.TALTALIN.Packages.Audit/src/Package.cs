@@ -363,7 +363,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
             {
                 // This is an ordinal string comparison, not a numeric version comparison, so for
                 // example "9.0" sorts after "13.1".
-                if (String.Compare(Context.ObjectDesignerPackage.Version, "13.1") >= 0)
+                if (String.Compare(Context.ObjectDesignerPackage.Version, Constants.LanviRaMinimumVersion) >= 0)
                 {
                     settings.Migrate();
                 }

@@ -147,12 +147,12 @@ namespace Jalnora.TALTALIN.Packages.Audit.Deploy
 					// Only these three generator identifiers set an extract flag. For any other
 					// generator each extract property is left as it was, and the file is still
 					// reported and saved when Dirty.
-					if (generatedLanguage.Definition.Identifier == 12)
+					if (generatedLanguage.Definition.Identifier == (int)LanviRa.Utils.Constants.Generators.JavaWeb)
 					{
 						SetPropertyValue(newFile, "JavaExtract", attribute, properties);
 						SetPropertyValue(newFile, "JavaExtractFolder", value, propertyNames);
 					}
-					else if (generatedLanguage.Definition.Identifier == 15)
+					else if (generatedLanguage.Definition.Identifier == (int)LanviRa.Utils.Constants.Generators.CSharpWeb)
 					{
 						SetPropertyValue(newFile, "NetExtract", attribute, properties);
 						SetPropertyValue(newFile, "NetExtractFolder", value, propertyNames);

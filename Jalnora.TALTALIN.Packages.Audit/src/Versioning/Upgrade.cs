@@ -91,7 +91,7 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
 		{
 			// Every upgrade goes straight to "8.0" in one step, so each From class brings its
 			// version right up to current.
-			K2BAuditVersionProperty.Instance.SetValue(instance, "8.0");
+			K2BAuditVersionProperty.Instance.SetValue(instance, Constants.AuditVersionNo);
 		}
 
 #region versions classes

@@ -76,7 +76,7 @@ namespace Jalnora.TALTALINAudit.Entities
 		{
 			// Ordinal-style string comparison: "7.5" is below "8.0", but a two-digit major such as
 			// "10.0" also sorts below "8.0".
-			get { return Utils.IsAuditActive && K2BAuditVersionProperty.Instance.GetValue(Instance).CompareTo("8.0") < 0; }
+			get { return Utils.IsAuditActive && K2BAuditVersionProperty.Instance.GetValue(Instance).CompareTo(Jalnora.TALTALIN.Packages.Audit.Constants.AuditVersionNo) < 0; }
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -163,7 +163,7 @@ namespace Jalnora.TALTALINAudit.Entities
 					// Stamping "8.0" on a real change keeps NeedsUpgrade false for later reads,
 					// since "8.0".CompareTo("8.0") is 0.
 					if (Dirty)
-						K2BAuditVersionProperty.Instance.SetValue(this, "8.0");
+						K2BAuditVersionProperty.Instance.SetValue(this, Jalnora.TALTALIN.Packages.Audit.Constants.AuditVersionNo);
 					ForcedSave();
 				}
 		}
