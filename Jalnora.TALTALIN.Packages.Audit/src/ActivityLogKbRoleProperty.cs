@@ -23,8 +23,8 @@ namespace Jalnora.TALTALIN.Packages.Audit
 		/// Single shared instance. The static accessors all read and write the global settings
 		/// through it.
 		/// </summary>
-		private static readonly ActivityLogKbRoleProperty bs = new ActivityLogKbRoleProperty();
-		public static ActivityLogKbRoleProperty Instance { get { return ActivityLogKbRoleProperty.bs; } }
+		private static readonly ActivityLogKbRoleProperty m_Instance = new ActivityLogKbRoleProperty();
+		public static ActivityLogKbRoleProperty Instance { get { return ActivityLogKbRoleProperty.m_Instance; } }
 
 		public static PropDefinition PropertyDefinition { get { return Instance.Definition; } }
 

@@ -339,14 +339,14 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 		public virtual bool CreateInitializationScript(SqlScriptBuilder dbConnection, Settings settings)
 		{
-			string sempStatement = File.ReadAllText(AuditInitializationScript);
-			return RunScript(dbConnection, sempStatement);
+			string script = File.ReadAllText(AuditInitializationScript);
+			return RunScript(dbConnection, script);
 		}
 
 		public virtual bool InitializeActivityLog(SqlScriptBuilder dbConnection)
 		{
-			string sempStatement = File.ReadAllText(ActivityLogInitializationScript);
-			return RunScript(dbConnection, sempStatement);
+			string script = File.ReadAllText(ActivityLogInitializationScript);
+			return RunScript(dbConnection, script);
 		}
 
 		/// <summary>
@@ -459,11 +459,11 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			}
 			else if (tree.Children != null && tree.Text != "V_NUM" && tree.Text != "V_STRING")
 			{
-				foreach (CommonTree item in tree.Children)
+				foreach (CommonTree child in tree.Children)
 				{
-					foreach (string item2 in GetAttributeNamesInCondition(item))
+					foreach (string attributeName in GetAttributeNamesInCondition(child))
 					{
-						yield return item2;
+						yield return attributeName;
 					}
 				}
 			}

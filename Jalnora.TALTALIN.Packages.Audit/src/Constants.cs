@@ -109,9 +109,9 @@ namespace Jalnora.TALTALIN.Packages.Audit
             // text yields INS, the first member. Parsing is case-sensitive and also accepts
             // numeric strings, so "1" gives UPD. An out-of-range number such as "7" is accepted
             // unchanged and is not a defined member.
-            Enum.TryParse(value, out AUDIT_PROC_DBMS_OPERATION_VALUES those);
+            Enum.TryParse(value, out AUDIT_PROC_DBMS_OPERATION_VALUES operation);
 
-            return those;
+            return operation;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

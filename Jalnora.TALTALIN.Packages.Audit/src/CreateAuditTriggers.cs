@@ -80,8 +80,8 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
                 // Arguments for SaveAuditedTableProcedure. They are the table name and
                 // description, followed by one create and one drop variable per operation in enum
-                // order. The call at line 115 depends on that order.
-                List<string> dropTriggerStatements = new List<string>
+                // order. The SaveAuditedTableProcedure call below depends on that order.
+                List<string> saveAuditedTableArguments = new List<string>
                                                          {
                                                              "!" + Tools.DelimitText(table.Name),
                                                              Tools.DelimitText(table.Description)
@@ -125,14 +125,14 @@ namespace Jalnora.TALTALIN.Packages.Audit
                         source.VariableMethod(variableDropTrigger, "SetEmpty()");
                     }
 
-                    dropTriggerStatements.Add(variableCreateTrigger.Name);
-                    dropTriggerStatements.Add(variableDropTrigger.Name);
+                    saveAuditedTableArguments.Add(variableCreateTrigger.Name);
+                    saveAuditedTableArguments.Add(variableDropTrigger.Name);
                 }
 
                 VariableDefinition variableTableId = new VariableDefinition("TableId", CommonObjects.TableId.GetExisting<Domain>(model));
                 variableTableId.AddTo(saveEntityProc);
 
-                source.Method(variableTableId, LanviRa.Utils.CommonObjects.SaveAuditedTableProcedure, dropTriggerStatements.ToArray());
+                source.Method(variableTableId, LanviRa.Utils.CommonObjects.SaveAuditedTableProcedure, saveAuditedTableArguments.ToArray());
                 source.NewLine();
 
                 source.Call(LanviRa.Utils.CommonObjects.SaveEntityTableRelationshipProcedure, new string[] { variableEntityId.Name, variableTableId.Name });
@@ -220,7 +220,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
             }
 
             // The non-short-circuit & makes EndSection run even when result is already false, so
-            // the section opened at line 50 is always closed.
+            // the section opened by StartNestedSection at the top is always closed.
             return TALTALINOutput.EndSection() & result;
         }
 

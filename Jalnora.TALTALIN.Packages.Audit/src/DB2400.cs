@@ -300,31 +300,31 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				// NULL. Nullable columns are replaced by a type-specific filler value first.
 				if (x.IsNullable)
 				{
-					string oldValue = "";
+					string nullValue = "";
 					if (EnumUtils.IsNumericDataType(x.Datatype))
 					{
-						oldValue = "0";
+						nullValue = "0";
 					}
 					else if (x.Datatype == eDBType.BOOLEAN)
 					{
-						oldValue = "0";
+						nullValue = "0";
 					}
 					else if ((x.Datatype == eDBType.DATE) && (LanviRa.Utils.PropertiesDefinition.iSeriesDateDataTypeDefinitionProperty.Instance.GetValue(LanviRa.Utils.Context.DefaultDataStore.Properties) == DS_AS400NATIVE.DateDataTypeDefinition_Enum.Date_Null))
 					{
-						oldValue = "EmptyDate";
+						nullValue = "EmptyDate";
 					}
 					else if (x.Datatype == eDBType.DATETIME)
 					{
-						oldValue = "EmptyDateTime";
+						nullValue = "EmptyDateTime";
 					}
 					else
 					{
-						oldValue = "' '";
+						nullValue = "' '";
 					}
 
-					sqlValue = "IFNULL(" + sqlValue + "," + oldValue + ")";
-					field = "IFNULL(" + field + "," + oldValue + ")";
-					ifExpr = "COALESCE(" + row + "." + x.ExternalName + ", " + oldValue + ") != COALESCE(" + x.OldColumnName + ", " + oldValue + ")";
+					sqlValue = "IFNULL(" + sqlValue + "," + nullValue + ")";
+					field = "IFNULL(" + field + "," + nullValue + ")";
+					ifExpr = "COALESCE(" + row + "." + x.ExternalName + ", " + nullValue + ") != COALESCE(" + x.OldColumnName + ", " + nullValue + ")";
 				}
 				else
 				{

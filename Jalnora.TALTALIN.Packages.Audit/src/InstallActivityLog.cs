@@ -62,7 +62,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 		public static bool Do( KBModel model, bool forced, bool auditDataStoreCreated, ActivityLogKnowledgebaseRole role, ActivityLogKnowledgebaseRole oldRole, string feedbackDialogText )
 		{
 			bool success = true;
-			GxDataStore auditDastase;
+			GxDataStore auditDataStore;
 
 			try
 			{
@@ -96,13 +96,13 @@ namespace Jalnora.TALTALIN.Packages.Audit
 					case ActivityLogKnowledgebaseRole.Logged:
 
 						success = UpdateActivityLogObjects(model, forced);
-						auditDastase = Context.AuditDatastore;
+						auditDataStore = Context.AuditDatastore;
 
 						// A datastore is created only when none exists yet, so repeated runs reuse
 						// the existing one.
-						if ( success && auditDastase == null )
+						if ( success && auditDataStore == null )
 						{
-							auditDastase = Context.CreateAuditDatastore();
+							auditDataStore = Context.CreateAuditDatastore();
 						}
 
 						// Data views are imported when forced or when any listed data view is

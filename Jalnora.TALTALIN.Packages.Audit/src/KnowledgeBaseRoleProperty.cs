@@ -94,11 +94,11 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			public object GetValueFromName(string name)
 			{
 				if (name == null) return null;
-				AuditKnowledgebaseRole n;
+				AuditKnowledgebaseRole role;
 				// The parse result is ignored, so an unrecognised name returns the enum's zero
 				// value instead of null.
-				Enum.TryParse(name, out n);
-				return n;
+				Enum.TryParse(name, out role);
+				return role;
 			}
 
 			public System.Collections.Generic.IEnumerable<ValuesItem> GetValues(IPropertyBag properties)
@@ -107,26 +107,26 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				// role set to Logged, only None and Audited are offered. With it set to None,
 				// every role is offered.
 				ActivityLogKnowledgebaseRole activityLogRole = ActivityLogKbRoleProperty.GetValue();
-				foreach (AuditKnowledgebaseRole n in Enum.GetValues(typeof(AuditKnowledgebaseRole)))
+				foreach (AuditKnowledgebaseRole role in Enum.GetValues(typeof(AuditKnowledgebaseRole)))
 				{
-					switch (n)
+					switch (role)
 					{
 						case AuditKnowledgebaseRole.None:
-							yield return new ValuesItem(n, n.ToString());
+							yield return new ValuesItem(role, role.ToString());
 							break;
 						case AuditKnowledgebaseRole.Audited:
-							if (activityLogRole == ActivityLogKnowledgebaseRole.Logged || activityLogRole == ActivityLogKnowledgebaseRole.None) yield return new ValuesItem(n, n.ToString());
+							if (activityLogRole == ActivityLogKnowledgebaseRole.Logged || activityLogRole == ActivityLogKnowledgebaseRole.None) yield return new ValuesItem(role, role.ToString());
 							break;
 						case AuditKnowledgebaseRole.Analyzer:
-							if (activityLogRole == ActivityLogKnowledgebaseRole.Analyzer || activityLogRole == ActivityLogKnowledgebaseRole.None) yield return new ValuesItem(n, n.ToString());
+							if (activityLogRole == ActivityLogKnowledgebaseRole.Analyzer || activityLogRole == ActivityLogKnowledgebaseRole.None) yield return new ValuesItem(role, role.ToString());
 							break;
 						case AuditKnowledgebaseRole.AllRoles:
-							if (activityLogRole == ActivityLogKnowledgebaseRole.AllRoles || activityLogRole == ActivityLogKnowledgebaseRole.None) yield return new ValuesItem(n, n.ToString());
+							if (activityLogRole == ActivityLogKnowledgebaseRole.AllRoles || activityLogRole == ActivityLogKnowledgebaseRole.None) yield return new ValuesItem(role, role.ToString());
 							break;
 						// Any enum member not handled above is always offered, whatever the
 						// activity-log role is.
 						default:
-							yield return new ValuesItem(n, n.ToString());
+							yield return new ValuesItem(role, role.ToString());
 							break;
 					}
 				}

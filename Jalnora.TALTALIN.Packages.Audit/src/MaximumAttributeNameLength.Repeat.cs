@@ -11,7 +11,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
         /// </summary>
         static MaximumAttributeNameLength()
         {
-            m_UpdateTriggerName = new MaximumAttributeNameLength();
+            m_Instance = new MaximumAttributeNameLength();
         }
 
         public static MaximumAttributeNameLength Instance
@@ -19,7 +19,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return m_UpdateTriggerName;
+                return m_Instance;
             }
         }
 
@@ -30,7 +30,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
             {
                 // The cast assumes the definition held by the base property is a PropDefinition.
                 // Otherwise it throws InvalidCastException.
-                return (PropDefinition)m_UpdateTriggerName.Definition;
+                return (PropDefinition)m_Instance.Definition;
             }
         }
     }

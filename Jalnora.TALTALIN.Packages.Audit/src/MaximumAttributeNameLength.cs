@@ -7,7 +7,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 {
 	public partial class MaximumAttributeNameLength : Property<int>
 	{
-		private static MaximumAttributeNameLength m_UpdateTriggerName;
+		private static MaximumAttributeNameLength m_Instance;
 
 		/// <summary>
 		/// Without a value in the model, column names are cut at 128 characters.
@@ -17,26 +17,22 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			Definition.DefaultValue = 128;
 		}
 
-		/// <summary>
-		/// Single shared property instance; its backing field name does not match the class, so
-		/// edit it by the field name shown.
-		/// </summary>
 		public static MaximumAttributeNameLength Instance
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			get { return m_UpdateTriggerName; }
+			get { return m_Instance; }
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		static MaximumAttributeNameLength()
 		{
-			m_UpdateTriggerName = new MaximumAttributeNameLength();
+			m_Instance = new MaximumAttributeNameLength();
 		}
 
 		public static PropDefinition PropertyDefinition
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			get { return m_UpdateTriggerName.Definition; }
+			get { return m_Instance.Definition; }
 		}
 	}
 }

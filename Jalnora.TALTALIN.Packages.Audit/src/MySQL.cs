@@ -127,17 +127,17 @@ namespace Jalnora.TALTALIN.Packages.Audit
 				string oldAttributeName = column.OldColumnName ?? "";
 				string oldState = string.Empty;
 
-				string dv;
+				string nullValue;
 
                 if (column.IsNullable)
                 {
-                    dv = "''";
-                    attributeName = "IFNULL(" + attributeName + ", " + dv + ")";
-                    oldAttributeName = "IFNULL(" + oldAttributeName + ", " + dv + ")";
+                    nullValue = "''";
+                    attributeName = "IFNULL(" + attributeName + ", " + nullValue + ")";
+                    oldAttributeName = "IFNULL(" + oldAttributeName + ", " + nullValue + ")";
 
 					// Compatibilidad con base de datos antiguas:
 					// Siempre trata blancos como nulos
-					oldState = "COALESCE(" + _new + "." + column.ExternalName + ", " + dv + ") != COALESCE(" + column.OldColumnName + ", " + dv + ")";
+					oldState = "COALESCE(" + _new + "." + column.ExternalName + ", " + nullValue + ") != COALESCE(" + column.OldColumnName + ", " + nullValue + ")";
                 }
                 else
                 {

@@ -108,11 +108,11 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 // The result and items are copied before m_lastIarResult is cleared, so a later
                 // copy-model event without a new analysis does nothing here.
                 AnalysisResult state = m_lastIarResult.Result;
-                var List = new List<ImpactAnalysisResult>(m_lastIarResult.Items);
+                var items = new List<ImpactAnalysisResult>(m_lastIarResult.Items);
                 m_lastIarResult = null;
 
                 ImpactAnalysis.Execute(args.KB.DesignModel);
-                InitializeActivityLog(args.KB.DesignModel, state, List);
+                InitializeActivityLog(args.KB.DesignModel, state, items);
             }
 
             // Only a copy into the model currently in use forces the context to switch, so that it
@@ -124,7 +124,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void InitializeActivityLog(KBModel model, AnalysisResult result, List<ImpactAnalysisResult> Items)
+        private static void InitializeActivityLog(KBModel model, AnalysisResult result, List<ImpactAnalysisResult> items)
         {
             // Only an analysis whose objects differ without redundancy can leave the activity log
             // table needing an analyzer database update; every other outcome returns early.
@@ -133,11 +133,11 @@ namespace Jalnora.TALTALIN.Packages.Audit
             var setup = ActivityLogKbRoleProperty.GetValue();
             if (setup != ActivityLogKnowledgebaseRole.Analyzer && setup != ActivityLogKnowledgebaseRole.AllRoles) return;
 
-            foreach (var emp in Items)
+            foreach (var item in items)
             {
                 // A match on K2BTLogEnt is case-insensitive and ignores redundancy procedures; the
                 // first match triggers one AnalyzerDatabase call and stops the loop.
-                if (!emp.IsRedundancyProc && String.Equals(emp.TableName, "K2BTLogEnt", StringComparison.InvariantCultureIgnoreCase))
+                if (!item.IsRedundancyProc && String.Equals(item.TableName, "K2BTLogEnt", StringComparison.InvariantCultureIgnoreCase))
                 {
                     SetupActivityLog.AnalyzerDatabase(model, false);
                     return;

@@ -457,12 +457,12 @@ namespace Jalnora.TALTALIN.Packages.Audit {
 
             // Declared with the name ScheName and length 20; the schema name assigned below is not
             // trimmed, so a longer name depends on how the procedure handles it.
-            VariableDefinition varDatastoreName = new VariableDefinition("ScheName", FieldDefinition.DataTypes.Character, 20);
-            varDatastoreName.AddTo(proc);
+            VariableDefinition varSchemeName = new VariableDefinition("ScheName", FieldDefinition.DataTypes.Character, 20);
+            varSchemeName.AddTo(proc);
 
             Rules rules = new Rules();
 
-            rules.Parm(new Rules.ParameterDefinition(varDatastoreName, Rules.ParameterUsage.OUT));
+            rules.Parm(new Rules.ParameterDefinition(varSchemeName, Rules.ParameterUsage.OUT));
 
             Source src = new Source();
             src.Comment(Constants.GeneratedByComment);
@@ -470,7 +470,7 @@ namespace Jalnora.TALTALIN.Packages.Audit {
             // The schema name is placed inside quotes without escaping, so a name containing a
             // quote would break the generated code.
             var name = AuditDBMS.GetAnalyzerSchema(model);
-            src.AssignVariable(varDatastoreName, "!'" + name + "'");
+            src.AssignVariable(varSchemeName, "!'" + name + "'");
 
             if (src.Content != proc.ProcedurePart.Source)
                 proc.ProcedurePart.Source = src.Content;
@@ -553,8 +553,8 @@ namespace Jalnora.TALTALIN.Packages.Audit {
                     foreach (Constants.AUDIT_PROC_DBMS_OPERATION_VALUES op in Enum.GetValues(typeof(Constants.AUDIT_PROC_DBMS_OPERATION_VALUES)))
                     {
                         // Statement name
-                        string databaseStatement = currentPlatform.TriggerQualifiedName(l.AssociatedTable, op);
-                        sw.WriteLine(currentPlatform.DropTriggerStatement(databaseStatement, l.AssociatedTable));
+                        string triggerName = currentPlatform.TriggerQualifiedName(l.AssociatedTable, op);
+                        sw.WriteLine(currentPlatform.DropTriggerStatement(triggerName, l.AssociatedTable));
                         // Delimiter
                         currentPlatform.DelimitBatch(sw);
 
@@ -563,7 +563,7 @@ namespace Jalnora.TALTALIN.Packages.Audit {
                         attributeCollection = TALTALINAuditHelpers.GetAuditableAttributes(t, l.AssociatedTable);
 
                         // Statement
-                        string statement = currentPlatform.CreateTriggerStatement(databaseStatement, t, l.AssociatedTable, op, currentPlatform.GetConditions(t, op, attributeCollection), attributeCollection);
+                        string statement = currentPlatform.CreateTriggerStatement(triggerName, t, l.AssociatedTable, op, currentPlatform.GetConditions(t, op, attributeCollection), attributeCollection);
                         sw.Write(statement);
                         // Delimiter
                         currentPlatform.DelimitBatch(sw);

@@ -231,25 +231,25 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			if (Context.IsRunningReorganizationObject(model))
 				return false;
 			TALTALINOutput.StartSection("Create audit script");
-			SqlScriptBuilder sqlStatement;
+			SqlScriptBuilder scriptBuilder;
 			try
 			{
-				sqlStatement = new SqlScriptBuilder(LanviRa.Utils.Context.DefaultDataStore, defaultDBMS.InitializatioScriptFileName);
-				sqlStatement.OpenLogFile();
-				sqlStatement.AddLine(defaultDBMS.Comment($"Initialization commands for {defaultDBMS.Description}"));
+				scriptBuilder = new SqlScriptBuilder(LanviRa.Utils.Context.DefaultDataStore, defaultDBMS.InitializatioScriptFileName);
+				scriptBuilder.OpenLogFile();
+				scriptBuilder.AddLine(defaultDBMS.Comment($"Initialization commands for {defaultDBMS.Description}"));
 
 				bool createScriptOk = false;
 				// An exception from the DBMS-specific builder is only reported. createScriptOk
 				// stays false, and the log file is still closed below.
 				try
 				{
-					createScriptOk = defaultDBMS.CreateInitializationScript(sqlStatement, Jalnora.TALTALINAudit.Entities.Settings.Instance);
+					createScriptOk = defaultDBMS.CreateInitializationScript(scriptBuilder, Jalnora.TALTALINAudit.Entities.Settings.Instance);
 				}
 				catch (Exception e)
 				{
 					TALTALINOutput.InternalError(e);
 				}
-				sqlStatement.CloseLogFile();
+				scriptBuilder.CloseLogFile();
 
 				if (createScriptOk)
 				{
@@ -257,8 +257,8 @@ namespace Jalnora.TALTALIN.Packages.Audit
 					TALTALINOutput.Message(
 						$"Audited database initialization commands for '{defaultDBMS.Description}' stored in script {defaultDBMS.InitializatioScriptFileName}.",
 						new UrlPosition(scriptFileName.ToString(), scriptFileName.ToString()));
-					if (Jalnora.TALTALINAudit.Entities.Settings.AdditionalDBMSConfigurationRequired(defaultDBMS, out string line, out string commentFile))
-						TALTALINOutput.Warning(line, new UrlPosition(commentFile, commentFile));
+					if (Jalnora.TALTALINAudit.Entities.Settings.AdditionalDBMSConfigurationRequired(defaultDBMS, out string messageText, out string helpUri))
+						TALTALINOutput.Warning(messageText, new UrlPosition(helpUri, helpUri));
 				}
 				else
 					TALTALINOutput.Message(String.Format("Please fix previous errors and set the {0} property to {1} again.", KnowledgeBaseRoleProperty.Instance.DisplayName, KnowledgeBaseRoleProperty.GetValue()));
@@ -319,8 +319,8 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			kbinfo.Properties = new List<Jalnora.Common.Properties.Property>();
 			kbinfo.CreateOptions = new Jalnora.Architecture.UI.Framework.Services.CreateKBOptions();
 
-			GxDataStore env = Context.AuditDatastore;
-			if (env == null)
+			GxDataStore auditDataStore = Context.AuditDatastore;
+			if (auditDataStore == null)
 			{
 				TALTALINOutput.Error("Could not find 'TALTALINAudit' datastore");
 				return false;
@@ -333,7 +333,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			for (int i = 0; i < properties.Length; i++)
 			{
 				string propertyName = properties[i];
-				Jalnora.Common.Properties.Property property = env.Properties.GetProperty(propertyName);
+				Jalnora.Common.Properties.Property property = auditDataStore.Properties.GetProperty(propertyName);
 				// A setting that is absent or left at its default in the audit datastore is taken
 				// from the default datastore instead. If neither has it, null is added, and
 				// InitializeAnalyzerKB skips null entries.
@@ -392,7 +392,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 			kbSettings.SetPropertyValue("DataSource", auditedKbInfo.Dbms);
 			kbSettings.Save();
 
-			GxDataStore generatorEnvironment = kb.DefaultDataStore;
+			GxDataStore analyzerDataStore = kb.DefaultDataStore;
 			foreach (var property in auditedKbInfo.Properties)
 			{
 				if (property != null)
@@ -401,10 +401,10 @@ namespace Jalnora.TALTALIN.Packages.Audit
 					// defaults.
 					if (property.IsDefault)
 						continue;
-					generatorEnvironment.Properties.SetPropertyValue(property.Name, property.Value);
+					analyzerDataStore.Properties.SetPropertyValue(property.Name, property.Value);
 				}
 			}
-			generatorEnvironment.Model.Save();
+			analyzerDataStore.Model.Save();
 
 			var activeVersion = kb.ActiveVersion;
 			activeVersion.SetPropertyValue("DefaultWebFormEditor", 0);

@@ -15,14 +15,11 @@ namespace Jalnora.TALTALIN.Packages.Audit
 	public class UpdateTriggerNameStructureProperty : Property<string>
 	{
 		#region instance
-		/// <summary>
-		/// The field name refers to delete, but it holds the update trigger property instance.
-		/// </summary>
-		private static readonly UpdateTriggerNameStructureProperty m_DeleteTriggerNameStructureProperty;
+		private static readonly UpdateTriggerNameStructureProperty m_UpdateTriggerNameStructureProperty;
 
 		static UpdateTriggerNameStructureProperty()
 		{
-			m_DeleteTriggerNameStructureProperty = new UpdateTriggerNameStructureProperty();
+			m_UpdateTriggerNameStructureProperty = new UpdateTriggerNameStructureProperty();
 		}
 
 		/// <summary>
@@ -32,7 +29,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 		{
 			get
 			{
-				return m_DeleteTriggerNameStructureProperty;
+				return m_UpdateTriggerNameStructureProperty;
 			}
 		}
 

@@ -156,10 +156,10 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 // comparison true and the concatenated text is not lost.
                 if (attr.IsNullable)
                 {
-                    string compareStringD = "''";
-                    condValue = string.Format("NVL({0}, {1})", condValue, compareStringD);
-                    compareString = string.Format("NVL({0}, {1})", compareString, compareStringD);
-                    attrCondition = string.Format("COALESCE({0}, {2}) != COALESCE({1}, {2})", newColumn, oldColumn, compareStringD);
+                    string nullValue = "''";
+                    condValue = string.Format("NVL({0}, {1})", condValue, nullValue);
+                    compareString = string.Format("NVL({0}, {1})", compareString, nullValue);
+                    attrCondition = string.Format("COALESCE({0}, {2}) != COALESCE({1}, {2})", newColumn, oldColumn, nullValue);
                 }
                 else
                 {

@@ -595,13 +595,13 @@ namespace Jalnora.TALTALIN.Packages.Audit.Versioning
 			{
 				// The options object from Utils.DefaultAuditImportOptions is changed here before
 				// each import.
-				ImportOptions enableslContent = Utils.DefaultAuditImportOptions;
+				ImportOptions importOptions = Utils.DefaultAuditImportOptions;
 
 				// A failed delete does not fail the import; objects in the never-overwrite list
 				// are left as they are in the model.
-				enableslContent.FailIfCantDelete = false;
-				enableslContent.ImportType = new LanviRa.Utils.ImportExport.ImportAllButTheseImportType(LanviRa.Utils.ImportExport.NeverOverwriteObjects);
-				return LanviRa.Utils.ImportExport.ImportXPZ(xpzFileName, directory, model, enableslContent, sectionName);
+				importOptions.FailIfCantDelete = false;
+				importOptions.ImportType = new LanviRa.Utils.ImportExport.ImportAllButTheseImportType(LanviRa.Utils.ImportExport.NeverOverwriteObjects);
+				return LanviRa.Utils.ImportExport.ImportXPZ(xpzFileName, directory, model, importOptions, sectionName);
 			}
 		}
 #endregion versions classes

@@ -55,19 +55,19 @@ namespace Jalnora.TALTALINAudit.Entities
 		{
 			public override bool Task(params object[] parameters)
 			{
-				Settings s = (Settings) parameters[0];
-				Entity e = (Entity) parameters[1];
+				Settings settings = (Settings) parameters[0];
+				Entity oldEntity = (Entity) parameters[1];
 				KBObject kbObj;
 
 				// A null entity means nothing to migrate, and the result reports false.
-				if (e != null)
+				if (oldEntity != null)
 				{
-					KBModel m = s.Model;
+					KBModel model = settings.Model;
 
 					try
 					{
 						TALTALINOutput.StartSection("TALTALIN Audit convertion to version 8.0", TALTALINOutput.DefaultWindow);
-						kbObj = KBObject.Get(m, LanviRa.Utils.Constants.AuditSettingsGUID, new QualifiedName(e.Name));
+						kbObj = KBObject.Get(model, LanviRa.Utils.Constants.AuditSettingsGUID, new QualifiedName(oldEntity.Name));
 
 						//First add the removed properties just to be able to save the old object with this properties
 						Common.Properties.PropDefinitionCollection pdf = kbObj.PropDefinitionCollection;
@@ -99,7 +99,7 @@ namespace Jalnora.TALTALINAudit.Entities
 							pdf.Remove(property.Name);
 						}
 
-						s.Name = LanviRa.Utils.Constants.AuditSettingsObject.Name;
+						settings.Name = LanviRa.Utils.Constants.AuditSettingsObject.Name;
 
 						foreach (propValue p in props)
 						{
@@ -115,22 +115,19 @@ namespace Jalnora.TALTALINAudit.Entities
 							{
 								if (prop.PreviousDefault != null)
 								{
-									s.SetPropertyValue(p.Name, prop.PreviousDefault);
+									settings.SetPropertyValue(p.Name, prop.PreviousDefault);
 								}
 							}
 							else
 							{
-								s.SetPropertyValue(p.Name, p.Value);
+								settings.SetPropertyValue(p.Name, p.Value);
 							}
 						}
 
-						String tableCreateMetadata = TableMetadataProcedureNameProperty.Instance.GetValue(s);
-						// The variable names are crossed with the property names: this one holds
-						// the CreateTriggerDBMS pattern and is used per platform below, while
-						// dbmsCreateTrigger holds CreateMetadataProc and is used per table.
-						String tableCreateTrigger = s.GetPropertyValue<string>("CreateTriggerDBMS");
-						String dbmsCreateTrigger = s.GetPropertyValue<string>("CreateMetadataProc");
-						String operationCreateTrigger = CreateTriggerProcedureNameProperty.Instance.GetValue(s);
+						String tableCreateMetadata = TableMetadataProcedureNameProperty.Instance.GetValue(settings);
+						String createTriggerDbmsPattern = settings.GetPropertyValue<string>("CreateTriggerDBMS");
+						String createMetadataProcPattern = settings.GetPropertyValue<string>("CreateMetadataProc");
+						String operationCreateTrigger = CreateTriggerProcedureNameProperty.Instance.GetValue(settings);
 
 						if (!KBObjectUtils.Delete(kbObj))
 						{
@@ -141,11 +138,11 @@ namespace Jalnora.TALTALINAudit.Entities
 							// The per-operation name pattern was read into operationCreateTrigger
 							// above, so resetting the property here does not affect the cleanup
 							// loop.
-							CreateTriggerProcedureNameProperty.Instance.Reset(s);
-							KnowledgeBaseRoleProperty.Instance.SetValueSilent(s, AuditKnowledgebaseRole.Audited);
+							CreateTriggerProcedureNameProperty.Instance.Reset(settings);
+							KnowledgeBaseRoleProperty.Instance.SetValueSilent(settings, AuditKnowledgebaseRole.Audited);
 
-							s.NeedsMigration = false;
-							s.Save();
+							settings.NeedsMigration = false;
+							settings.Save();
 
 							TALTALINOutput.Message("TALTALIN Audit Settings converted to 8.0.", null);
 
@@ -158,7 +155,7 @@ namespace Jalnora.TALTALINAudit.Entities
 									string tableName = level.AssociatedTable.Name;
 
 									//Table procs
-									string log = dbmsCreateTrigger.Replace("<Table>", tableName);
+									string log = createMetadataProcPattern.Replace("<Table>", tableName);
 									// Each pattern replaces only its placeholders. For example
 									// table Customer with "Audit<Table>CreateMetadata" gives
 									// "AuditCustomerCreateMetadata". A name that is not found just
@@ -169,7 +166,7 @@ namespace Jalnora.TALTALINAudit.Entities
 									if (KBObjectUtils.Delete(Context.Model, typeof(Procedure).GUID, log)) TALTALINOutput.Message("Procedure " + log + " deleted.", null);
 
 									//DBMS procs
-									string logTemplate = tableCreateTrigger.Replace("<Table>", tableName);
+									string logTemplate = createTriggerDbmsPattern.Replace("<Table>", tableName);
 									string attTemplate = operationCreateTrigger.Replace("<Table>", tableName);
 
 									// Every supported platform is tried whether or not the model
@@ -194,7 +191,7 @@ namespace Jalnora.TALTALINAudit.Entities
 
 							// Install runs only after a successful delete, so a failed delete
 							// leaves the old object and no reinstall.
-							Install.Do(m, true, false, AuditKnowledgebaseRole.Audited, AuditKnowledgebaseRole.None);
+							Install.Do(model, true, false, AuditKnowledgebaseRole.Audited, AuditKnowledgebaseRole.None);
 						}
 
 						// Together with the finally block this ends two sections, the nested
