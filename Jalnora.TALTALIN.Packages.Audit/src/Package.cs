@@ -361,9 +361,9 @@ namespace Jalnora.TALTALIN.Packages.Audit
             // Migration and upgrade run only under MSBuild.
             if (settings.NeedsMigration && LanviRa.Utils.Context.IsRunningMsBuild)
             {
-                // This is an ordinal string comparison, not a numeric version comparison, so for
-                // example "9.0" sorts after "13.1".
-                if (String.Compare(Context.ObjectDesignerPackage.Version, Constants.LanviRaMinimumVersion) >= 0)
+                // The versions are compared part by part, as the UI's migration prompt does, so
+                // "13.10" passes against "13.1" and "9.0" does not.
+                if (Version.TryParse(Context.ObjectDesignerPackage.Version, out Version version) && version >= new Version(Constants.LanviRaMinimumVersion))
                 {
                     settings.Migrate();
                 }
