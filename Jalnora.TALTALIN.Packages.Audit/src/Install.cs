@@ -95,12 +95,12 @@ namespace Jalnora.TALTALIN.Packages.Audit
             catch (Exception e)
             {
                 TALTALINOutput.Error(e);
+                result = false;
             }
             finally
             {
                 // The non-short-circuit & makes EndSection run even when result is already false.
-                // An exception is only reported, so result keeps whatever value it had when the
-                // exception was thrown.
+                // An exception is reported and makes the result false.
                 result = TALTALINOutput.EndSection() & result;
             }
 

@@ -48,7 +48,7 @@ namespace Jalnora.TALTALIN.Packages.Audit
 
 		public override bool Task( params object[] parameters )
 		{
-			// Expected parameters: model, forced flag, new role, previous role.
+			// Expected parameters: model, datastore flag, new role, previous role; a threaded run is never forced.
 			KBModel model = (KBModel) parameters[0];
 			bool auditDataStoreCreated = (bool) parameters[1];
 			ActivityLogKnowledgebaseRole role = (ActivityLogKnowledgebaseRole)parameters[2];

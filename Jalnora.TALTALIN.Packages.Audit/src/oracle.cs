@@ -152,14 +152,15 @@ namespace Jalnora.TALTALIN.Packages.Audit
                 string compareString = oldColumn ?? "";
                 string attrCondition;
 
-                // Nullable columns are wrapped so a change to or from NULL still makes the
-                // comparison true and the concatenated text is not lost.
+                // Nullable columns are wrapped so the concatenated text is not lost, and compared
+                // with IS NULL, because Oracle reads '' as NULL and a change to or from NULL would
+                // otherwise make the comparison unknown.
                 if (attr.IsNullable)
                 {
                     string nullValue = "''";
                     condValue = string.Format("NVL({0}, {1})", condValue, nullValue);
                     compareString = string.Format("NVL({0}, {1})", compareString, nullValue);
-                    attrCondition = string.Format("COALESCE({0}, {2}) != COALESCE({1}, {2})", newColumn, oldColumn, nullValue);
+                    attrCondition = string.Format("({0} != {1} OR ({0} IS NULL AND {1} IS NOT NULL) OR ({0} IS NOT NULL AND {1} IS NULL))", newColumn, oldColumn);
                 }
                 else
                 {

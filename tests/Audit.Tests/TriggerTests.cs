@@ -85,6 +85,16 @@ namespace Audit.Tests
             Assert.Contains("Delete", Script("CustomerDeleteTriggerCreate.sql"));
         }
 
+        /// <summary>Oracle reads '' as NULL, so comparing COALESCE(column, '') would leave a change to or from NULL unlogged.</summary>
+        [Fact]
+        public void TheOracleUpdateTriggerSeesANullableColumnChangeToOrFromNull()
+        {
+            Run("Oracle", "sampledb", "task:CreateAuditTriggers");
+
+            Assert.Contains("IF (:new.CustomerCredit != :old.CustomerCredit OR (:new.CustomerCredit IS NULL AND :old.CustomerCredit IS NOT NULL) OR (:new.CustomerCredit IS NOT NULL AND :old.CustomerCredit IS NULL)) THEN",
+                Script("CustomerUpdateTriggerCreate.sql"));
+        }
+
         [Fact]
         public void TheUserDefinedDbmsWritesNoTriggerText()
         {
