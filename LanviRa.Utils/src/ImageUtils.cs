@@ -25,7 +25,7 @@ namespace LanviRa.Utils
 
 		public static ImageItem GetImageItemForWithDefault(Image img, EntityKey styleKey = null, EntityKey languageKey = null, string density = null, Dictionary<string, string> options = null)
 		{
-			return GetImageItemsForWithDefault(img, styleKey, languageKey, density).FirstOrDefault();
+			return GetImageItemsForWithDefault(img, styleKey, languageKey, density, options).FirstOrDefault();
 		}
 
 		public static IEnumerable<ImageItem> GetImageItemsFor(Image img, EntityKey styleKey = null, EntityKey languageKey = null, string density = null, Dictionary<string, string> options = null)
@@ -127,7 +127,8 @@ namespace LanviRa.Utils
 		{
 			var fromHsl = (HSLColor)from;
 			// Each channel is scaled by the ratio of target to source. For example, a from-hue of
-			// 100 and a to-hue of 200 give a factor of 2, so a pixel with hue 50 becomes 100.
+			// 100 and a to-hue of 200 give a factor of 2, so a pixel with hue 50 becomes 100. A
+			// source channel of zero has no ratio, so that channel takes the target's value.
 			double hueTo = ((HSLColor)to).Hue / fromHsl.Hue;
 			double satTo = ((HSLColor)to).Saturation / fromHsl.Saturation;
 			double lumTo = ((HSLColor)to).Luminosity / fromHsl.Luminosity;
@@ -138,9 +139,9 @@ namespace LanviRa.Utils
 					// GetPixel takes x then y, so j is the column and i is the row.
 					Color col = bm.GetPixel(j, i);
 					var hslCol = (HSLColor)col;
-					hslCol.Hue = hslCol.Hue * hueTo;
-					hslCol.Saturation *= satTo;
-					hslCol.Luminosity *= lumTo;
+					hslCol.Hue = fromHsl.Hue == 0 ? ((HSLColor)to).Hue : hslCol.Hue * hueTo;
+					hslCol.Saturation = fromHsl.Saturation == 0 ? ((HSLColor)to).Saturation : hslCol.Saturation * satTo;
+					hslCol.Luminosity = fromHsl.Luminosity == 0 ? ((HSLColor)to).Luminosity : hslCol.Luminosity * lumTo;
 					var color = (Color)hslCol;
 					// The pixel's original alpha is kept so transparency survives the recolor.
 					var newCol = Color.FromArgb(col.A, color);

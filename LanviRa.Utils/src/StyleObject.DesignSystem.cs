@@ -47,17 +47,17 @@ namespace LanviRa.Utils
 						// An opening brace starts on a new line and indents everything up to its
 						// matching closing brace, which unindents before it is written.
 						case "{":
-							source.NewLine();
+							source.AppendLine();
 							source.Append(text);
 							source.Indent();
-							source.NewLine();
+							source.AppendLine();
 							break;
 
 						case "}":
 							source.Outdent();
-							source.NewLine();
+							source.AppendLine();
 							source.Append(text);
-							source.NewLine();
+							source.AppendLine();
 							break;
 
 						case ":":
@@ -73,7 +73,7 @@ namespace LanviRa.Utils
 
 						case ";":
 							source.Append(text);
-							source.NewLine();
+							source.AppendLine();
 							break;
 
 						// The end-of-file token has the text "<EOF>" and must not appear in the
@@ -177,7 +177,7 @@ namespace LanviRa.Utils
 					}
 					else if (selectorId == null)
 					{
-						K2BOutput.Warning($"No 'selectorId' specified for property {cfgProperty.Name} - {selectorType}, defaultToken:{defaultValueVariableId}, token:{variableId}");
+						TALTALINOutput.Warning($"No 'selectorId' specified for property {cfgProperty.Name} - {selectorType}, defaultToken:{defaultValueVariableId}, token:{variableId}");
 						tokenValue = null;
 					}
 					else
@@ -314,7 +314,7 @@ namespace LanviRa.Utils
 
 					if (SetTokenValue(DesignSystemOptions.LightColorScheme, "colors", htmlColorMap.Name, colorState.SelectedHtmlColor))
 					{
-						K2BOutput.Message($"Color {htmlColorMap.Name} changed ({colorState.StoredHtmlColor}->{colorState.SelectedHtmlColor}).");
+						TALTALINOutput.Message($"Color {htmlColorMap.Name} changed ({colorState.StoredHtmlColor}->{colorState.SelectedHtmlColor}).");
 						state = true;
 					}
 
@@ -322,7 +322,7 @@ namespace LanviRa.Utils
 
 					if (SetTokenValue(DesignSystemOptions.DarkColorScheme, "colors", htmlColorMap.Name, colorState.SelectedHtmlColor))
 					{
-						K2BOutput.Message($"Color {htmlColorMap.Name} changed ({colorState.StoredHtmlColor}->{colorState.SelectedHtmlColor}).");
+						TALTALINOutput.Message($"Color {htmlColorMap.Name} changed ({colorState.StoredHtmlColor}->{colorState.SelectedHtmlColor}).");
 						state = true;
 					}
 				}
@@ -343,7 +343,7 @@ namespace LanviRa.Utils
 					}
 
 					// Logged for invariant colours whether or not any token value changed.
-					K2BOutput.Message($"Color {htmlColorMap.Name} changed ({colorState.StoredHtmlColor}->{colorState.SelectedHtmlColor}).");
+					TALTALINOutput.Message($"Color {htmlColorMap.Name} changed ({colorState.StoredHtmlColor}->{colorState.SelectedHtmlColor}).");
 				}
 
 				return state;

@@ -103,7 +103,7 @@ namespace LanviRa.Utils
 					if (m_stylesSource == null)
 					{
 						StylesSourceDirty = false;
-						m_stylesSource = DesignSystem.GetSourceCode().Trim();
+						m_stylesSource = DesignSystem.DesignStyles.Source.Trim();
 					}
 
 					return m_stylesSource;

@@ -103,9 +103,9 @@ namespace LanviRa.Utils
         /// Breadth-first search for the nearest table below the form. The first ResponsiveTable or
         /// Table found at the shallowest level wins, and the search stops as soon as one is found.
         /// </summary>
-        public static ResponsiveTable GetFirtsTableTag(WebForm WebForm)
+        public static Table GetFirtsTableTag(WebForm WebForm)
         {
-            ResponsiveTable ReturnValue = null;
+            Table ReturnValue = null;
             Queue<HTMLContainerTag> queue = new Queue<HTMLContainerTag>();
 
             HTMLContainerTag Layout = null;
@@ -130,7 +130,7 @@ namespace LanviRa.Utils
                     {
                         if (ChildTag is Table)
                         {
-                            ReturnValue = (ResponsiveTable)ChildTag;
+                            ReturnValue = (Table)ChildTag;
                             break;
                         }
 

@@ -203,7 +203,7 @@ namespace LanviRa.Utils.DesignSystemCfg
 			if (imageData == null)
 				return null;
 
-			return imageData.Name;
+			return imageData.ColorName;
 		}
 
 		[XmlIgnore]

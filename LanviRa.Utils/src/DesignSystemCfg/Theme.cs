@@ -119,7 +119,7 @@ namespace LanviRa.Utils.DesignSystemCfg
             ImageDescription imDesc = Images.FirstOrDefault(x => string.Compare(x.Name, imageName, true) == 0);
             if (imDesc == null)
                 return null;
-            return imDesc.Name;
+            return imDesc.ColorName;
         }
 
         #region Non XML data
