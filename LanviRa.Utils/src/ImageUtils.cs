@@ -126,12 +126,13 @@ namespace LanviRa.Utils
 		public static Bitmap ChangeImageColor(Bitmap bm, Color from, Color to)
 		{
 			var fromHsl = (HSLColor)from;
+			var toHsl = (HSLColor)to;
 			// Each channel is scaled by the ratio of target to source. For example, a from-hue of
 			// 100 and a to-hue of 200 give a factor of 2, so a pixel with hue 50 becomes 100. A
 			// source channel of zero has no ratio, so that channel takes the target's value.
-			double hueTo = ((HSLColor)to).Hue / fromHsl.Hue;
-			double satTo = ((HSLColor)to).Saturation / fromHsl.Saturation;
-			double lumTo = ((HSLColor)to).Luminosity / fromHsl.Luminosity;
+			double hueTo = toHsl.Hue / fromHsl.Hue;
+			double satTo = toHsl.Saturation / fromHsl.Saturation;
+			double lumTo = toHsl.Luminosity / fromHsl.Luminosity;
 			for (int i = 0; i < bm.Height; i++)
 			{
 				for (int j = 0; j < bm.Width; j++)
@@ -139,9 +140,9 @@ namespace LanviRa.Utils
 					// GetPixel takes x then y, so j is the column and i is the row.
 					Color col = bm.GetPixel(j, i);
 					var hslCol = (HSLColor)col;
-					hslCol.Hue = fromHsl.Hue == 0 ? ((HSLColor)to).Hue : hslCol.Hue * hueTo;
-					hslCol.Saturation = fromHsl.Saturation == 0 ? ((HSLColor)to).Saturation : hslCol.Saturation * satTo;
-					hslCol.Luminosity = fromHsl.Luminosity == 0 ? ((HSLColor)to).Luminosity : hslCol.Luminosity * lumTo;
+					hslCol.Hue = fromHsl.Hue == 0 ? toHsl.Hue : hslCol.Hue * hueTo;
+					hslCol.Saturation = fromHsl.Saturation == 0 ? toHsl.Saturation : hslCol.Saturation * satTo;
+					hslCol.Luminosity = fromHsl.Luminosity == 0 ? toHsl.Luminosity : hslCol.Luminosity * lumTo;
 					var color = (Color)hslCol;
 					// The pixel's original alpha is kept so transparency survives the recolor.
 					var newCol = Color.FromArgb(col.A, color);
